@@ -1,0 +1,51 @@
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Input;
+using System.ComponentModel.Composition;
+using System.Windows.Input;
+
+namespace FenneNex
+{
+    /// <summary>
+    /// MessageWindowExcept.xaml 的交互逻辑
+    /// </summary>
+    public partial class MessageWindowExcept : Window
+    {
+        public MessageWindowExcept()
+        {
+            InitializeComponent();
+            ResizeWindow();
+        }
+
+        private void ResizeWindow()
+        {
+
+        }
+
+        private void frame_MouseMove(object sender, MouseEventArgs e)
+        {
+
+            if (e.LeftButton == MouseButtonState.Pressed)
+                Application.Current.MainWindow.DragMove();
+        }
+
+        private void frame_MouseDoubleClick(object sender, MouseButtonEventArgs e)
+        {
+            ResizeWindow();
+        }
+
+        private void btnClose_Click(object sender, RoutedEventArgs e)
+        {
+            this.DialogResult = true;
+            this.Close();
+        }
+
+        private void btnCancel_Click(object sender, RoutedEventArgs e)
+        {
+            this.DialogResult = false;
+            this.Close();
+        }
+
+
+    }
+}

@@ -1,0 +1,56 @@
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Input;
+using System.ComponentModel.Composition;
+using System.Windows.Input;
+
+namespace FenneNex
+{
+    /// <summary>
+    /// MessageWindowQuery.xaml 的交互逻辑
+    /// </summary>
+    public partial class MessageWindowQuery : Window
+    {
+        private MessageModel messageModel { get; set; }
+
+        public MessageWindowQuery(string message)
+        {
+            messageModel = new MessageModel();
+            InitializeComponent();
+            ResizeWindow();
+            this.DataContext = messageModel;
+            messageModel.message = message;
+            this.Topmost = true;
+        }
+
+        private void ResizeWindow()
+        {
+
+        }
+
+        private void frame_MouseMove(object sender, MouseEventArgs e)
+        {
+
+            if (e.LeftButton == MouseButtonState.Pressed)
+                Application.Current.MainWindow.DragMove();
+        }
+
+        private void frame_MouseDoubleClick(object sender, MouseButtonEventArgs e)
+        {
+            ResizeWindow();
+        }
+
+        private void btnClose_Click(object sender, RoutedEventArgs e)
+        {
+            this.DialogResult = true;
+            this.Close();
+        }
+
+        private void btnCancel_Click(object sender, RoutedEventArgs e)
+        {
+            this.DialogResult = false;
+            this.Close();
+        }
+    }
+
+}

@@ -1,0 +1,32 @@
+using FenneNex.live.liveClass;
+using EO.WebBrowser;
+using EO.WinForm;
+
+namespace FenneNex.live
+{
+    public class MultiStudentLiveClass:StudentLiveClass
+    {
+        public MultiStudentLiveClass(int serviceType)
+            : base(serviceType)
+        {
+           
+        }
+
+        public override void Init()
+        {
+            base.Init();
+        }
+
+        public override void InitPanel()
+        {
+            base.InitPanel();
+        }
+
+        public override void InitWebJs()
+        {
+             base.InitWebJs();           
+        }
+
+
+    }
+}

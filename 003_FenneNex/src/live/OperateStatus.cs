@@ -1,0 +1,10 @@
+namespace FenneNex.live
+{
+    /// <summary>
+    /// Lifecycle state of an operation.
+    /// </summary>
+    public enum OperateStatus
+    {
+        init, start, close
+    }
+}

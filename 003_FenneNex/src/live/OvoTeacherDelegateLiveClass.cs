@@ -1,0 +1,34 @@
+using Newtonsoft.Json.Linq;
+using System.Windows;
+
+namespace FenneNex.live
+{
+    /// <summary>
+    /// Base for delegates of the one to one teacher role. Subclasses initialise and run steps
+    /// before and after panel setup.
+    /// </summary>
+    public abstract class OvoTeacherDelegateLiveClass
+    {
+        private OvoTeacherLiveClass baseLiveClass;
+
+        /// <summary>
+        /// 初始化webJs,sdk,数据等
+        /// </summary>
+        public abstract void Init();
+
+        public abstract void preInitPanel();
+        public abstract void afterInitPanel();
+
+        public OvoTeacherDelegateLiveClass(OvoTeacherLiveClass baseLiveClass)
+        {
+            this.baseLiveClass = baseLiveClass;
+        }
+
+        /// <summary>
+        /// Without arguments the class reference is left null.
+        /// </summary>
+        public OvoTeacherDelegateLiveClass()
+        {
+        }
+    }
+}
