@@ -13,7 +13,6 @@ using ManageILiveSdk;
 using System.Windows.Interop;
 using EO.WebBrowser;
 using System.Runtime.Serialization.Json;
-using FenneNex.live.tencen;
 using FenneNex.live.liveClass;
 using System.Threading.Tasks;
 

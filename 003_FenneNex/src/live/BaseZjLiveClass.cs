@@ -1,8 +1,4 @@
-using FenneNex.exception;
 using FenneNex.live.liveClassBean;
-using FenneNex.live.service;
-using FenneNex.util;
-using FenneNex.xmpp;
 using EO.WebBrowser;
 using Aliyun.OSS;
 using Aliyun.OSS.Common;
@@ -17,32 +13,19 @@ using System.Drawing.Imaging;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Security.Cryptography;
-using static FenneNex.live.liveClassBean.ScreenShareRes;
 using System.Runtime.ConstrainedExecution;
 using System.Windows.Threading;
-using FenneNex.live.webcontrol;
-using FenneNex.live.liveClassBean.et;
-using FenneNex.util.statisMgr;
-using FenneNex.http;
 using Newtonsoft.Json.Linq;
-using FenneNex.live.liveClassBean.om;
 using Timer = System.Timers.Timer;
 using Point = System.Windows.Point;
 using MessageBox = System.Windows.MessageBox;
 using Rectangle = System.Drawing.Rectangle;
 using System.Windows.Markup;
 using System.Windows.Media;
-using FenneNex.live.device;
-using FenneNex.live.webcontrol.js;
 using Double = System.Double;
 using Int32 = System.Int32;
-using FenneNex.live.webcontrol.js.bd;
 using FenneNex.Properties;
-using FenneNex.live.webcontrol.js.cefsharp;
-using FenneNex.http.param;
 using Size = System.Drawing.Size;
-using FenneNex.live.xlhService;
-using FenneNex.http.xlh;
 
 namespace FenneNex.live
 {

@@ -1,4 +1,3 @@
-using FenneNex.util;
 using System;
 using System.Text;
 using System.Drawing.Imaging;

@@ -1,4 +1,3 @@
-using FenneNex.db;
 
 namespace FenneNex.live {
     /// <summary>

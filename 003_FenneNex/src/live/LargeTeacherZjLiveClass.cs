@@ -1,22 +1,14 @@
-using FenneNex.model;
 using EO.WinForm;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Threading;
 using EO.WebBrowser.DOM;
 using EO.WebBrowser;
-using FenneNex.util;
-using FenneNex.component;
-using EO.Internal;
 using System.Windows.Controls.Primitives;
 using System.Windows.Forms;
 using Newtonsoft.Json;
 using AForge.Video.DirectShow;
 using AForge.Video;
-using FenneNex.MasterWindows;
-using static FenneNex.LogUtil;
-using FenneNex.utils;
-using FenneNex.utilwindow;
 
 namespace FenneNex.live
 {

@@ -1,4 +1,3 @@
-using FenneNex.util;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System;

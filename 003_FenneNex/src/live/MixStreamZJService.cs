@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using FenneNex.util;
 using Aliyun.OSS;
 using Newtonsoft.Json.Linq;
 using Newtonsoft.Json;

@@ -47,12 +47,14 @@ namespace FenneNex.live
         private static Boolean existFlag = false;
 
         /// <summary>
-        /// The key parameters are not used; both clients are built from the static key fields.
-        /// Calling again replaces both clients and the bucket.
+        /// Both clients are built from the given keys. Calling again replaces both clients and the
+        /// bucket.
         /// </summary>
         public static void initClinet(EOBrowser eoBrowserX,String accessKeyIdParam, String accessKeySecretParam, String bucketNameX, int domainType, String ZjPushStreamBucket)
         {
             eoBrowser = eoBrowserX;
+            accessKeyId = accessKeyIdParam;
+            accessKeySecret = accessKeySecretParam;
             zjBucket = ZjPushStreamBucket;
             Console.WriteLine(" initClinet ZjPushStreamBucket "+ zjBucket +" ");
 

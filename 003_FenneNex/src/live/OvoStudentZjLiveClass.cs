@@ -1,4 +1,3 @@
-using FenneNex.model;
 using EO.WinForm;
 using System;
 using System.Drawing;
@@ -8,21 +7,13 @@ using System.Windows.Media;
 using System.Windows.Threading;
 using EO.WebBrowser.DOM;
 using EO.WebBrowser;
-using FenneNex.util;
-using FenneNex.component;
-using EO.Internal;
 using System.Windows.Controls.Primitives;
 using Newtonsoft.Json;
 using System.Windows.Media.Animation;
 using Newtonsoft.Json.Linq;
 using AForge.Video.DirectShow;
 using AForge.Video;
-using FenneNex.LiveApp;
-using FenneNex.utilwindow;
 using System.Windows.Forms.Integration;
-using static FenneNex.LogUtil;
-using FenneNex.MasterWindows;
-using FenneNex.utils;
 
 namespace FenneNex.live
 {

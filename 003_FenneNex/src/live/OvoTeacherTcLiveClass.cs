@@ -1,11 +1,3 @@
-using GlobalLivePackage.interfaces;
-using GlobalLivePackage.interfaces_ass;
-using GlobalLivePackage.model;
-using GlobalLivePackage.model.push;
-using GlobalLivePackage.service;
-using GlobalLivePackage.service.impl;
-using GlobalLivePackage.utils;
-using GlobalLivePackage.utils.handler;
 using ManageILiveSdk;
 using System;
 using System.Collections.Concurrent;

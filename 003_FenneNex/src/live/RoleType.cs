@@ -8,5 +8,6 @@ namespace FenneNex.live
     {
         otoTeacher, otoStudent, smallTeacher, smallStudent, largeTeacher, largeStudent
         , smallAssistant, largeAssistant
+        , student, normalTeacher
     }
 }

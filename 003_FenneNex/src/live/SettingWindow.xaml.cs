@@ -6,7 +6,6 @@ using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Input;
 using System.Windows.Media;
-using FenneNex.session;
 using AForge.Video;
 using AForge.Video.DirectShow;
 using System.Threading;

@@ -6,7 +6,6 @@ using EO.WinForm;
 using EO.WebBrowser;
 using EO.WebBrowser.DOM;
 using EO.Wpf;
-using EO.WebBrowser.Runtime;
 using System.Windows.Forms;
 using System.Windows.Forms.Integration;
 

@@ -1,4 +1,3 @@
-using Managent.SmallStudent;
 using ManageILiveSDK.Mode;
 using System;
 using System.Collections.Generic;
@@ -13,7 +12,6 @@ using System.Windows.Forms;
 using System.Runtime.Serialization.Json;
 using EO.WebBrowser;
 using System.Windows.Threading;
-using FenneNex.upload;
 
 namespace FenneNex.live
 {

@@ -1,6 +1,3 @@
-using FenneNex.LiveApp;
-using FenneNex.model;
-using FenneNex.utilwindow;
 using EO.WebBrowser;
 using EO.WebBrowser.DOM;
 using EO.WinForm;
@@ -10,11 +7,7 @@ using System.Windows.Forms;
 using System.Windows.Forms.Integration;
 using System.Windows.Media.Animation;
 using System.Windows.Threading;
-using static FenneNex.LogUtil;
-using FenneNex.MasterWindows;
-using FenneNex.utils;
 using Newtonsoft.Json.Linq;
-using FenneNex.util;
 
 namespace FenneNex.live
 {

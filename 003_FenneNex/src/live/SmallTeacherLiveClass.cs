@@ -1,5 +1,4 @@
 using FenneNex.live;
-using LiveClass2.live.DataClass;
 
 namespace FenneNex.live {
     /// <summary>

@@ -1,4 +1,3 @@
-using FenneNex.live.service;
 using System;
 using System.Windows.Forms;
 

@@ -3,7 +3,6 @@ using FenneNex.live.liveClass;
 using System;
 using System.Threading;
 using EO.WinForm;
-using OMLib.Media.Aliyun;
 using Newtonsoft.Json.Linq;
 using Newtonsoft.Json;
 using System.Timers;

@@ -1,6 +1,3 @@
-using FenneNex.live.service;
-using FenneNex.live.webcontrol;
-using FenneNex.util;
 using Newtonsoft.Json;
 using System.Windows;
 using System.Windows.Controls;
@@ -10,7 +7,6 @@ using Image = System.Drawing.Image;
 using Size = System.Drawing.Size;
 using FenneNex.live.liveClassBean;
 using Newtonsoft.Json.Linq;
-using FenneNex.http;
 
 namespace FenneNex.live
 {
