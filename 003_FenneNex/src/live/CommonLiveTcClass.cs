@@ -281,9 +281,7 @@ namespace FenneNex.live
             //学生 老师，断线等出现状况，处理函数，异步调用
             commonLiveClass.baseWebControl.WebView.RegisterJSExtensionFunction("preRetryAsync", (object sender, EO.WebBrowser.JSExtInvokeArgs e) =>
             {
-                // A direct (int) cast throws if the page sends a number that is not boxed as an
-                // int.
-                int step = (int)(e.Arguments[0]);
+                int step = Convert.ToInt32(e.Arguments[0]);
                 commonLiveClass.preRetryAsync(step);
             });
 

@@ -343,7 +343,7 @@ namespace FenneNex.live
 
                     String textMsg = (String)((object[])e.Arguments)[0];
                     String userId = (String)((object[])e.Arguments)[1];
-                    double userSeqNo = (double)((object[])e.Arguments)[2];
+                    double userSeqNo = Convert.ToDouble(((object[])e.Arguments)[2]);
                     String[] textMsgArr = textMsg.Split(new[] { "\t" }, StringSplitOptions.None);
                     StringBuilder recvUserPin = new StringBuilder(textMsgArr[0]);
                     StringBuilder recvUserId = new StringBuilder(textMsgArr[1]);//消息接收者 to
@@ -442,13 +442,13 @@ namespace FenneNex.live
                 catch (Exception)
                 {
                 }
-                commonLiveClass.imService.onImMsgCallback((int)((object[])e.Arguments)[0],
+                commonLiveClass.imService.onImMsgCallback(Convert.ToInt32(((object[])e.Arguments)[0]),
                     new StringBuilder((string)((object[])e.Arguments)[8]),
                     new StringBuilder((string)((object[])e.Arguments)[1]),
                     new StringBuilder((string)((object[])e.Arguments)[2]),
                     new StringBuilder(decodeBase641),
                     new StringBuilder((string)((object[])e.Arguments)[3]),
-                    (int)((object[])e.Arguments)[5]);
+                    Convert.ToInt32(((object[])e.Arguments)[5]));
 
             });
 
@@ -498,7 +498,7 @@ namespace FenneNex.live
             }
             commonLiveClass.baseWebControl.WebView.RegisterJSExtensionFunction("preRetryAsync", (sender, e) =>
             {
-                int level = (int)((object[])e.Arguments)[0];
+                int level = Convert.ToInt32(((object[])e.Arguments)[0]);
                 commonLiveClass.preRetryAsync(level);
             });
 
@@ -532,7 +532,7 @@ namespace FenneNex.live
 
         private string getMsgForFrontShow(string errorMsg)
         {
-            if(BACK_ERROR_MSG_LIMIT_REACH.Contains(errorMsg))
+            if(errorMsg.Contains(BACK_ERROR_MSG_LIMIT_REACH))
             {
                 return FRONT_ERROR_MSG_LIMIT_REACH;
             }

@@ -206,12 +206,9 @@ namespace FenneNex.live
             // are needed only when mikeStuStatus is 1.
             Dictionary<String, Object>[] inputStreamList = new Dictionary<String, Object>[3];
 
-            // When mainCameraStatus is true and mikeStuStatus is 1 the student lands at index 3,
-            // so this branch must give four slots or the write at the student step throws
-            // IndexOutOfRangeException.
             if (!mainCameraStatus && mikeStuStatus == 0)
                 inputStreamList = new Dictionary<String, Object>[3]; //当前标准课 或大课老师
-            else if (mainCameraStatus && mikeStuStatus == 1) //同时开全局和学生
+            else if (mikeStuStatus == 1) //同时开全局和学生
                 inputStreamList = new Dictionary<String, Object>[4];
             else if (mainCameraStatus || mikeStuStatus == 1)
                 inputStreamList = new Dictionary<String, Object>[3]; 

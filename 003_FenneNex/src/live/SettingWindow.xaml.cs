@@ -334,50 +334,50 @@ namespace FenneNex.live {
             }
         }
         /// <summary>
-        /// The selected item is set before it is added. The init id is recorded first so the
+        /// The item is added before it is selected. The init id is recorded first so the
         /// selection handler allows it.
         /// </summary>
         public void addMainDeviceItem(string name,string value,bool selectd) {
             DeviceItem mc = new DeviceItem();
             mc.name = name;
             mc.value = value;
+            mainCameraList.Items.Add(mc);
             if (selectd) {
                 this.initMainCameraId = value;
                 mainCameraList.SelectedItem = mc;
             }
-            mainCameraList.Items.Add(mc);
         }
 
         public void addAuxDeviceItem(string name, string value, bool selectd) {
             DeviceItem mc = new DeviceItem();
             mc.name = name;
             mc.value = value;
+            this.auxCameraList.Items.Add(mc);
             if (selectd) {
                 this.initAimCameraId = value;
                 this.auxCameraList.SelectedItem = mc;
             }
-            this.auxCameraList.Items.Add(mc);
         }
         public void addMicItem(string name, string value, bool selectd) {
             DeviceItem mc = new DeviceItem();
             mc.name = name;
             mc.value = value;
+            micList.Items.Add(mc);
             if (selectd) {
                 micList.SelectedItem = mc;
                 initMicId = value;
             }
-            micList.Items.Add(mc);
         }
 
         public void addPlayerItem(string name, string value, bool selectd) {
             DeviceItem mc = new DeviceItem();
             mc.name = name;
             mc.value = value;
+            playerList.Items.Add(mc);
             if (selectd) {
                 playerList.SelectedItem = mc;
                 this.initPlayerId = value;
             }
-            playerList.Items.Add(mc);
         }
 
         private void frame_MouseMove(object sender, MouseEventArgs e) {

@@ -334,36 +334,36 @@ namespace FenneNex.live
             DeviceItem item = new DeviceItem();
             item.name = name;
             item.value = value;
+            mainCameraList.Items.Add(item);
             if (selectd == true)
             {
                 this.initMainCameraId = value;
                 mainCameraList.SelectedItem = item;
             }
-            mainCameraList.Items.Add(item);
         }
         private void addAuxDeviceItem(string name, string value, Boolean selectd)
         {
             DeviceItem item = new DeviceItem();
             item.name = name;
             item.value = value;
+            auxCameraList.Items.Add(item);
             if (selectd == true)
             {
                 this.initAimCameraId = value;
                 auxCameraList.SelectedItem = item;
             }
-            auxCameraList.Items.Add(item);
         }
         private void addMicItem(string name, string value, Boolean selectd)
         {
             DeviceItem item = new DeviceItem();
             item.name = name;
             item.value = value;
+            micList.Items.Add(item);
             if (selectd == true)
             {
                 this.initMicId = value;
                 micList.SelectedItem = item;
             }
-            micList.Items.Add(item);
         }
 
         private void frame_MouseMove(object sender, System.Windows.Input.MouseEventArgs e)

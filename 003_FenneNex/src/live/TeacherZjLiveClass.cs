@@ -142,7 +142,7 @@ namespace FenneNex.live
             baseLiveClass.baseWebControl.WebView.RegisterJSExtensionFunction("switchRemoteMicrophone", (sender, e) =>
             {
                 string userId = (e.Arguments[0] as string);
-                int flag = (int)e.Arguments[1];
+                int flag = Convert.ToInt32(e.Arguments[1]);
                 string account = (userId == null ? "" : userId);
                 LogUtil.LogOut("switchRemoteMicrophone  " + account + flag);
                 if (flag == 1)
@@ -177,7 +177,7 @@ namespace FenneNex.live
                int pptIndex = 0;
                if (e.Arguments.Length > 1)
                {
-                   pptIndex = (int)e.Arguments[1];
+                   pptIndex = Convert.ToInt32(e.Arguments[1]);
                }
                // The first slide's file name is stripped so that only the marker words remain.
                // Anything that does not contain baseInit.png or blankBoard changes nothing here.

@@ -371,13 +371,12 @@ namespace FenneNex.live
                 {
                     LogUtil.LogOut(" selectPptStart  T " + DateTime.Now + " " + DateTime.Now.Millisecond);
                     // Argument 0 is the path of the first slide image; cutting the file name off
-                    // leaves the slide folder. Argument 1 is optional, defaults to 0 and must be
-                    // boxed as an int or the cast throws.
+                    // leaves the slide folder. Argument 1 is optional and defaults to 0.
                     string target = e.Arguments[0] as string;
                     int eoWeb = 0;
                     if (e.Arguments.Length > 1)
                     {
-                        eoWeb = (int)e.Arguments[1];
+                        eoWeb = Convert.ToInt32(e.Arguments[1]);
                     }
 
 
