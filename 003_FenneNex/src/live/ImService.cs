@@ -99,6 +99,11 @@ namespace FenneNex.live
             {
                 liveClass.memStatusService.updateOnlineStatus(senderId, liveClass.currentServerTime);
             }
+            //老师打开或关闭学生的麦克风
+            if ((cmd == "openMic" || cmd == "closeMic") && liveClass.vdPanelContainerUserIdDic.ContainsKey(liveClass.selfUserId))
+            {
+                liveClass.vdPanelContainerUserIdDic[liveClass.selfUserId].initMic(cmd == "openMic" ? 0 : 1);
+            }
             //一对一的辅助画面
             if (liveClass.ovoAuxSmallVdService != null)
             {
