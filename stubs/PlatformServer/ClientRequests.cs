@@ -27,6 +27,11 @@ namespace PlatformServer
                 answer = "{}";
                 return 200;
             }
+            int live = AnswerLive(method, path, body, ref answer);
+            if (live != 0)
+            {
+                return live;
+            }
             if (user == null)
             {
                 return 401;
