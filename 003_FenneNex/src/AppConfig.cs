@@ -141,6 +141,13 @@ namespace FenneNex
                 return appSettings["ZBfwUrl"];
             }
         }
+        public string ZBfwRecordUrl
+        {
+            get
+            {
+                return appSettings["ZBfwRecordUrl"];
+            }
+        }
         public string WXryglUrl
         {
             get

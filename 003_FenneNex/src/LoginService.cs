@@ -137,7 +137,7 @@ namespace FenneNex
                     parameters.Add("username", _loginModel.UserName);
                     parameters.Add("password", _loginModel.Password);
                     parameters.Add("loginFrom", "solrevex_clent");
-                    EOResponse eoResponse = _eoBrowser.Post(_appConfig.SyberioOAuthUrl, parameters, 1);
+                    EOResponse eoResponse = _eoBrowser.Post(_appConfig.WenshanOAuthUrl, parameters, 1);
                     _loginModel.LoadingVisibility = Visibility.Hidden;
                     if (eoResponse.Status == 200)
                     {
@@ -243,7 +243,7 @@ namespace FenneNex
                             else
                             {
                                 //查该老师是否是学校老师
-                                JObject jorgUserInfo = _eoBrowser.GetAsJson(_appConfig.YhptUrl + "yhdh-pt/usernavigation/" + userInfo["userId"]);
+                                JObject jorgUserInfo = _eoBrowser.GetAsJson(_appConfig.YhptUrl + "/yhdh-pt/usernavigation/" + userInfo["userId"]);
                                 IList<JToken> lTemp = (IList<JToken>)jorgUserInfo["identities"];
                                 String teacherIds = "?";
                                 for (int j = 0; j < lTemp.Count; j++)

@@ -54,7 +54,7 @@ namespace FenneNex
             VstoStarter.TkVstoUrl = appConfig.TkVstoUrl;
             VstoStarter.AuthUrl = appConfig.AuthUrl;
             VstoStarter.IxreTorAuthUrl = appConfig.OAuthUrl;
-            VstoStarter.SyberioAuthUrl = appConfig.SyberioOAuthUrl;
+            VstoStarter.SyberioAuthUrl = appConfig.WenshanOAuthUrl;
             VstoStarter.OssDownloadDomain = appConfig.OssDownloadDomain;
             VstoStarter.CssFontFilePath = appConfig.CssFontFilePath;
             // Registered before the first Url is set so the page can call the extension functions

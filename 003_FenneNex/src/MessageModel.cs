@@ -10,7 +10,12 @@ namespace FenneNex
         public string message
         {
             get { return _message; }
-            set { _message = value; }
+            set
+            {
+                _message = value;
+                if (PropertyChanged != null)
+                    PropertyChanged(this, new PropertyChangedEventArgs("message"));
+            }
         }
 
         public event PropertyChangedEventHandler PropertyChanged;
