@@ -2,7 +2,6 @@ using System.Windows.Forms;
 using EO.WebEngine;
 using EO.WebBrowser;
 
-using import_questions_c.common;
 using import_questions_c.question;
 using import_questions_c.exception;
 using import_questions_c.util;

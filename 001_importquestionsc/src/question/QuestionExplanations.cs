@@ -2,8 +2,6 @@ using System;
 using System.Linq;
 using Microsoft.Office.Interop.Word;
 using Microsoft.Office.Tools.Word;
-using import_questions_c.format;
-using import_questions_c.option;
 using import_questions_c.stamp;
 using import_questions_c.window_action;
 using Newtonsoft.Json;
@@ -14,13 +12,10 @@ using Task = System.Threading.Tasks.Task;
 using System.Text.RegularExpressions;
 using System.IO;
 using Aspose.Words;
-using Aspose.Words.Loading;
 using Document = Microsoft.Office.Interop.Word.Document;
 using Paragraph = Microsoft.Office.Interop.Word.Paragraph;
 using System.Windows.Forms;
-using SaveFormat = Aspose.Words.SaveFormat;
 using import_questions_c.util;
-using import_questions_c.action;
 
 namespace import_questions_c.question
 {
@@ -187,6 +182,31 @@ namespace import_questions_c.question
         {
             if (StampType.Global.Equals(this.currentStamp.getStampType()))
             {
+            }
+        }
+
+        /// <summary>
+        /// 结束标记：全局标记时解析归第一个还没有解析书签的子题，单题标记时归本题并结束标记
+        /// </summary>
+        public void EndBadgeActionEvent(String stampType, Range range)
+        {
+            if (StampType.Global.Equals(this.currentStamp.getStampType()))
+            {
+                PaperQuestion _pq = this.paperQuestion.children.Find(this.paperQuestion.FindFirstExplanationsNoHasRange);
+                _pq.explanations.setBookmark(this.document.Controls.AddBookmark(range, "e_" + _pq.questionId));
+                if (AddQuestionExplanationsEvent != null)
+                {
+                    AddQuestionExplanationsEvent(ActionEventType.Global_Explanations_Add, _pq);
+                }
+            }
+            else if (StampType.Single.Equals(this.currentStamp.getStampType()))
+            {
+                this.setBookmark(this.document.Controls.AddBookmark(range, "e_" + this.paperQuestion.questionId));
+                if (AddQuestionExplanationsEvent != null)
+                {
+                    AddQuestionExplanationsEvent(ActionEventType.Single_Explanations_Add, this.paperQuestion);
+                }
+                this.currentStamp.end();
             }
         }
         /// <summary>

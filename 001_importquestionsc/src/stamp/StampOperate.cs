@@ -34,6 +34,17 @@ namespace import_questions_c.stamp
         public SafeNativeMethods.WindowMessages eventName;
         protected BadgeOprationStatus status;
 
+        /// <summary>
+        /// 标记所在的试题节点、文档和Word；订阅鼠标钩子，记录左键按下
+        /// </summary>
+        protected StampOperate(PaperQuestion paperQuestion)
+        {
+            this.paperQuestion = paperQuestion;
+            this.document = paperQuestion.document;
+            this.application = this.document.Application;
+            WindowsHooks_Custom.WindowMessagesEvent += messagesEvent;
+        }
+
         public abstract void document_Click(object sender, SelectionEventArgs e);
 
         /// <summary>

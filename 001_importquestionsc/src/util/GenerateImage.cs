@@ -19,7 +19,7 @@ namespace import_questions_c.util
         /// up. A null value makes every use of this class fail with a type initialization error.
         /// </summary>
         private static String currentDirectory = UdpClientHelper.udpInfoVO.currentDirectory;
-        private static String SavePath = Path.Combine(currentDirectory, "images\\temp");
+        private static String SavePath = Path.Combine(currentDirectory, "images", "temp");
         /// <summary>
         /// Read by reflection: property names must match the TargetType and BadgeActionStatus enum
         /// names exactly. The prefixes must stay in step with the alt-text pattern in
