@@ -112,7 +112,7 @@ namespace Microsoft.Office.Interop.Word
         /// <summary>A new document holding one empty paragraph.</summary>
         public Document Add()
         {
-            Document document = new Document(application, "");
+            Document document = new Document(application);
             list.Add(document);
             return document;
         }
@@ -122,7 +122,7 @@ namespace Microsoft.Office.Interop.Word
             ref object WritePasswordTemplate, ref object Format, ref object Encoding, ref object Visible,
             ref object OpenAndRepair, ref object DocumentDirection, ref object NoEncodingDialog, ref object XMLTransform)
         {
-            Document document = new Document(application, (string)FileName);
+            Document document = new Document(application);
             Docx.Load(document, (string)FileName);
             list.Add(document);
             return document;
@@ -146,17 +146,14 @@ namespace Microsoft.Office.Interop.Word
         internal readonly Selection selection;
         bool closing;
 
-        internal Document(Application application, string fullName)
+        internal Document(Application application)
         {
             Application = application;
-            FullName = fullName;
             text.Add(new Character { C = '\r' });
             selection = new Selection(this);
         }
 
         public Application Application { get; private set; }
-
-        public string FullName { get; private set; }
 
         public Bookmarks Bookmarks
         {

@@ -5,7 +5,6 @@ using System.Runtime.Serialization;
 using System.Windows.Forms;
 using EO.WebBrowser;
 using import_questions_c;
-using import_questions_c.auto_identification;
 using import_questions_c.other;
 using import_questions_c.question;
 using import_questions_c.util;
@@ -17,8 +16,8 @@ using Word = Microsoft.Office.Interop.Word;
 namespace Tests.addin
 {
     /// <summary>
-    /// A paper typed into the Word stand-in, with the add-in's task pane obtained behind its licence
-    /// (without its constructor) and its public fields set as the add-in's start sets them.
+    /// A paper typed into the Word stand-in, with the add-in's task pane obtained behind its licence:
+    /// without its constructor, then its page functions registered and joined to Word as at the start.
     /// </summary>
     class Paper
     {
@@ -32,25 +31,28 @@ namespace Tests.addin
 
         public Paper()
         {
-            // What the launcher sends: the folder that holds the stamp backgrounds.
-            UdpClientHelper.udpInfoVO = new UdpInfoVO { currentDirectory = AppDomain.CurrentDomain.BaseDirectory };
+            // What the launcher sends: the folder that holds the stamp backgrounds, the page address.
+            UdpClientHelper.udpInfoVO = new UdpInfoVO { currentDirectory = AppDomain.CurrentDomain.BaseDirectory, tkVstoDomain = "http://127.0.0.1:8080" };
             // No Win32 hooks here: the hook procedure is made, then installing it fails.
             try { WindowsHooks_Custom.SetWindowsHooks(); } catch (EntryPointNotFoundException) { }
             application.Documents.Add().Content.Text = Typed;
             document = new ApplicationFactory().GetVstoObject(application.ActiveDocument);
             pane = (OpertionControl)FormatterServices.GetUninitializedObject(typeof(OpertionControl));
-            pane.application = application;
-            pane.document = document;
             pane.webView1 = new WebView();
-            pane.root = new PaperQuestion(QuestionLevel.Root, document);
+            typeof(OpertionControl).GetMethod("StaticInit", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(pane, null);
+            pane.Init(application, document);
             pane.PARAMS = new ActionEventVO();
-            pane.autoIdentification = new AutoIdentification(pane);
-            import_questions_c.stamp.StampBadgeAction.webView = pane.webView1;
         }
 
         public PaperQuestion root
         {
             get { return pane.root; }
+        }
+
+        /// <summary>The page calls the pane's ActionEvent with an ActionEventVO.</summary>
+        public void Page(string action, string questionId = null)
+        {
+            pane.webView1.CallPageFunction("ActionEvent", Newtonsoft.Json.JsonConvert.SerializeObject(new { action, questionId }));
         }
 
         public int At(string text)
@@ -95,7 +97,7 @@ namespace Tests.addin
             var timer = new Timer { Interval = 50 };
             timer.Tick += (s, e) =>
             {
-                foreach (Form f in Application.OpenForms.Cast<Form>().ToArray())
+                foreach (Form f in Application.OpenForms.Cast<Form>().Where(f => f.GetType().Name == "MessageBoxForm").ToArray())
                 {
                     message = (string)f.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(f);
                     f.DialogResult = answer;

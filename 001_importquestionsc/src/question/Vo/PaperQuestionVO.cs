@@ -81,6 +81,27 @@ namespace import_questions_c.question.Vo
         }
 
         /// <summary>
+        /// 按子节点依次新建试题（沿用页面的 questionId），在各自的范围加上题干、答案、解析的书签；
+        /// 空范围的书签由 generateTags 删除
+        /// </summary>
+        public void generateTree(question.PaperQuestion paperQuestion, Microsoft.Office.Tools.Word.Document document)
+        {
+            if (this.children == null)
+            {
+                return;
+            }
+            foreach (PaperQuestionVO child in this.children)
+            {
+                question.PaperQuestion childQuestion = paperQuestion.addChild();
+                childQuestion.questionId = child.questionId;
+                childQuestion.setBookmark(document.Controls.AddBookmark(document.Range(child.rangeStart, child.rangeEnd), "q_" + child.questionId));
+                childQuestion.answer.setBookmark(document.Controls.AddBookmark(document.Range(child.answer.rangeStart, child.answer.rangeEnd), "a_" + child.questionId));
+                childQuestion.explanations.setBookmark(document.Controls.AddBookmark(document.Range(child.explanations.rangeStart, child.explanations.rangeEnd), "e_" + child.questionId));
+                child.generateTree(childQuestion, document);
+            }
+        }
+
+        /// <summary>
         /// True for a collapsed range such as an insertion point, e.g. Start = End = 120.
         /// </summary>
         public bool isPointRange(Range range)
