@@ -5,6 +5,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Text;
 using System.Threading;
@@ -27,7 +28,7 @@ namespace PlatformServer
 
         public Platform(int port, IEnumerable<string> accountArgs)
         {
-            foreach (var arg in accountArgs)
+            foreach (var arg in accountArgs.Concat(FileUsers()))
             {
                 var parts = arg.Split(':');
                 accounts[parts[0]] = new Account
@@ -72,11 +73,13 @@ namespace PlatformServer
         void Serve(HttpListenerContext context)
         {
             var request = context.Request;
-            string body;
-            using (var reader = new StreamReader(request.InputStream, Encoding.UTF8)) body = reader.ReadToEnd();
+            var raw = new MemoryStream();
+            request.InputStream.CopyTo(raw);
+            string body = Encoding.UTF8.GetString(raw.ToArray());
             Account user = null;
             var cookie = request.Cookies["SESSION"];
             if (cookie != null) lock (sessions) sessions.TryGetValue(cookie.Value, out user);
+            if (AnswerAddin(context, raw.ToArray(), user)) return;
 
             int status = 404;
             string answer = "";
