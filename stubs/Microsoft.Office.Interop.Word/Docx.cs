@@ -1,7 +1,7 @@
 // Part of the Word stand-in (Microsoft.Office.Interop.Word): reads a .docx file into a Document
 // through DocumentFormat.OpenXml: the text with tabs and line breaks, inline pictures with their
-// alternative text, bookmarks, which paragraphs stand in tables, and the list strings of numbered
-// paragraphs.
+// alternative text and bytes, bookmarks, which paragraphs stand in tables, and the list strings of
+// numbered paragraphs.
 using System.Collections.Generic;
 using System.Linq;
 using DocumentFormat.OpenXml;
@@ -19,7 +19,7 @@ namespace Microsoft.Office.Interop.Word
             using (WordprocessingDocument package = WordprocessingDocument.Open(fileName, false))
             {
                 MainDocumentPart main = package.MainDocumentPart;
-                Reader reader = new Reader { document = document, numbering = main.NumberingDefinitionsPart };
+                Reader reader = new Reader { document = document, numbering = main.NumberingDefinitionsPart, main = main };
                 reader.Walk(main.Document.Body);
             }
             if (document.text.Count == 0)
@@ -31,6 +31,7 @@ namespace Microsoft.Office.Interop.Word
         class Reader
         {
             public Document document;
+            public MainDocumentPart main;
             public NumberingDefinitionsPart numbering;
             readonly Dictionary<string, KeyValuePair<string, int>> open = new Dictionary<string, KeyValuePair<string, int>>();
             readonly Dictionary<int, int[]> counters = new Dictionary<int, int[]>();
@@ -64,6 +65,7 @@ namespace Microsoft.Office.Interop.Word
                         Wp.DocProperties properties = e.Descendants<Wp.DocProperties>().FirstOrDefault();
                         InlineShape shape = new InlineShape(document, null);
                         shape.AlternativeText = properties == null || properties.Description == null ? "" : properties.Description.Value;
+                        shape.Read(main, e);
                         Add('/', shape);
                     }
                     else if (e is W.BookmarkStart)

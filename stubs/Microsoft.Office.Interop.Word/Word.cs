@@ -31,6 +31,7 @@ namespace Microsoft.Office.Interop.Word
     public interface _Document
     {
         void Close(ref object SaveChanges, ref object OriginalFormat, ref object RouteDocument);
+        Bookmarks Bookmarks { get; }
     }
 
     public partial class Application : _Application

@@ -33,7 +33,7 @@ namespace Tests.addin
         }
 
         /// <summary>What the client's login saves for the launcher.</summary>
-        public static void SaveUser(string password)
+        static void SaveUser(string password)
         {
             File.WriteAllText(Path.GetTempPath() + "MstLiveTeacherUser.json",
                 "{\"username\":\"wanglaoshi\",\"password\":\"" + password + "\",\"isIxretorYonghu\":false,\"isSyberioYonghu\":false}");

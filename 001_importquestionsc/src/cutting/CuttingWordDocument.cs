@@ -187,11 +187,11 @@ namespace import_questions_c.cutting
                 if (c != null)
                 {
                     ((_Document)c).Close(ref oMissing, ref oMissing, ref oMissing);//必须关掉，不然下次打开此文档的时候保持与close之前的状态一致
-                    System.Runtime.InteropServices.Marshal.ReleaseComObject(c);
+                    if (System.Runtime.InteropServices.Marshal.IsComObject(c)) System.Runtime.InteropServices.Marshal.ReleaseComObject(c);
                     c = null;
                 }
                 ((_Application)app).Quit(ref oMissing, ref oMissing, ref oMissing);
-                System.Runtime.InteropServices.Marshal.ReleaseComObject(app);
+                if (System.Runtime.InteropServices.Marshal.IsComObject(app)) System.Runtime.InteropServices.Marshal.ReleaseComObject(app);
             }
 
             logger.Info("切分Word结束");
@@ -366,7 +366,8 @@ namespace import_questions_c.cutting
 
                 asponseDoc.Save(stream, Aspose.Words.SaveFormat.Pdf);
 
-                // The PDF is loaded from the same memory stream that was just written.
+                // The PDF is loaded from the same memory stream that was just written, from its start.
+                stream.Position = 0;
                 Aspose.Pdf.Document pdfDoc = new Aspose.Pdf.Document(stream);
 
                 // A fresh random eight-character prefix per file keeps class names from clashing
