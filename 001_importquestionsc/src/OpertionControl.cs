@@ -3,6 +3,7 @@ using System.ComponentModel;
 using System.Windows.Forms;
 using EO.WebBrowser;
 using import_questions_c.auto_identification;
+using import_questions_c.cutting;
 using import_questions_c.exception;
 using import_questions_c.multi_setting_window;
 using import_questions_c.question;
@@ -132,6 +133,16 @@ namespace import_questions_c
                         //多题设置窗口的页面取到的是本次调用的参数
                         this.multiSettingWindowForm.MultiSettingData = (string)((object[])_event.Arguments)[0];
                         this.multiSettingWindowForm.ShowMe();
+                        break;
+                    case ActionEventType.Cutting_Word_Finish:
+                        //切分、转html、上传，结果（各部分的地址）回传给页面
+                        CuttingWordDocument cuttingWordDocument = new CuttingWordDocument();
+                        cuttingWordDocument.cuttingWord(this.root, this.document);
+                        cuttingWordDocument.deleteWordBookmark();
+                        cuttingWordDocument.convertToHtml(this.root);
+                        cuttingWordDocument.uploadFile(this.root);
+                        this.isFinish = true;
+                        this.ActionEventCallBack(actionEventType, this.root);
                         break;
                     default:
                         throw new IllegalArgumentException("不支持的操作：" + this.PARAMS.action);
