@@ -46,7 +46,7 @@ namespace Tests.addin
                 var info = UdpClientHelper.udpInfoVO;
                 info.username = "wanglaoshi";
                 info.password = "123456";
-                info.rzPTDomain = url + "/auth/login";
+                info.rzPTDomain = url + "/auth/login?";
                 info.uploadFileUrl = url + "/upload";
                 info.ossDownloadDomain = url + "/download";
                 UploadFile.login();

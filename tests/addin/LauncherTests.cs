@@ -26,7 +26,7 @@ namespace Tests.addin
             var platform = new PlatformServer.Platform(port, new string[0]);
             platform.Start();
             url = "http://127.0.0.1:" + port;
-            VstoStarter.AuthUrl = url + "/auth/login";
+            VstoStarter.AuthUrl = url + "/auth/login?";
             VstoStarter.TkstglUrl = url + "/upload";
             VstoStarter.OssDownloadDomain = url + "/download";
             return platform;

@@ -34,7 +34,7 @@ namespace import_questions_c.http
                 {"password",UdpClientHelper.udpInfoVO.password}
             });
 
-            string reqUrl = UdpClientHelper.udpInfoVO.rzPTDomain + "?loginFrom=solrevex_clent";
+            string reqUrl = UdpClientHelper.udpInfoVO.rzPTDomain + "loginFrom=solrevex_clent";
             if("True".Equals( UdpClientHelper.udpInfoVO.isIxretorYonghu))
             {
                 reqUrl = UdpClientHelper.udpInfoVO.ixreTorAuthUrl;
