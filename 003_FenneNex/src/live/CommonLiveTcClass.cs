@@ -45,7 +45,7 @@ namespace FenneNex.live
             //普通学生和小班老师：为网络情况的vdpanel初始化包装容器
             if (commonLiveClass.roleType == RoleType.otoStudent || commonLiveClass.roleType == RoleType.smallStudent
                 || commonLiveClass.roleType == RoleType.largeStudent || commonLiveClass.roleType == RoleType.largeTeacher
-                || commonLiveClass.roleType == RoleType.largeAssistant)
+                || commonLiveClass.roleType == RoleType.largeAssistant || commonLiveClass.roleType == RoleType.otoTeacher)
             {
                 // The panel is stored in both lookups under the key "teacher_mainVd".
                 // Dictionary.Add throws on a duplicate key, so running this layout twice on the
@@ -56,15 +56,16 @@ namespace FenneNex.live
 
                 VdPanelContainer vdPanelContainer = null;
                 // For these roles the container gets mode 0 and an empty user id; small students
-                // and large teachers instead get mode 1 with the room teacher's user id.
+                // and the large and one-to-one teachers instead get mode 1 with the room teacher's
+                // user id.
                 if (commonLiveClass.roleType == RoleType.largeStudent || commonLiveClass.roleType == RoleType.otoStudent || commonLiveClass.roleType == RoleType.largeAssistant)
                 {
                     vdPanelContainer = VdPanelContainer.initContainerPanel(commonLiveClass, commonLiveClass.vdPanel1, commonLiveClass.roomTeacherNickName, 0, string.Empty, true, false, false);
                 }
                 else
                 { 
-                    // smallStudent and largeTeacher are the only roles in the outer check that
-                    // reach this branch.
+                    // smallStudent, largeTeacher and otoTeacher are the roles in the outer check
+                    // that reach this branch.
                     vdPanelContainer = VdPanelContainer.initContainerPanel(commonLiveClass, commonLiveClass.vdPanel1, commonLiveClass.roomTeacherNickName, 1, commonLiveClass.roomTeacherUserId, true, false, false);                
                 }
 

@@ -263,6 +263,7 @@ namespace FenneNex.live.liveClassService
                         int studentId = (int)jo["oneVOneStudent"]["userId"];
                         string studentName = (string)jo["oneVOneStudent"]["name"];
                         this.liveClass.nickNameList.Add(studentName);
+                        this.liveClass.ovoRemoteUserId = (this.liveClass.roleType == RoleType.otoTeacher ? studentId : teacherId) + "";
 
 
                         if (this.liveClass.roleType == RoleType.otoTeacher)
