@@ -1,5 +1,6 @@
 // 老师主页面：课件列表、白板、辅助摄像头、屏幕共享。selectPpt 是 C# 端注册的函数，页面不定义它
-document.write('<p><button onclick="addAimCamera(); if (zj) otoAuxStatus(1)">辅助摄像头</button> <button id=shareBtn onclick="openScreenShare()">屏幕共享</button>'
+// 腾讯云一对一（currentRole=0）的辅助摄像头由画面上的镜头按钮开关，C# 端的 addAimCamera 只给大班、小班老师用
+document.write('<p>' + (zj || location.search.indexOf('currentRole=0') < 0 ? '<button onclick="addAimCamera(); if (zj) otoAuxStatus(1)">辅助摄像头</button> ' : '') + '<button id=shareBtn onclick="openScreenShare()">屏幕共享</button>'
     + (zj ? '' : ' <button onclick="closeMainShare()">关闭主画面</button>')
     + ' <button onclick="selectPpt(\'baseInit.png\', 0)">空白</button> <button onclick="addBlackBoard()">添加白板</button>'
     + ' <button onclick="turnPage(-1)">上一页</button> <button onclick="turnPage(1)">下一页</button></p><ul id=pptList></ul>');
