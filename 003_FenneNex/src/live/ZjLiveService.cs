@@ -5,7 +5,7 @@ using System.Text;
 namespace FenneNex.live
 {
     /// <summary>
-    /// 紫晶云视频：音视频和消息都在课堂页面里，这里只把进房间和发消息交给页面
+    /// 紫晶云视频：音视频和消息都在课堂页面里，这里只把进房间、结束共享和发消息交给页面
     /// </summary>
     public class ZjLiveService : LiveService
     {
@@ -23,6 +23,14 @@ namespace FenneNex.live
         public override void joinRoom(int roomNum, int type)
         {
             liveClass.roomManagerService.onSdkCallback(0, 1);
+        }
+
+        /// <summary>
+        /// 结束屏幕共享（shareFlag 为 2）：和 sdk 的共享回调一样，由房间管理恢复课堂画面
+        /// </summary>
+        public override void closeScreenShare(int exitRoom = 0)
+        {
+            liveClass.roomManagerService.onSdkCallback(0, 2);
         }
 
         public override void SendMsg(string type, string nickName, string msg, string seqIdx)
