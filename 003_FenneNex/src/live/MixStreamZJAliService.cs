@@ -216,7 +216,7 @@ namespace FenneNex.live
 
              // If more than 60 server-time units pass after the push, checking stops and a new
              // push starts under a fresh stream name.
-             if (liveClass.currentServerTime - pushStartTime > 60) {
+             else if (liveClass.currentServerTime - pushStartTime > 60) {
                  mixStreamRecordCheckTimer.Enabled = false;
                  mixRecordFlag = 0;
                  pushStartTime = 0;
