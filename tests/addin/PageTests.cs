@@ -34,9 +34,11 @@ namespace Tests.addin
         {
             var paper = new Paper();
             paper.Page("Global_Question_Stem_Add");
+            paper.Click(paper.At("2. 阅读")); // a start given up leaves no question
+            paper.Page("Global_Question_Stem_Add");
             paper.Click(paper.At("1. 计算"));
             paper.Click(paper.At("\r【答案】2"));
-            var q1 = paper.root.children[0];
+            var q1 = paper.root.children.Single();
             paper.Page("Single_Explanations_Add", q1.questionId);
             paper.Click(paper.At("【解析】一"));
             paper.Click(paper.At("\r2. 阅读"));

@@ -28,7 +28,7 @@ namespace import_questions_c.question
         public Microsoft.Office.Tools.Word.Document document;//当前正在操作的Word文档
         public Bookmark bookmark;//题干的书签
         public QuestionStemStamp currentStamp;//当前的标记操作
-        private PaperQuestion newQuestion;//全局标记时，起始标记新建的子题
+        private PaperQuestion newQuestion;//全局标记时，起始标记新建、结束标记才加入的子题
 
         [JsonProperty]
         public string questionId;
@@ -231,13 +231,15 @@ namespace import_questions_c.question
         }
 
         /// <summary>
-        /// 全局标记：起始标记新建一个子题；单题标记：标记的是本题
+        /// 全局标记：起始标记新建一个子题（放弃的起始标记不留下试题）；单题标记：标记的是本题
         /// </summary>
         public void StartBadgeActionEvent(String stampType, Range range)
         {
             if (StampType.Global.Equals(this.currentStamp.getStampType()))
             {
-                this.newQuestion = this.addChild();
+                this.newQuestion = new PaperQuestion(this.nextQuestionLevel(), this.document);
+                this.newQuestion.parent = this;
+                this.newQuestion.fullIndexName = this.childIndexName(this.children.Count + 1);
                 if (AddQuestionBeforeEvent != null)
                 {
                     AddQuestionBeforeEvent(this.newQuestion);
@@ -249,6 +251,7 @@ namespace import_questions_c.question
         {
             if (StampType.Global.Equals(this.currentStamp.getStampType()))
             {
+                this.children.Add(this.newQuestion);
                 this.newQuestion.setBookmark(this.document.Controls.AddBookmark(range, "q_" + this.newQuestion.questionId));
                 if (AddQuestionEvent != null)
                 {

@@ -12,7 +12,7 @@ using Document = Microsoft.Office.Tools.Word.Document;
 namespace import_questions_c.stamp
 {
     /// <summary>
-    /// 答案的起止标记：点击依次插入起始、结束标记图片，事件中的范围标为 "_题干"
+    /// 题干的起止标记：点击依次插入起始、结束标记图片，事件中的范围标为 "_题干"
     /// </summary>
     public class QuestionStemStamp : StampOperate
     {
@@ -124,7 +124,7 @@ namespace import_questions_c.stamp
             return _flag;
         }
         /// <summary>
-        /// 全局标记时起始标记用将要新建的子题的题号，结束标记用最后新建的子题的题号
+        /// 全局标记时起止标记都用将要加入的子题的题号（结束标记时才加入）
         /// </summary>
         public String getStartStampImaePath()
         {
@@ -147,7 +147,7 @@ namespace import_questions_c.stamp
             string _stampImaePath = "";
             if (StampType.Global.Equals(this.getStampType()))
             {
-                String _index = this.paperQuestion.children[this.paperQuestion.children.Count - 1].fullIndexName;
+                String _index = this.paperQuestion.childIndexName(this.paperQuestion.children.Count + 1);
                 _stampImaePath = GenerateImage.getStampImagePath(TargetType.QuestionStem, BadgeActionStatus.EndBadge, _index);
             }
             if (StampType.Single.Equals(this.getStampType()))
