@@ -16,8 +16,8 @@ using NLog;
 namespace import_questions_c
 {
     /// <summary>
-    /// 试题标记的任务窗格：页面（tkVstoDomain）调用 ActionEvent（action 为 ActionEventType 的名称）
-    /// 和 DrawTreeEvent，结果回传给页面的 ActionEventResult
+    /// 试题标记的任务窗格：页面（tkVstoDomain）调用 ActionEvent（action 为 ActionEventType 的名称）、
+    /// DrawTreeEvent 和 HightLightEvent，结果回传给页面的 ActionEventResult
     /// </summary>
     public partial class OpertionControl : UserControl
     {
@@ -31,6 +31,7 @@ namespace import_questions_c
 
             this.webView1.RegisterJSExtensionFunction("ActionEvent", new JSExtInvokeHandler(ActionEvent));
             this.webView1.RegisterJSExtensionFunction("DrawTreeEvent", new JSExtInvokeHandler(DrawTreeEvent));
+            this.webView1.RegisterJSExtensionFunction("HightLightEvent", new JSExtInvokeHandler(HightLightEvent));
         }
 
         /// <summary>
@@ -164,6 +165,36 @@ namespace import_questions_c
             {
                 PaperQuestionVO paperQuestionVO = (PaperQuestionVO)_event;
                 paperQuestionVO.drawTree(this.root, this.document);
+            }
+            catch (Exception ex)
+            {
+                logger.Info(ex);
+                this.ActionEventCallBack(ActionEventType.Exception_Event_Notify, ex.Message);
+            }
+        }
+
+        /// <summary>
+        /// 选中试题的题干、答案或解析（targetType）；选区含起止标记，由代码选中的不提示
+        /// </summary>
+        private void HightLightEvent(object sender, JSExtInvokeArgs _event)
+        {
+            try
+            {
+                this.PARAMS = (ActionEventVO)_event;
+                PaperQuestion question = this.findQuestion();
+                this.selectionByEvent = true;
+                switch (this.PARAMS.targetType)
+                {
+                    case TargetType.Answer:
+                        question.answer.hightLight();
+                        break;
+                    case TargetType.Explanations:
+                        question.explanations.hightLight();
+                        break;
+                    default:
+                        question.hightLight();
+                        break;
+                }
             }
             catch (Exception ex)
             {

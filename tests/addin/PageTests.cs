@@ -175,7 +175,7 @@ namespace Tests.addin
         }
 
         [Fact]
-        public void ASelectionHoldingAStampPictureIsCollapsed()
+        public void ASelectionHoldingAStampPictureIsCollapsedUnlessThePageHighlightsAPart()
         {
             var paper = new Paper();
             paper.Page("Auto_Identification_Start");
@@ -186,6 +186,10 @@ namespace Tests.addin
             Assert.Equal("选中区域包含特殊标记", message);
             Assert.Equal(start, paper.application.Selection.Start);
             Assert.Equal(start, paper.application.Selection.End);
+
+            string answer = JsonConvert.SerializeObject(new { paper.root.children[0].questionId, targetType = "Answer" });
+            Assert.Null(Paper.Answering(DialogResult.OK, () => paper.pane.webView1.CallPageFunction("HightLightEvent", answer)));
+            Assert.Equal("/【答案】2/", paper.application.Selection.Text);
         }
     }
 }

@@ -230,6 +230,14 @@ namespace import_questions_c.question
             }
         }
 
+        public void hightLight()
+        {
+            if (this.bookmarkExists())
+            {
+                this.bookmark.Select();
+            }
+        }
+
         /// <summary>
         /// 全局标记：起始标记新建一个子题（放弃的起始标记不留下试题）；单题标记：标记的是本题
         /// </summary>
