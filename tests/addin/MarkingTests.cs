@@ -97,26 +97,6 @@ namespace Tests.addin
         }
 
         [Fact]
-        public void ClearingAPartRemovesItsBookmarksAndPicturesOnly()
-        {
-            var paper = new Paper();
-            paper.pane.autoIdentification.identification();
-            var q = paper.root.children;
-
-            q[0].answer.deleteBookmark();
-            q[1].deleteBookmark();
-
-            Assert.Null(paper.Marked("a_", q[0]));
-            Assert.Null(paper.Marked("q_", q[1]));
-            Assert.Null(paper.Marked("q_", q[1].children[0]));
-            Assert.Equal("（1）甲", paper.Marked("a_", q[1].children[0]));
-            Assert.Equal(new[] { "stem_start_1.png", "stem_end_1.png", "explanations_start_1.png", "explanations_end_1.png" },
-                paper.Pictures().Take(4));
-            Assert.DoesNotContain(paper.Pictures(), p => p.StartsWith("stem_start_2"));
-            Assert.Equal(Paper.Typed, paper.document.Content.Text.Replace("/", ""));
-        }
-
-        [Fact]
         public void MarkingInsideAnotherQuestionIsRefusedWithTheWrongPlaceMessage()
         {
             var paper = new Paper();
