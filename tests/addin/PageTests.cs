@@ -34,9 +34,11 @@ namespace Tests.addin
         {
             var paper = new Paper();
             paper.Page("Global_Question_Stem_Add");
+            paper.Click(paper.At("2. 阅读")); // a start given up leaves no question
+            paper.Page("Global_Question_Stem_Add");
             paper.Click(paper.At("1. 计算"));
             paper.Click(paper.At("\r【答案】2"));
-            var q1 = paper.root.children[0];
+            var q1 = paper.root.children.Single();
             paper.Page("Single_Explanations_Add", q1.questionId);
             paper.Click(paper.At("【解析】一"));
             paper.Click(paper.At("\r2. 阅读"));
@@ -173,7 +175,7 @@ namespace Tests.addin
         }
 
         [Fact]
-        public void ASelectionHoldingAStampPictureIsCollapsed()
+        public void ASelectionHoldingAStampPictureIsCollapsedUnlessThePageHighlightsAPart()
         {
             var paper = new Paper();
             paper.Page("Auto_Identification_Start");
@@ -184,6 +186,10 @@ namespace Tests.addin
             Assert.Equal("选中区域包含特殊标记", message);
             Assert.Equal(start, paper.application.Selection.Start);
             Assert.Equal(start, paper.application.Selection.End);
+
+            string answer = JsonConvert.SerializeObject(new { paper.root.children[0].questionId, targetType = "Answer" });
+            Assert.Null(Paper.Answering(DialogResult.OK, () => paper.pane.webView1.CallPageFunction("HightLightEvent", answer)));
+            Assert.Equal("/【答案】2/", paper.application.Selection.Text);
         }
     }
 }
