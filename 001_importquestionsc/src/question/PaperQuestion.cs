@@ -137,13 +137,22 @@ namespace import_questions_c.question
         }
 
         /// <summary>
-        /// 新建下一级的子题，放在子题末尾
+        /// 新建下一级的子题，题号排在子题末尾，还不加入子题
         /// </summary>
-        public PaperQuestion addChild()
+        private PaperQuestion newChild()
         {
             PaperQuestion child = new PaperQuestion(this.nextQuestionLevel(), this.document);
             child.parent = this;
             child.fullIndexName = this.childIndexName(this.children.Count + 1);
+            return child;
+        }
+
+        /// <summary>
+        /// 新建下一级的子题，放在子题末尾
+        /// </summary>
+        public PaperQuestion addChild()
+        {
+            PaperQuestion child = this.newChild();
             this.children.Add(child);
             return child;
         }
@@ -245,9 +254,7 @@ namespace import_questions_c.question
         {
             if (StampType.Global.Equals(this.currentStamp.getStampType()))
             {
-                this.newQuestion = new PaperQuestion(this.nextQuestionLevel(), this.document);
-                this.newQuestion.parent = this;
-                this.newQuestion.fullIndexName = this.childIndexName(this.children.Count + 1);
+                this.newQuestion = this.newChild();
                 if (AddQuestionBeforeEvent != null)
                 {
                     AddQuestionBeforeEvent(this.newQuestion);
