@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using System.Net;
 using System.Net.Sockets;
 using System.Threading;
 using EO.WebBrowser;
@@ -19,13 +18,7 @@ namespace Tests.addin
         /// <summary>The platform stand-in on a free port; its users come from its users.txt.</summary>
         public static PlatformServer.Platform StartPlatform(out string url)
         {
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            var platform = new PlatformServer.Platform(port, new string[0]);
-            platform.Start();
-            url = "http://127.0.0.1:" + port;
+            var platform = Platform.Start(out url);
             VstoStarter.AuthUrl = url + "/auth/login?";
             VstoStarter.TkstglUrl = url + "/upload";
             VstoStarter.OssDownloadDomain = url + "/download";

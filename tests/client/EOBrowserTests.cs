@@ -1,7 +1,5 @@
 using FenneNex;
 using System.Collections.Generic;
-using System.Net;
-using System.Net.Sockets;
 using Xunit;
 
 namespace Tests.client
@@ -10,18 +8,6 @@ namespace Tests.client
     // cookie of the login must be sent with every later call.
     public class EOBrowserTests
     {
-        static PlatformServer.Platform StartPlatform(out string url)
-        {
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            var platform = new PlatformServer.Platform(port, new[] { "teacher:secret:12" });
-            platform.Start();
-            url = "http://127.0.0.1:" + port;
-            return platform;
-        }
-
         static Dictionary<string, string> Login(string password)
         {
             return new Dictionary<string, string> { { "username", "teacher" }, { "password", password }, { "loginFrom", "solrevex_clent" } };
@@ -31,7 +17,7 @@ namespace Tests.client
         public void LoginCookieIsSentWithLaterCalls()
         {
             string url;
-            var platform = StartPlatform(out url);
+            var platform = Platform.Start(out url, "teacher:secret:12");
             try
             {
                 var eoBrowser = new EOBrowser();

@@ -1,7 +1,5 @@
 using FenneNex;
 using FenneNex.live;
-using System.Net;
-using System.Net.Sockets;
 using Xunit;
 
 namespace Tests.client
@@ -13,13 +11,8 @@ namespace Tests.client
         [Fact]
         public void ServiceTypeOfTheRoomIsReadFromThePlatform()
         {
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            var platform = new PlatformServer.Platform(port, new string[0]);
-            platform.Start();
-            string url = "http://127.0.0.1:" + port;
+            string url;
+            var platform = Platform.Start(out url);
             try
             {
                 var eoBrowser = new EOBrowser();
