@@ -3,7 +3,9 @@
 document.write('<p>' + (zj || location.search.indexOf('currentRole=0') < 0 ? '<button onclick="addAimCamera(); if (zj) otoAuxStatus(1)">辅助摄像头</button> ' : '') + '<button id=shareBtn onclick="openScreenShare()">屏幕共享</button>'
     + (zj ? '' : ' <button onclick="closeMainShare()">关闭主画面</button>')
     + ' <button onclick="selectPpt(\'baseInit.png\', 0)">空白</button> <button onclick="addBlackBoard()">添加白板</button>'
-    + ' <button onclick="turnPage(-1)">上一页</button> <button onclick="turnPage(1)">下一页</button></p><ul id=pptList></ul>');
+    + ' <button onclick="turnPage(-1)">上一页</button> <button onclick="turnPage(1)">下一页</button>'
+    + ' <span id=shareWins style="display:none"><button onclick="openImWindow()">消息</button>'
+    + (location.search.indexOf('currentRole=4') < 0 ? ' <button onclick="openLessonSummaryWindow(); getLessonSummaryCount(0)">课堂总结窗口</button>' : '') + '</span></p><ul id=pptList></ul>');
 var ppts = [], thumbs = [], current = -1, page = 1, shareImage = '', rtmpUrl = '';
 function showPpts() {
     var ul = $('pptList');
@@ -23,8 +25,9 @@ function turnPage(step) { if (current < 0) return; page = Math.max(1, page + ste
 function addPptList(path) { ppts.push(path); showPpts(); }
 function updateblankBoard(img, index) { thumbs[index] = img; showPpts(); }
 function clearActiveBorder() { current = -1; showPpts(); }
-function switchScreenShareOn() { $('shareBtn').disabled = true; }
-function switchScreenShareOff() { $('shareBtn').disabled = false; }
+// 共享屏幕时课堂窗口变窄，消息（小班、一对一还有课堂总结）在子窗口里打开
+function switchScreenShareOn() { $('shareBtn').disabled = true; $('shareWins').style.display = ''; }
+function switchScreenShareOff() { $('shareBtn').disabled = false; $('shareWins').style.display = 'none'; }
 function teacherExitRoom() { exitRoom(); }
 // 紫晶云：截图共享开始时告知 C# 端截取位置并通知学生端；图片和推流交给会议（外部代码）
 function zjShareImageStart() { answer('capture'); answer('notifyRemote'); }

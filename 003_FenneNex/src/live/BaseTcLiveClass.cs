@@ -333,6 +333,7 @@ namespace FenneNex.live
                     if (baseLiveClass.heartbeatTimer != null)
                     {
                         baseLiveClass.heartbeatTimer.Enabled = false;
+                        baseLiveClass.classTimer.Enabled = false;
                     }
 
                     //业务服务器退出房间

@@ -95,13 +95,14 @@ namespace FenneNex.live
         }
 
         /// <summary>
-        /// Only teacher roles can start sharing. This clears stopFlag and asks the page to begin;
-        /// the timer itself is not enabled here.
+        /// Only teacher roles can start sharing. This clears stopFlag, enables the timer that
+        /// pushes the images, and asks the page to begin.
         /// </summary>
         public void start(int type) {
             if (liveClass.roleType == RoleType.largeTeacher || liveClass.roleType == RoleType.smallTeacher || liveClass.roleType == RoleType.otoTeacher)
             {
                 stopFlag = false;
+                sentImgTimer.Enabled = true;
                 LogUtil.LogOut(" start type " + type);
                 EOBrowser.wrapEvalScript(liveClass.baseWebControl.WebView, "window.zjShareImageStart()");
 

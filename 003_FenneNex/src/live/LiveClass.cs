@@ -80,7 +80,7 @@ namespace FenneNex.live
         public long firstStartClassTime, fromTime, ovoRemoteVdSwitchTime;
         public string currentRtmpName = "", roomTeacherUserId = "", roomTeacherNickName = "", roomAssistantUserId = "", smallActiveStudentId = "", ovoRemoteUserId = "";
         public bool classStartCheckTimerMutex;
-        public System.Timers.Timer classStartCheckTimer, heartbeatTimer;
+        public System.Timers.Timer classStartCheckTimer, heartbeatTimer, classTimer;
         #endregion
 
         #region 界面
@@ -132,6 +132,7 @@ namespace FenneNex.live
         private BaseDelegateLiveClass baseDelegate;
         #endregion
 
+        private int clockServerTime, clockSeconds;
         private Thickness mainContentMargin;
         private double mainContentWidth, mainContentHeight;
         private System.Drawing.Size mainPanelSize;
@@ -196,6 +197,10 @@ namespace FenneNex.live
             heartbeatTimer = new System.Timers.Timer(5000);
             heartbeatTimer.Elapsed += (sender, e) => roomManagerService.businessHeartbeat();
             heartbeatTimer.AutoReset = true;
+            // 课堂计时：和心跳一起在上课时开始、停止，每秒在界面线程走一次
+            classTimer = new System.Timers.Timer(1000);
+            classTimer.Elapsed += (sender, e) => System.Windows.Application.Current.Dispatcher.BeginInvoke(new Action(classTimerTick));
+            classTimer.AutoReset = true;
 
             InitPanel();
             liveUtilService.initSubWindow();
@@ -248,6 +253,63 @@ namespace FenneNex.live
         public virtual void InitWebJs()
         {
             lessonSummaryService.initWebJs();
+
+            // 子窗口由课堂页面上的按钮打开、关闭
+            EO.WebBrowser.WebView page = baseWebControl.WebView;
+            page.RegisterJSExtensionFunction("openImWindow", (sender, e) => imService.showImFlag = liveUtilService.ToggleSubWindow(imWindow));
+            page.RegisterJSExtensionFunction("openLessonSummaryWindow", (sender, e) =>
+            {
+                if (liveUtilService.ToggleSubWindow(lessonSummaryWindow))
+                    lessonSummaryService.unreadCount = 0;
+            });
+            page.RegisterJSExtensionFunction("openMemberWindow", (sender, e) =>
+            {
+                if (liveUtilService.ToggleSubWindow(memberWindow))
+                    memberService.showAllMember();
+            });
+            page.RegisterJSExtensionFunction("openSignWindow", (sender, e) =>
+            {
+                if (liveUtilService.ToggleSubWindow(signWindow))
+                    memberService.updateSignList();
+            });
+            page.RegisterJSExtensionFunction("openMikeWindow", (sender, e) => liveUtilService.ToggleSubWindow(mikeWindow));
+        }
+
+        /// <summary>
+        /// 课堂计时的每一秒：标题栏显示上课时长（上次心跳的服务器时间加上之后的秒数，减去开课时间），
+        /// 倒计时中显示剩余时间。大班的成员名单在第一秒和之后每 30 秒重取（成员窗口显示时），
+        /// 在线成员和小班老师查学生在线、画面状态每 5 秒一次（心跳周期）
+        /// </summary>
+        private void classTimerTick()
+        {
+            if (roleType == RoleType.largeTeacher || roleType == RoleType.largeAssistant)
+            {
+                if (timerCount % 30 == 0)
+                    memberService.updateAllLargeMemberList(timerCount);
+                if (timerCount % 5 == 0)
+                    memberService.updateLargeMemberList();
+            }
+            if (roleType == RoleType.smallTeacher && memStatusService != null && timerCount % 5 == 0)
+            {
+                memStatusService.checkOnlineStatus();
+                vdSwitchService.getVdStatus();
+            }
+            timerCount++;
+
+            if (currentServerTime != clockServerTime)
+            {
+                clockServerTime = currentServerTime;
+                clockSeconds = 0;
+            }
+            else
+            {
+                clockSeconds++;
+            }
+            if (firstStartClassTime == 0 && countDownStatus == 0)
+                return;   //还没有开课时间
+            long seconds = countDownStatus == 1 ? Math.Max(leftTime - clockSeconds, 0) : currentServerTime + clockSeconds - firstStartClassTime;
+            MainWindow mainWindow = (MainWindow)System.Windows.Application.Current.MainWindow;
+            mainWindow.mainService.setTiming(string.Format("{0:D2}:{1:D2}:{2:D2}", seconds / 3600, seconds / 60 % 60, seconds % 60));
         }
 
         #region 交给 LiveUtilService

@@ -156,6 +156,8 @@ using System.Windows;
                 liveClass.classStartCheckTimer.Enabled = false;
             if (null != liveClass.heartbeatTimer)
                 liveClass.heartbeatTimer.Enabled = false;
+            if (null != liveClass.classTimer)
+                liveClass.classTimer.Enabled = false;
             liveClass.imWindow.Hide();
             if (RoleType.largeTeacher == liveClass.roleType)
             {
@@ -266,6 +268,8 @@ using System.Windows;
                 liveClass.classStartCheckTimer.Enabled = false;
             if (null != liveClass.heartbeatTimer)
                 liveClass.heartbeatTimer.Enabled = false;
+            if (null != liveClass.classTimer)
+                liveClass.classTimer.Enabled = false;
 
             delegateClass.destroy(type);
             LogUtil.LogOut("destroy delegateClass.destroy(type) ");          
@@ -489,6 +493,7 @@ using System.Windows;
                     if (status == "CLOSED")
                     {
                         liveClass.heartbeatTimer.Enabled = false;
+                        liveClass.classTimer.Enabled = false;
                         liveClass.preRetry(10);
                     }
                     else
@@ -603,5 +608,20 @@ using System.Windows;
                 }
             }
         } 
+
+        /// <summary>
+        /// Toggles a sub-window from its button on the class page, as OpenSetting toggles the
+        /// setting window. Returns true when the window has just been shown.
+        /// </summary>
+        public bool ToggleSubWindow(Window window)
+        {
+            if (window.Visibility == Visibility.Visible)
+            {
+                window.Hide();
+                return false;
+            }
+            window.Show();
+            return true;
+        }
     }
 }

@@ -331,6 +331,7 @@ namespace FenneNex.live
                         {
                             //关闭房间
                             liveClass.heartbeatTimer.Enabled = false;
+                            liveClass.classTimer.Enabled = false;
                             liveClass.preRetry(10);
                         }
                         else
@@ -745,6 +746,7 @@ namespace FenneNex.live
             // behind that report.
             businessReportRoom();
             liveClass.heartbeatTimer.Enabled = true;
+            liveClass.classTimer.Enabled = true;
             //是否是同一个用户
             liveClass.iLiveSendMsg("whoisSameUser", "", "");
             if (liveClass.userType == 1)
@@ -912,6 +914,7 @@ namespace FenneNex.live
 
             businessReportRoomMemid();
             liveClass.heartbeatTimer.Enabled = true;
+            liveClass.classTimer.Enabled = true;
             liveClass.timerCount = 0;
             liveClass.classStatus = 1;
             if(liveClass.roleType != RoleType.otoStudent)

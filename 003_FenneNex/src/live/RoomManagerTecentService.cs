@@ -312,6 +312,7 @@ namespace FenneNex.live
 
                     //==业务心跳===
                     liveClass.heartbeatTimer.Enabled = true;
+                    liveClass.classTimer.Enabled = true;
 
 
                     //==老师进入通知===
@@ -411,6 +412,7 @@ namespace FenneNex.live
 
                     //==业务心跳===
                     liveClass.heartbeatTimer.Enabled = true;
+                    liveClass.classTimer.Enabled = true;
 
                     LogUtil.LogOut("学生加入房间！" + code);
                     liveClass.timerCount = 0;
