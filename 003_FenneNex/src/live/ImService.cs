@@ -29,6 +29,8 @@ namespace FenneNex.live
         [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
         public delegate void DllImMsgCall(int p2p, StringBuilder sender, StringBuilder cmdType, StringBuilder nickName, StringBuilder msg, StringBuilder fromReal, int seqNo);
         private DllImMsgCall dllImMsgCall;
+        /// <summary>sdk 的每条消息发两次、序号相同（TecentLiveService.SendMsg）：收到过的发送者和序号</summary>
+        private HashSet<string> imSeqNoSet = new HashSet<string>();
 
         public ImService(LiveClass _liveClass)
         {
@@ -37,7 +39,11 @@ namespace FenneNex.live
 
         public void onImMsgInit()
         {
-            dllImMsgCall = new DllImMsgCall(onImMsgCallback);
+            dllImMsgCall = (p2p, sender, cmdType, nickName, msg, fromReal, seqNo) =>
+            {
+                if (imSeqNoSet.Add(sender + "_" + seqNo))
+                    onImMsgCallback(p2p, sender, cmdType, nickName, msg, fromReal, seqNo);
+            };
             setImMsgCallPFun(dllImMsgCall);
         }
 
@@ -103,6 +109,53 @@ namespace FenneNex.live
             if ((cmd == "openMic" || cmd == "closeMic") && liveClass.vdPanelContainerUserIdDic.ContainsKey(liveClass.selfUserId))
             {
                 liveClass.vdPanelContainerUserIdDic[liveClass.selfUserId].initMic(cmd == "openMic" ? 0 : 1);
+            }
+            //老师、助教进入课堂时互相告知
+            if (cmd == "whoisroomTeacherId" && liveClass.userType == LiveClass.UserType.Creator)
+            {
+                liveClass.iLiveSendMsg(senderId, "roomTeacherId", liveClass.roomTeacherNickName, "");
+                if (liveClass.roleType == RoleType.largeTeacher)
+                    liveClass.iLiveSendMsg(senderId, "mikeStatus", "", liveClass.mikeStatus + "");
+            }
+            if (cmd == "roomTeacherId" && liveClass.userType != LiveClass.UserType.Creator)
+            {
+                liveClass.liveService.setTeacherUserId(senderId);
+                System.Windows.Forms.Panel panel;
+                if (liveClass.panelUserIdDic.TryGetValue(liveClass.roomTeacherUserId, out panel))
+                {
+                    liveClass.panelUserIdDic.Remove(liveClass.roomTeacherUserId);
+                    liveClass.panelUserIdDic[senderId] = panel;
+                }
+                liveClass.roomTeacherUserId = senderId;
+                liveClass.roomTeacherNickName = nick;
+            }
+            if (cmd == "whoisroomAssistantTeacherId" && (liveClass.roleType == RoleType.largeAssistant || liveClass.roleType == RoleType.smallAssistant))
+            {
+                liveClass.iLiveSendMsg(senderId, "IamAssistant", "", "");
+            }
+            if (cmd == "IamAssistant")
+            {
+                liveClass.roomAssistantUserId = senderId;
+            }
+            //小班学生进入，老师告诉他自己画面上的麦克风状态
+            if (cmd == "studentGotoRoom" && liveClass.roleType == RoleType.smallTeacher && liveClass.panelUserIdDic.ContainsKey(senderId))
+            {
+                liveClass.iLiveSendMsg(senderId, "micStatus", "", ((VdPanelContainer)liveClass.panelUserIdDic[senderId].Parent).micStatus + "");
+            }
+            //老师下课，学生、助教退出房间
+            if (cmd == "exitRoom" && (liveClass.userType == LiveClass.UserType.Watcher || liveClass.userType == LiveClass.UserType.Joiner))
+            {
+                liveClass.studentExitRoom();
+            }
+            //紫晶云学生、助教进入时，老师在共享中就再通知一次
+            if (cmd == "askZjOpenScreen" && liveClass.captureScreenService != null && (liveClass.shareFlag == 1 || !liveClass.captureScreenService.stopFlag))
+            {
+                liveClass.iLiveSendMsg("openscreen", "", "");
+            }
+            //签到：学生的回答，每人只记一次（回答只发给大班、小班老师）
+            if (cmd == "studentSign" && !liveClass.memberService.signnickNameUserDic.ContainsKey(senderId))
+            {
+                liveClass.memberService.studentSigned(senderId);
             }
             //一对一的辅助画面
             if (liveClass.ovoAuxSmallVdService != null)
