@@ -24,12 +24,14 @@ namespace Tests.client
 
             foreach (Match m in Regex.Matches(code, @"main_\w+\.html|image//[\w-]+\.png"))
                 Assert.True(File.Exists(Path.Combine(view, m.Value.Replace("//", "/"))), m.Value);
+            Func<string, bool> defined = name => pages.Contains("function " + name + "(")
+                || Regex.IsMatch(code, "RegisterJSExtensionFunction\\(\\s*\"" + name + "\"");
             foreach (Match m in Regex.Matches(code, "\"window\\.(\\w+)\\("))
-            {
-                string name = m.Groups[1].Value;
-                Assert.True(pages.Contains("function " + name + "(")
-                    || Regex.IsMatch(code, "RegisterJSExtensionFunction\\(\\s*\"" + name + "\""), name);
-            }
+                Assert.True(defined(m.Groups[1].Value), m.Groups[1].Value);
+            // and what a page's button calls (the sub-windows, the roll call) is there too
+            foreach (Match m in Regex.Matches(pages, "onclick=\"([^\"]*)\""))
+                foreach (Match call in Regex.Matches(m.Groups[1].Value, @"(\w+)\("))
+                    Assert.True(defined(call.Groups[1].Value), call.Value);
         }
     }
 }
