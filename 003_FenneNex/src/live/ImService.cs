@@ -98,6 +98,9 @@ namespace FenneNex.live
                     liveClass.smallStudentVdService.onOpenAuxVd(senderId);
                 if (cmd == "closeSmallStudentCamera")
                     liveClass.smallStudentVdService.onCloseAuxVd(senderId);
+                //小班老师查到掉线的学生（MemStatusService.checkOnlineStatus），消息里是学生的 id
+                if (cmd == "smallStudentCloseCamera")
+                    liveClass.smallStudentVdService.onCloseAuxVd(text);
                 if (cmd == "RefreshSmallStudentCamera")
                     liveClass.smallStudentVdService.refreshSmallStudentCamera();
             }
@@ -141,6 +144,11 @@ namespace FenneNex.live
             if (cmd == "studentGotoRoom" && liveClass.roleType == RoleType.smallTeacher && liveClass.panelUserIdDic.ContainsKey(senderId))
             {
                 liveClass.iLiveSendMsg(senderId, "micStatus", "", ((VdPanelContainer)liveClass.panelUserIdDic[senderId].Parent).micStatus + "");
+            }
+            //一对一学生进入，老师再发一次主画面的状态
+            if (cmd == "reportMe" && liveClass.roleType == RoleType.otoTeacher && !string.IsNullOrEmpty(liveClass.remoteOperator.cmdType))
+            {
+                liveClass.iLiveSendMsg(liveClass.remoteOperator.cmdType, "", liveClass.remoteOperator.userId);
             }
             //老师下课，学生、助教退出房间
             if (cmd == "exitRoom" && (liveClass.userType == LiveClass.UserType.Watcher || liveClass.userType == LiveClass.UserType.Joiner))
