@@ -8,6 +8,7 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Text;
+using System.Text.RegularExpressions;
 using System.Threading;
 
 namespace PlatformServer
@@ -60,7 +61,8 @@ namespace PlatformServer
                     HttpListenerContext context;
                     try { context = listener.GetContext(); }
                     catch (Exception) { return; }
-                    ThreadPool.QueueUserWorkItem(_ => Serve(context));
+                    // An answer the listener already closed ends only its own request (see Serve).
+                    ThreadPool.QueueUserWorkItem(_ => { try { Serve(context); } catch (ObjectDisposedException) { } });
                 }
             }) { IsBackground = true }.Start();
         }
@@ -72,6 +74,9 @@ namespace PlatformServer
 
         void Serve(HttpListenerContext context)
         {
+            // Mono's listener answers a POST or PUT without Content-Length with 411 itself and closes
+            // the answer: this throws then, before the request does anything.
+            context.Response.StatusCode = 200;
             var request = context.Request;
             var raw = new MemoryStream();
             request.InputStream.CopyTo(raw);
@@ -85,7 +90,9 @@ namespace PlatformServer
             string answer = "";
             try
             {
-                status = AnswerClient(context, request.HttpMethod, request.Url.AbsolutePath, body, user, ref answer);
+                // A path with "//" is taken as with one slash, as common web servers do.
+                string path = Regex.Replace(request.Url.AbsolutePath, "//+", "/");
+                status = AnswerClient(context, request.HttpMethod, path, body, user, ref answer);
             }
             catch (Exception e)
             {
