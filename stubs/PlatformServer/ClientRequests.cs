@@ -27,7 +27,7 @@ namespace PlatformServer
                 answer = "{}";
                 return 200;
             }
-            int live = AnswerLive(method, path, body, ref answer);
+            int live = AnswerLive(method, path, context.Request.QueryString, body, ref answer);
             if (live != 0)
             {
                 return live;
