@@ -36,6 +36,11 @@ namespace PlatformServer
             {
                 return 401;
             }
+            int classes = AnswerClass(method, path, context.Request.QueryString, body, ref answer);
+            if (classes != 0)
+            {
+                return classes;
+            }
             // UserInfoUrl
             if (method == "GET" && path == "/users/me")
             {
