@@ -70,7 +70,9 @@ namespace PlatformServer
             }
             if (time.Kind == "schoollive")
             {
-                return new JObject { { "id", time.Id }, { "teacherId", Teacher(time.Teacher)["id"] }, { "teacherName", time.Teacher }, { "startTime", time.Start },
+                // The school-live teacher is known by his organisation user id (identities.txt), if he has one.
+                string org = identities.Where(i => i[0] == time.Teacher && i[1] == "teacher").Select(i => i[2]).FirstOrDefault();
+                return new JObject { { "id", time.Id }, { "teacherId", org != null ? int.Parse(org) : Teacher(time.Teacher)["id"] }, { "teacherName", time.Teacher }, { "startTime", time.Start },
                     { "status", new[] { "INIT", "DOING", "CLOSED" }[time.Status - 1] } };
             }
             var live = new JObject { { "id", time.Id }, { "teacher", Teacher(time.Teacher) }, { "liveCourse", new JObject { { "id", int.Parse(time.CourseId) } } },
