@@ -1,8 +1,8 @@
 // Stand-in for the web platform: the requests of the live-classroom client (003), sent through its
 // EOBrowser (one cookie session): the login, the user's info and school list, and for an account
 // without a school its identities in organisations and their school-live teacher roles; the route
-// of a school's live classes; the update check's version file (WebClient, no login). From files
-// beside the program:
+// of a school's live classes; a large file's upload grant; the update check's version file
+// (WebClient, no login). From files beside the program:
 //   identities.txt   account:roleCode:orgUserId[:schoolId]   (schoolId: the school where this
 //                    organisation user has a school-live teacher role)
 //   routes.txt       schoolId:routeCode   (1 the web conference, 2 the live SDK)
@@ -98,6 +98,15 @@ namespace PlatformServer
                 string[] teachers = context.Request.QueryString.GetValues("teacherIds") ?? new string[0];
                 answer = new JArray(identities.Where(i => i[1] == "teacher" && i.Length > 3 && teachers.Contains(i[2]))
                     .Select(i => new JObject { { "teacherId", i[2] }, { "schoolId", i[3] } })).ToString();
+                return 200;
+            }
+            // DpMstUrl + /vod/sts?fileName=: a grant to upload a large file to the OSS cloud store
+            // (stubs/Aliyun.OSS keeps it under the bucket and the object key it names).
+            if (method == "GET" && path == "/mst/vod/sts")
+            {
+                string key = "vod/" + DateTime.Now.ToString("yyyyMMdd") + "/" + Guid.NewGuid().ToString("N") + Path.GetExtension(context.Request.QueryString["fileName"]);
+                answer = new JObject { { "bucketName", "standin-vod" }, { "endpointName", "cn-hangzhou" }, { "fileName", key }, { "stsTokenDTO", new JObject {
+                    { "accessKeyId", "STS." + Guid.NewGuid().ToString("N") }, { "accessKeySecret", Guid.NewGuid().ToString("N") }, { "securityToken", Guid.NewGuid().ToString("N") } } } }.ToString();
                 return 200;
             }
             // XlglUrl + /lectureroutes/{schoolId}: the school's route, {route: {code}}.

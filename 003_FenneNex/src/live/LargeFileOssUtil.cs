@@ -76,7 +76,7 @@ namespace FenneNex.live
             {
 
                 String keyRet = "";
-                EOResponse response = eoBrowser.Get("http://api.example/mst/vod/sts?fileName=" + fileName);
+                EOResponse response = eoBrowser.Get(System.Configuration.ConfigurationManager.AppSettings["DpMstUrl"] + "/vod/sts?fileName=" + fileName);
                 JObject config = JObject.Parse(response.Content);
                 string bucketName = (string)config["bucketName"];
                 string endpoint = "http://oss-" + (string)config["endpointName"] + ".aliyuncs.com";
