@@ -39,7 +39,7 @@ namespace PlatformServer
         int AnswerLive(string method, string path, NameValueCollection query, string body, ref string answer)
         {
             const string mng = "/mstliveclassroom/room/mng";
-            long now = (long)(DateTime.UtcNow - new DateTime(1970, 1, 1)).TotalMilliseconds;
+            long now = Millis(DateTime.UtcNow);
             // "/mstliveclassroom/heartbeat/12340/1" gives "", "mstliveclassroom", "heartbeat", "12340", "1".
             string[] part = path.Split('/');
             lock (rooms)

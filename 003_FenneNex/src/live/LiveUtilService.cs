@@ -586,32 +586,18 @@ using System.Windows;
             
             if (liveClass.serviceType == 1)
             {
-                if (liveClass.settingWindow.Visibility == System.Windows.Visibility.Visible)
-                {
-                    liveClass.settingWindow.Hide();
-                }
-                else
-                {
-                    liveClass.settingWindow.Show();
-                }
+                ToggleSubWindow(liveClass.settingWindow);
             }
 
             if (liveClass.serviceType == 0)
             {
-                if (liveClass.settingWindowZJ.Visibility == System.Windows.Visibility.Visible)
-                {
-                    liveClass.settingWindowZJ.Hide();
-                }
-                else
-                {
-                    liveClass.settingWindowZJ.Show();
-                }
+                ToggleSubWindow(liveClass.settingWindowZJ);
             }
         } 
 
         /// <summary>
-        /// Toggles a sub-window from its button on the class page, as OpenSetting toggles the
-        /// setting window. Returns true when the window has just been shown.
+        /// Shows a hidden sub-window or hides a shown one (the setting window from the title bar,
+        /// the others from their buttons on the class page). Returns true when it has just been shown.
         /// </summary>
         public bool ToggleSubWindow(Window window)
         {
