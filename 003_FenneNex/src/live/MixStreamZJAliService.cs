@@ -191,7 +191,7 @@ namespace FenneNex.live
 
         public override void destroy()
         {
-
+            mixStreamRecordCheckTimer.Enabled = false;
         }
 
         /// <summary>

@@ -93,6 +93,8 @@ namespace FenneNex.live.liveClassService
                     {
                         if (this.liveClass.roleType == RoleType.smallTeacher || this.liveClass.roleType == RoleType.largeTeacher)
                         {
+                            MainWindow ma = (MainWindow)System.Windows.Application.Current.MainWindow;
+                            ma.mainService.setClassStatus(1);
                         }
                         this.liveClass.serviceClassStatus = 1;
                     }
@@ -158,6 +160,8 @@ namespace FenneNex.live.liveClassService
                         {
                             if (this.liveClass.roleType == RoleType.smallTeacher || this.liveClass.roleType == RoleType.largeTeacher)
                             {
+                                MainWindow ma = (MainWindow)System.Windows.Application.Current.MainWindow;
+                                ma.mainService.setClassStatus(1);
                             }
                             this.liveClass.serviceClassStatus = 1;
                         }
@@ -240,6 +244,8 @@ namespace FenneNex.live.liveClassService
                         {
                             if (this.liveClass.roleType == RoleType.otoTeacher)
                             {
+                                MainWindow ma = (MainWindow)System.Windows.Application.Current.MainWindow;
+                                ma.mainService.setClassStatus(1);
                             }
                             this.liveClass.serviceClassStatus = 1;
                         }
