@@ -1,8 +1,10 @@
 // Stand-in for the web platform: what the live class asks about its class time, after the login.
 // The class times (large/small "live", "onevone", "schoollive") with their status (1 not begun,
-// 2 begun, 3 ended; school live INIT, DOING, CLOSED) that begun/begin and finished move on; the
-// students of a course; the web conference's rooms per class time and course type (ZjysHyglUrl
-// + /rooms) and its error log (/log). Class times and students come from files beside the program:
+// 2 begun, 3 ended; school live INIT, DOING, CLOSED) that begun/begin and finished move on (a
+// school-live teacher finishes through the live address, which finishes the school-live class time
+// of that id when there is no live one); the students of a course; the web conference's rooms per
+// class time and course type (ZjysHyglUrl + /rooms) and its error log (/log). Class times and
+// students come from files beside the program:
 //   classtimes.txt  kind:classtimeId:courseId:teacher:start[:assistant]   (teacher, assistant: account
 //                   names; start yyyyMMddHHmm, local time); a one-to-one's student is its course's first
 //   students.txt    courseId:userId:name
@@ -112,7 +114,8 @@ namespace PlatformServer
             {
                 if (kind != null)
                 {
-                    ClassTime time = classTimes.FirstOrDefault(t => t.Kind == kind && t.Id == id);
+                    ClassTime time = classTimes.FirstOrDefault(t => t.Kind == kind && t.Id == id)
+                        ?? (kind == "live" && step == "finished" ? classTimes.FirstOrDefault(t => t.Kind == "schoollive" && t.Id == id) : null);
                     if (time == null)
                     {
                         return 404;
