@@ -521,7 +521,7 @@ namespace FenneNex
             EO.WebEngine.Engine.Default.Options.AdditionalPluginsDirs = new string[] { "d:\\chrome" };
             EO.WebEngine.Engine.Default.Options.AutoScanCommonPlugins = true;
             EO.Base.Runtime.LogFileName = "C://eobr.log";
-            string curPath = Environment.CurrentDirectory;
+            string curPath = AppDomain.CurrentDomain.BaseDirectory;
             var dll = "\"" + curPath + "\\pepflashplayer32_27_0_0_183.dll\"";
             var cmd = "--ppapi-flash-version=27.0.0.183 --ppapi-flash-path=" + dll;
             LogUtil.LogOut("cmd  " + cmd);

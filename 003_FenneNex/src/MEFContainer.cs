@@ -23,7 +23,7 @@ namespace FenneNex
                     Catalogs = 
                     {
                         // 当前应用程序下的dll都可以作为插件放在该路径下,会被自动加载
-                        new DirectoryCatalog(Environment.CurrentDirectory),
+                        new DirectoryCatalog(AppDomain.CurrentDomain.BaseDirectory),
                         // 加载指定的程序集作为插件catalog
                         new AssemblyCatalog(typeof(App).Assembly),
                     }
@@ -37,8 +37,8 @@ namespace FenneNex
             catch (System.ComponentModel.Composition.CompositionException compositionException)
             {
                 LogUtil.LogOut(compositionException.ToString());
-                // Waits for console input after logging a composition failure; imports stay unset.
-                Console.ReadLine();
+                // The failure is logged and handed to the caller, which cannot run with its imports unset.
+                throw;
             }
         }
     }

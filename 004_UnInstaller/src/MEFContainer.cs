@@ -27,13 +27,13 @@ namespace UnInstaller
                 var catalog = new AggregateCatalog()
                 {
                     //宿主程序的dll/exe
-                    Catalogs = { new DirectoryCatalog(Environment.CurrentDirectory),new AssemblyCatalog(typeof(App).Assembly) }
+                    Catalogs = { new DirectoryCatalog(AppDomain.CurrentDomain.BaseDirectory),new AssemblyCatalog(typeof(App).Assembly) }
                 };
                 _container=new CompositionContainer(catalog);
             }
 
-            // If composition fails, the error is printed and the object's imports stay unset, so
-            // later use of them hits null.
+            // If composition fails, the error is printed and handed to the caller, which cannot run
+            // with its imports unset.
             try
             {
                 _container.ComposeParts(obj);
@@ -42,7 +42,7 @@ namespace UnInstaller
             {
                 //获得部件组合的失败
                 Console.WriteLine(e.ToString());
-                Console.ReadLine();
+                throw;
             }
         }
     }

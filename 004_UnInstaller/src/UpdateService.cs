@@ -30,14 +30,14 @@ namespace UnInstaller
             if (updateModel.exeDel != "ExeDel")
             {
                
-                var tempDir = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "OnlineSchoolUnInstaller.exe"); //获取临时目录
-                var exeDir = System.Environment.CurrentDirectory;    // 取得应用程序当前目录。该目录是应用程序的启动目录
-                // CurrentDirectory must be the install folder, or Copy throws because the exe is
-                // not found.
+                // The copy gets a folder of its own in the temp folder, which MEFContainer scans.
+                var tempDir = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "OnlineSchoolUnInstaller", "OnlineSchoolUnInstaller.exe"); //获取临时目录
+                var exeDir = System.AppDomain.CurrentDomain.BaseDirectory.TrimEnd('\\');    // 取得应用程序所在目录，即安装目录
                 var exePath = exeDir + "\\OnlineSchoolUnInstaller.exe";    //可执行文件的路径
                 System.Console.WriteLine(tempDir);
                 var overwrite = true;
                 // Overwriting keeps a copy left by an earlier run from making Copy throw.
+                Directory.CreateDirectory(Path.GetDirectoryName(tempDir));
                 System.IO.File.Copy(exePath, tempDir, overwrite); // 覆盖已有文件
 
                 // The quotes keep a path with spaces as one argument, which arrives as e.Args[1]
@@ -46,8 +46,8 @@ namespace UnInstaller
                 var arguments = string.Format("{0} {1}", "ExeDel", directory);   //调用删除exe方法的参数 ，多个参数以空格分开
 
                 ProcessStartInfo info = new ProcessStartInfo(tempDir, arguments); //创建一个启动程序的信息示例 ，第一个参数表示程序的路径地址 ，第二个参数表示启动程序的参数
-                // The temp folder becomes the new process's current directory, so it holds no
-                // handle inside the install folder. MEFContainer also scans this directory.
+                // The copy's own folder becomes the new process's current directory, so it holds no
+                // handle inside the install folder.
                 info.WorkingDirectory = Directory.GetParent(tempDir).FullName;  //修改当前应用程序的目录为上一级的目录  
 
                 // The window is closed before the copy starts.
@@ -91,16 +91,22 @@ namespace UnInstaller
                      var startPath = Path.Combine(programPath, progname);
                      if (Directory.Exists(startPath))
                      {
-                         //删除开始菜单中的文件
-                         string[] files = Directory.GetFiles(startPath);
-                         for (int i = 0; i < files.Length; i++)
+                         // The recursive delete also removes subfolders. Failures are swallowed so
+                         // the install folder is still deleted and the complete view still appears.
+                         try
                          {
-                             System.IO.File.Delete(files[i]);
+                             //删除开始菜单中的文件
+                             string[] files = Directory.GetFiles(startPath);
+                             for (int i = 0; i < files.Length; i++)
+                             {
+                                 System.IO.File.Delete(files[i]);
+                             }
+                             Directory.Delete(startPath, true);
                          }
-                         // A non-recursive delete needs an empty folder, hence the file loop. A
-                         // subfolder makes it throw and ends the task before CompleteVisibility is
-                         // set.
-                         Directory.Delete(startPath);
+                         catch (Exception ex)
+                         {
+
+                         }
                      }
 
 

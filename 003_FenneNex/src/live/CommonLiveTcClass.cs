@@ -148,9 +148,9 @@ namespace FenneNex.live
                 closeButton.FlatStyle = System.Windows.Forms.FlatStyle.Flat;
                 closeButton.FlatAppearance.BorderSize = 0;
 
-                // The image paths are built from the current working directory, not the program
-                // folder. Image.FromFile throws if the file is not found there.
-                string startupPath = System.Environment.CurrentDirectory;
+                // The image paths are built from the program folder. Image.FromFile throws if the
+                // file is not found there.
+                string startupPath = System.AppDomain.CurrentDomain.BaseDirectory;
                 // Student and assistant roles get a full-screen toggle here; teacher roles get a
                 // close button that calls RestoreMain. This same role split decides the Click
                 // handler further down.
@@ -207,7 +207,7 @@ namespace FenneNex.live
                 closeButton.FlatStyle = System.Windows.Forms.FlatStyle.Flat;
                 closeButton.FlatAppearance.BorderSize = 0;
 
-                string startupPath = System.Environment.CurrentDirectory;
+                string startupPath = System.AppDomain.CurrentDomain.BaseDirectory;
                 closeButton.Image = System.Drawing.Image.FromFile(startupPath + "//view//image//btn_close_x.png");
                 closeButton.BackColor = System.Drawing.Color.FromArgb(240, 240, 240);
 

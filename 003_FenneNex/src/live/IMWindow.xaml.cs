@@ -24,7 +24,7 @@ namespace FenneNex.live
             InitializeComponent();
             Window mainWindow = System.Windows.Application.Current.MainWindow;
             this.Owner = mainWindow;
-            String path = System.Environment.CurrentDirectory;
+            String path = System.AppDomain.CurrentDomain.BaseDirectory;
             // The role is passed to the page as a number in the query string, e.g. currentRole=2.
             int roleNum = Convert.ToInt32(liveClass.roleType);
             this.webView.Url = "file://"+path+ "//view//main_im.html?type=2&currentRole="+ roleNum;

@@ -19,8 +19,8 @@ namespace FenneNex.live {
             Window parent = Application.Current.MainWindow;
             this.Owner = parent;
 
-            // The page path depends on the process working directory.
-            string t = System.Environment.CurrentDirectory;
+            // The page path is built from the program folder.
+            string t = System.AppDomain.CurrentDomain.BaseDirectory;
             this.webView.Url = "file://" + t + "//view//main_lessonSummary.html?type=2";
             this.webViewOuter = this.webView;
             this.Tag = 2;

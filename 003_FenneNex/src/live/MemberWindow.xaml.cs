@@ -19,9 +19,8 @@ namespace FenneNex.live {
             Window parent = Application.Current.MainWindow;
             this.Owner = parent;
             
-            // The page path is built from the process working directory. Starting the app from
-            // another folder breaks the page.
-            string t = System.Environment.CurrentDirectory;
+            // The page path is built from the program folder.
+            string t = System.AppDomain.CurrentDomain.BaseDirectory;
             this.webView.Url = "file://" + t + "//view//main_member.html";
             this.webViewOuter = this.webView;
             this.Tag = 4;

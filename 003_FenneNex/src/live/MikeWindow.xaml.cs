@@ -23,7 +23,7 @@ namespace FenneNex.live
             InitializeComponent();
             Window mainWindow = System.Windows.Application.Current.MainWindow;
             this.Owner = mainWindow;
-            String path = System.Environment.CurrentDirectory;
+            String path = System.AppDomain.CurrentDomain.BaseDirectory;
             this.webView.Url = "file://"+path+ "//view//main_mike.html";
             webViewOuter = webView;
             this.Tag = 3;

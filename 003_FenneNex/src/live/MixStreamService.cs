@@ -38,7 +38,7 @@ namespace FenneNex.live
         private bool mixDoingMutex = false;
         private string vhost = "test4.video.example";
         private string privateKey = "YOUR_PUSH_STREAM_PRIVATE_KEY";
-        private static string ffmpegPath = System.Environment.CurrentDirectory + "//mstlivepushrmp.exe";
+        private static string ffmpegPath = System.AppDomain.CurrentDomain.BaseDirectory + "//mstlivepushrmp.exe";
 
         public MixStreamService(LiveClass _liveClass)
         {

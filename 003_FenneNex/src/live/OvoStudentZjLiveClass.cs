@@ -37,9 +37,8 @@ namespace FenneNex.live
 
         public override void Init()
         {
-            // The page path is built from the process working directory, so it depends on where
-            // the app was launched from.
-            string projectpath = Environment.CurrentDirectory;
+            // The page path is built from the program folder.
+            string projectpath = AppDomain.CurrentDomain.BaseDirectory;
             if (baseLiveClass.roleType == RoleType.otoStudent)
             {
                 //小屏幕显示vd2

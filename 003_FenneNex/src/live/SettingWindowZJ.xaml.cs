@@ -43,7 +43,7 @@ namespace FenneNex.live
             this.Owner = main;
             if (_parentPage.serviceType == 0)
             {
-                String path = System.Environment.CurrentDirectory;
+                String path = System.AppDomain.CurrentDomain.BaseDirectory;
                 this.baseWebControl = new EO.WinForm.WebControl();
                 this.baseWebControl.Location = new System.Drawing.Point(-1, -3);
                 this.baseWebControl.MinimumSize = new System.Drawing.Size(20, 20);

@@ -26,8 +26,8 @@ namespace FenneNex.live
             Window main = System.Windows.Application.Current.MainWindow;
             this.Owner = main;
        
-            String path = System.Environment.CurrentDirectory;
-            // The page path depends on the process's current directory at construction time.
+            String path = System.AppDomain.CurrentDomain.BaseDirectory;
+            // The page path is built from the program folder.
             this.webView.Url = "file://" + path + "//view//main_sign.html";
             webViewOuter = this.webView;
             this.Tag = 6;

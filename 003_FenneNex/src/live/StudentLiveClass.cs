@@ -24,7 +24,7 @@ namespace FenneNex.live
         {
             base.Init();
 
-            String dir = System.Environment.CurrentDirectory;
+            String dir = System.AppDomain.CurrentDomain.BaseDirectory;
             int currRole = Convert.ToInt32(roleType);
          
             #region 30x1V1

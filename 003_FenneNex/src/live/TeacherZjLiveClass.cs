@@ -46,7 +46,7 @@ namespace FenneNex.live
         override public void Init()
         {
 
-            string path = Environment.CurrentDirectory;
+            string path = AppDomain.CurrentDomain.BaseDirectory;
            
      
 

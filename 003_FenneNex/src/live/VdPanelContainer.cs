@@ -76,7 +76,7 @@ namespace FenneNex.live
             {
                 cameraOpenFlg = false;
             }
-            string appFilePath = System.Environment.CurrentDirectory;
+            string appFilePath = System.AppDomain.CurrentDomain.BaseDirectory;
 
             VdPanelContainer panelContainer = new VdPanelContainer(_liveClassWindow);
             panelContainer.type = type;
@@ -464,7 +464,7 @@ namespace FenneNex.live
             }
             // Set only after the checks pass, so refused clicks do not extend the wait.
             preTime = now;
-            string appFilePath = System.Environment.CurrentDirectory;
+            string appFilePath = System.AppDomain.CurrentDomain.BaseDirectory;
             Button openCameraBtn = null;
             Button closeCameraBtn = null;
             Label jingTouLabel = null;
@@ -746,7 +746,7 @@ namespace FenneNex.live
                 return;
             }
 
-            string appFilePath = System.Environment.CurrentDirectory;
+            string appFilePath = System.AppDomain.CurrentDomain.BaseDirectory;
             Button btn = (Button)sender;
             string closemicstatus = (string)btn.Tag;
             string vdUserId = closemicstatus.Split('#')[0];
@@ -828,7 +828,7 @@ namespace FenneNex.live
         /// </summary>
         public void closeMic()
         {
-            string appFilePath = System.Environment.CurrentDirectory;
+            string appFilePath = System.AppDomain.CurrentDomain.BaseDirectory;
             Button closemicbtn = null;
             for (int i = 0; i < Controls.Count; i++)
             {
@@ -863,7 +863,7 @@ namespace FenneNex.live
         /// </summary>
         public void initMic(int type)
         {
-            string appFilePath = System.Environment.CurrentDirectory;
+            string appFilePath = System.AppDomain.CurrentDomain.BaseDirectory;
             Button closemicbtn = null;
             for (int i = 0; i < Controls.Count; i++)
             {
@@ -972,7 +972,7 @@ namespace FenneNex.live
                 if (t is PictureBox && t.Name == "basePictureBox")
                 {
                     PictureBox t1 = (PictureBox)t;
-                    t1.Image = Image.FromFile(System.Environment.CurrentDirectory + "//view//image//mainvd.png");
+                    t1.Image = Image.FromFile(System.AppDomain.CurrentDomain.BaseDirectory + "//view//image//mainvd.png");
                     t1.Visible = true;
                 }
             }
@@ -987,7 +987,7 @@ namespace FenneNex.live
                 if (t is PictureBox && t.Name == "basePictureBox")
                 {
                     PictureBox t1 = (PictureBox)t;
-                    t1.Image = Image.FromFile(System.Environment.CurrentDirectory + "//view//image//closevd.png");
+                    t1.Image = Image.FromFile(System.AppDomain.CurrentDomain.BaseDirectory + "//view//image//closevd.png");
                     t1.Visible = true;
                 }
             }

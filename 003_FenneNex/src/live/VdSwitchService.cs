@@ -78,7 +78,7 @@ namespace FenneNex.live
 
         protected Panel currentMainAimVdPanel = null;
 
-        public String dir = System.Environment.CurrentDirectory;
+        public String dir = System.AppDomain.CurrentDomain.BaseDirectory;
 
         /// <summary>
         /// Window handle the next screen share should capture. The type 12 callback and
