@@ -48,7 +48,7 @@ namespace FenneNex.live
             {
 
                 baseLiveClass.mainGridHeight = (int)(SystemParameters.WorkArea.Height - 50);
-                baseLiveClass.mainGridWidth = (int)(baseLiveClass.mainGridHeight / 0.75);
+                baseLiveClass.mainGridWidth = (int)(baseLiveClass.mainGridHeight / 0.5625);
             }
 
             //4:3,以高度为准

@@ -97,7 +97,7 @@ namespace FenneNex.live
             }
             baseLiveClass.parentWindow.webMainContent.Margin = new Thickness(left, top, SystemParameters.WorkArea.Width - (baseLiveClass.mainGridWidth + left), SystemParameters.WorkArea.Height - 50 - top);
 
-            baseLiveClass.parentWindow.vdMainContent.Margin = new Thickness(top, top, SystemParameters.WorkArea.Width - (baseLiveClass.mainGridWidth + left), SystemParameters.WorkArea.Height - 50 - top);
+            baseLiveClass.parentWindow.vdMainContent.Margin = new Thickness(left, top, SystemParameters.WorkArea.Width - (baseLiveClass.mainGridWidth + left), SystemParameters.WorkArea.Height - 50 - top);
         }
     }
 }

@@ -129,7 +129,7 @@ namespace FenneNex.live
             baseLiveClass.parentWindow.webMainContent.Margin = new Thickness(mainLeft, mainTop, mainLeft, mainTop);
             // The close button is a 50 px square at the stage's right edge; its left margin is the
             // work-area width minus the stage's left margin.
-            baseLiveClass.parentWindow.vdMainContentClose.Margin = new Thickness(SystemParameters.WorkArea.Width - mainLeft, mainTop, SystemParameters.WorkArea.Width - mainLeft - 50, SystemParameters.WorkArea.Height - LiveClass.TOP_HEIGTH - mainTop - 50);
+            baseLiveClass.parentWindow.vdMainContentClose.Margin = new Thickness(SystemParameters.WorkArea.Width - mainLeft, mainTop, mainLeft - 50, SystemParameters.WorkArea.Height - LiveClass.TOP_HEIGTH - mainTop - 50);
             #endregion
         }
         //此处无需修改

@@ -299,9 +299,8 @@ namespace FenneNex.live {
                     thismsg.ShowDialog();
                     return;
                 }
-                // Unlike the main test, this keeps the largest area above 3686400. If nothing
-                // exceeds it, index 0 is used.
-                int bestCapIndex = 3686400;
+                // Unlike the main test, this keeps the largest frame area.
+                int bestCapIndex = 0;
                 int capIndex = 0;
                 for (int j = 0; j < caps.Length; ++j) {
                     VideoCapabilities tcap = caps[j];
@@ -364,8 +363,8 @@ namespace FenneNex.live {
             mc.value = value;
             micList.Items.Add(mc);
             if (selectd) {
-                micList.SelectedItem = mc;
                 initMicId = value;
+                micList.SelectedItem = mc;
             }
         }
 
@@ -375,8 +374,8 @@ namespace FenneNex.live {
             mc.value = value;
             playerList.Items.Add(mc);
             if (selectd) {
-                playerList.SelectedItem = mc;
                 this.initPlayerId = value;
+                playerList.SelectedItem = mc;
             }
         }
 

@@ -153,8 +153,9 @@ namespace FenneNex.live
                 });
                 webView.RegisterJSExtensionFunction("saveSetting", (object sender, EO.WebBrowser.JSExtInvokeArgs e) =>
                 {
-                    // Runs off the UI thread. The one-second sleep gives exitRoom time to run in
-                    // the pages before they reload.
+                    // Runs off the UI thread, so vdMainContent's visibility is read here first. The
+                    // one-second sleep gives exitRoom time to run in the pages before they reload.
+                    bool mainShown = this.parentPage.parentWindow.vdMainContent.Visibility == Visibility.Visible;
                     Task task = new Task(() =>
                     {
                         // Records otoAuxStatus as 1 or 0 before the reload.
@@ -186,7 +187,7 @@ namespace FenneNex.live
                       
                         // The aux view exits and reloads only while vdMainContent is shown and the
                         // aux control exists.
-                        if (this.parentPage.parentWindow.vdMainContent.Visibility == Visibility.Visible && this.parentPage.auxVdWebControl != null)
+                        if (mainShown && this.parentPage.auxVdWebControl != null)
                         {
                             EOBrowser.wrapEvalScript(this.parentPage.auxVdWebControl.WebView, "window.exitRoom()");
                         }
@@ -196,7 +197,7 @@ namespace FenneNex.live
                         System.Threading.Thread.Sleep(1000);
                         parentPage.baseWebControl.WebView.Reload();
 
-                        if (this.parentPage.parentWindow.vdMainContent.Visibility == Visibility.Visible && this.parentPage.auxVdWebControl != null)
+                        if (mainShown && this.parentPage.auxVdWebControl != null)
                         {
                             this.parentPage.auxVdWebControl.WebView.Reload();
                         }

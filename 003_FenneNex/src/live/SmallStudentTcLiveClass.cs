@@ -448,7 +448,7 @@ namespace FenneNex.live
             baseLiveClass.parentWindow.vdMainContentClose.Margin = new System.Windows.Thickness(
                    (Double)SystemParameters.WorkArea.Width - resource,
                    (Double)(SystemParameters.WorkArea.Height - 50 - baseLiveClass.mainGridHeight) / 2,
-                  (Double)SystemParameters.WorkArea.Width - resource - 50,
+                  (Double)resource - 50,
                   (SystemParameters.WorkArea.Height - 50 - (SystemParameters.WorkArea.Height - 50 - baseLiveClass.mainGridHeight) / 2) - 50);
         }
 
