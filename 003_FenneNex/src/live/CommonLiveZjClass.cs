@@ -1,5 +1,6 @@
 using EO.WebBrowser;
 using Newtonsoft.Json.Linq;
+using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -54,8 +55,8 @@ namespace FenneNex.live
                           + commonLiveClass.appConfig.ZjysMcuHost + "\", \""
                           + commonLiveClass.zijingRoomId + "\", \""
                           + commonLiveClass.hostPin + "\", \""
-                          + commonLiveClass.guestPin + "\", \""
-                          + commonLiveClass.selfNickName + "\","
+                          + commonLiveClass.guestPin + "\", "
+                          + JsonConvert.ToString(commonLiveClass.selfNickName) + ","
                           + commonLiveClass.selfUserId + ","
                           + commonLiveClass.reloadFlag + ",\""
                           + commonLiveClass.currentRtmpName + "\","
@@ -71,8 +72,8 @@ namespace FenneNex.live
                             + commonLiveClass.appConfig.ZjysMcuHost + "\", \""
                             + commonLiveClass.zijingRoomId + "\", \""
                             + commonLiveClass.hostPin + "\", \""
-                            + commonLiveClass.guestPin + "\", \""
-                            + commonLiveClass.selfNickName + "\","
+                            + commonLiveClass.guestPin + "\", "
+                            + JsonConvert.ToString(commonLiveClass.selfNickName) + ","
                             + commonLiveClass.selfUserId + ","
                             + commonLiveClass.reloadFlag + ",\""
                             + commonLiveClass.currentRtmpName + "\","
@@ -84,8 +85,8 @@ namespace FenneNex.live
                             + commonLiveClass.appConfig.ZjysMcuHost + "\", \""
                             + commonLiveClass.zijingRoomId + "\", \""
                             + commonLiveClass.hostPin + "\", \""
-                            + commonLiveClass.guestPin + "\", \""
-                            + commonLiveClass.selfNickName + "\","
+                            + commonLiveClass.guestPin + "\", "
+                            + JsonConvert.ToString(commonLiveClass.selfNickName) + ","
                             + commonLiveClass.selfUserId + ","
                             + commonLiveClass.reloadFlag + ",\""
                             + commonLiveClass.currentRtmpName + "\","
@@ -129,8 +130,8 @@ namespace FenneNex.live
                         + commonLiveClass.appConfig.ZjysMcuHost + "\", \""
                         + commonLiveClass.zijingRoomId + "\", \""
                         + commonLiveClass.hostPin + "\", \""
-                        + commonLiveClass.guestPin + "\", \""
-                        + commonLiveClass.selfNickName + "\","
+                        + commonLiveClass.guestPin + "\", "
+                        + JsonConvert.ToString(commonLiveClass.selfNickName) + ","
                         + commonLiveClass.selfUserId + ","
                         + commonLiveClass.reloadFlag + ",\""
                         + commonLiveClass.currentRtmpName + "\","
@@ -147,8 +148,8 @@ namespace FenneNex.live
                         + commonLiveClass.appConfig.ZjysMcuHost + "\", \""
                         + commonLiveClass.zijingRoomId + "\", \""
                         + commonLiveClass.hostPin + "\", \""
-                        + commonLiveClass.guestPin + "\", \""
-                        + commonLiveClass.selfNickName + "\","
+                        + commonLiveClass.guestPin + "\", "
+                        + JsonConvert.ToString(commonLiveClass.selfNickName) + ","
                         + commonLiveClass.selfUserId + ","
                         + commonLiveClass.reloadFlag + ",\""
                         + commonLiveClass.currentRtmpName + "\","

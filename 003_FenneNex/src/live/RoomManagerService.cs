@@ -427,7 +427,7 @@ namespace FenneNex.live
        }
 
        /// <summary>
-       /// Handlers for the report failures. exceptService is checked for null, unlike onLoginError.
+       /// Handlers for the report failures. exceptService is checked for null, as in onLoginError.
        /// </summary>
        void onReportRoomMemidError()
        {
@@ -492,8 +492,12 @@ namespace FenneNex.live
        public abstract void onLoginSuccess(string userSig,string imUserSig,string token);
        void onLoginError()
        {
-           // This has no null check on exceptService, unlike the other error handlers.
-           liveClass.exceptService.process("BussinessLogin");
+           // exceptService is null for the web conference (serviceType 0), so it is checked as in
+           // the other error handlers.
+           if (liveClass.exceptService != null)
+           {
+               liveClass.exceptService.process("BussinessLogin");
+           }
           
 
            LogUtil.LogOut("登录失败BussinessLogin！");
@@ -508,8 +512,8 @@ namespace FenneNex.live
         * */
        public long getClassStartTime()
        {
-           // The room query runs on a task, and the method returns 0 straight away. Callers that
-           // assign its result set firstStartClassTime to 0, and the task overwrites it later.
+           // The room query runs on a task that sets firstStartClassTime, and the method returns 0
+           // straight away, so callers do not assign its result.
            Task taskApply = new Task(() =>
            {
                //查询房间
@@ -658,9 +662,9 @@ namespace FenneNex.live
             //设置讲师上课时间
             if (liveClass.roleType == RoleType.largeTeacher | liveClass.roleType == RoleType.smallTeacher | liveClass.roleType == RoleType.otoTeacher)
             {
-                // getClassStartTime returns 0 right away, so this resets the start time until the
-                // async query fills it in.
-                liveClass.firstStartClassTime = liveClass.roomManagerService.getClassStartTime();
+                // getClassStartTime returns 0 right away and its query sets the start time itself,
+                // so the result is not assigned over a time the query may already have set.
+                liveClass.roomManagerService.getClassStartTime();
               
             }
 

@@ -109,7 +109,7 @@ namespace FenneNex.live
 
                 if (liveClass.roleType == RoleType.largeTeacher || liveClass.roleType == RoleType.smallTeacher || liveClass.roleType == RoleType.otoTeacher)
                 {
-                    liveClass.firstStartClassTime = liveClass.roomManagerService.getClassStartTime();
+                    liveClass.roomManagerService.getClassStartTime();
                 }
                 else
                 {
@@ -195,7 +195,7 @@ namespace FenneNex.live
                     {
                         //在拉流前，老师调用数据服务器上课，获取正确的上课时间！！
 
-                        liveClass.firstStartClassTime = liveClass.roomManagerService.getClassStartTime();
+                        liveClass.roomManagerService.getClassStartTime();
                     }else{
                         EOBrowser.wrapEvalScript(liveClass.baseWebControl.WebView, "window.missLogin()");
 

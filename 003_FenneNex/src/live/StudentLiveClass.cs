@@ -133,11 +133,11 @@ namespace FenneNex.live
                             {
                                 LogUtil.LogOut("ZJLoadInitComplete initConfig ");
 
-                                EOBrowser.wrapEvalScript(baseWebControl.WebView, "window.initService(\"" + appConfig.ZjysMcuHost + "\", \"" + zijingRoomId + "\", \"" + hostPin + "\", \"" + guestPin + "\", \"" + selfNickName + "\"," + selfUserId + "," + this.reloadFlag + ",\""+this.currentRtmpName+"\"," + this.definition + ")");
+                                EOBrowser.wrapEvalScript(baseWebControl.WebView, "window.initService(\"" + appConfig.ZjysMcuHost + "\", \"" + zijingRoomId + "\", \"" + hostPin + "\", \"" + guestPin + "\", " + JsonConvert.ToString(selfNickName) + "," + selfUserId + "," + this.reloadFlag + ",\""+this.currentRtmpName+"\"," + this.definition + ")");
                                 if (auxVdWebControl != null &&  roleType == RoleType.otoStudent)
                                 {
                                     LogUtil.LogOut(" auxVdWebControl ZJLoadInitComplete initConfig ");
-                                    EOBrowser.wrapEvalScript(auxVdWebControl.WebView, "window.initService(\"" + appConfig.ZjysMcuHost + "\", \"" + zijingRoomId + "\", \"" + hostPin + "\", \"" + guestPin + "\", \"" + selfNickName + "\"," + selfUserId + "," + this.reloadFlag + ",\"" + this.currentRtmpName + "\"," + this.definition + ")");
+                                    EOBrowser.wrapEvalScript(auxVdWebControl.WebView, "window.initService(\"" + appConfig.ZjysMcuHost + "\", \"" + zijingRoomId + "\", \"" + hostPin + "\", \"" + guestPin + "\", " + JsonConvert.ToString(selfNickName) + "," + selfUserId + "," + this.reloadFlag + ",\"" + this.currentRtmpName + "\"," + this.definition + ")");
                                 }
 
                                 if (classStartCheckTimer.Interval == 20000)

@@ -151,9 +151,9 @@ namespace FenneNex.live.liveClass
                         JObject retObj = JObject.Parse(res.Content);
 
                         int status = (int)retObj["status"];
-                        liveClass.iLiveSendMsg("lessonSummury", "", msg);//新增课堂总结也发送本地消息
                         if (status == 0)
                         {
+                            liveClass.iLiveSendMsg("lessonSummury", "", msg);//新增课堂总结也发送本地消息
                             EOResponse res1 = liveClass.eoBrowser.Get(url);
                             if (res1.Status == 200)
                             {

@@ -16,6 +16,11 @@ namespace FenneNex.live.liveClassService
         LiveClass liveClass;
         string serverUrl = "";
         int lockAllGet = 0;
+        // rosterLock guards nickNameList, nickNameUserDic and userIdList while a reload clears and
+        // refills them; signLock guards the four sign lists and signnickNameUserDic. Both are taken
+        // on the UI thread and on background tasks.
+        object rosterLock = new object();
+        object signLock = new object();
         public Dictionary<string, string> signnickNameUserDic = new Dictionary<string, string>();
         List<int> signStatusList = new List<int>();
         List<int> signOnlineList = new List<int>();
@@ -298,6 +303,8 @@ namespace FenneNex.live.liveClassService
             if (this.liveClass.schoolLiveFlag == 1)
             {
                 this.liveClass.nickNameList.Clear();
+                this.liveClass.nickNameUserDic.Clear();
+                this.liveClass.userIdList.Clear();
                 JArray jo = this.liveClass.eoBrowser.GetAsJsonArray(this.liveClass.appConfig.EduSchoolLiveUrl + "/schoollive/classtime/search/studentlist?classtimeId=" + this.liveClass.classTimeId);
 
                 bool ISDOUBLE = false;
@@ -305,8 +312,9 @@ namespace FenneNex.live.liveClassService
                 {
                     string name_ = (string)j["name"];
                     long student_ = (long)j["studentId"];
-                    // A student id already in the dictionary is skipped. Repeated calls therefore
-                    // do not duplicate roster entries, even though nickNameList was cleared.
+                    // A student id already in the dictionary is skipped, so a student listed twice
+                    // is added once. All three collections were cleared above, so a repeated call
+                    // rebuilds them together and they stay aligned.
                     if (this.liveClass.nickNameUserDic.ContainsKey(student_ + ""))
                     {
 
@@ -384,6 +392,8 @@ namespace FenneNex.live.liveClassService
                 if (this.liveClass.roleType == RoleType.largeTeacher || this.liveClass.roleType == RoleType.largeAssistant)
                 {
                     this.liveClass.nickNameList.Clear();
+                    this.liveClass.nickNameUserDic.Clear();
+                    this.liveClass.userIdList.Clear();
                     // Fetches at most 100 pages of 100 students each, which is 10000 entries, and
                     // stops at the first empty page. A non-200 page is skipped and the loop moves
                     // on to the next page.
@@ -428,12 +438,15 @@ namespace FenneNex.live.liveClassService
         /// </summary>
         public string transNickName(string userId)
         {
-            if (this.liveClass.nickNameUserDic.ContainsKey(userId))
+            lock (rosterLock)
             {
-                return this.liveClass.nickNameUserDic[userId];
+                if (this.liveClass.nickNameUserDic.ContainsKey(userId))
+                {
+                    return this.liveClass.nickNameUserDic[userId];
+                }
+                else
+                    return userId;
             }
-            else
-                return userId;
         }
         /// <summary>
         /// Sends the whole roster to the member page as two comma-joined strings of names and ids,
@@ -444,9 +457,12 @@ namespace FenneNex.live.liveClassService
         {
             List<string> aList = new List<string>();
             List<string> sList = new List<string>();
-            foreach (string str in this.liveClass.userIdList)
+            lock (rosterLock)
             {
-                sList.Add(str);
+                foreach (string str in this.liveClass.userIdList)
+                {
+                    sList.Add(str);
+                }
             }
 
             for (int i = 0; i < sList.Count; i++)
@@ -471,7 +487,8 @@ namespace FenneNex.live.liveClassService
             if (this.liveClass.memberWindow.Visibility == System.Windows.Visibility.Visible)
             {
                 // A full roster reload sets lockAllGet to 1 while it runs. This refresh is skipped
-                // during that time because the roster collections are being cleared and rebuilt.
+                // during that time because the roster collections are being cleared and rebuilt. A
+                // reload that starts just after this check waits on rosterLock for the copy below.
                 if (lockAllGet == 1)
                     return;
                 List<string> avtiveNickNameList = new List<string>();
@@ -480,9 +497,12 @@ namespace FenneNex.live.liveClassService
                 List<string> offUserIdList = new List<string>();
                 // Every roster id starts out as offline. Ids are removed from this list as they
                 // are found online, so what remains is the offline set.
-                foreach (string str in this.liveClass.userIdList)
+                lock (rosterLock)
                 {
-                    offUserIdList.Add(str);
+                    foreach (string str in this.liveClass.userIdList)
+                    {
+                        offUserIdList.Add(str);
+                    }
                 }
 
                 Task tsk2 = new Task(() =>
@@ -587,38 +607,41 @@ namespace FenneNex.live.liveClassService
                     }
                     else
                     {
-                        this.liveClass.nickNameList.Clear();
-                        this.liveClass.nickNameUserDic.Clear();
-                        this.liveClass.userIdList.Clear();
-                        for (int j = 0; j < 100; j++)
+                        lock (rosterLock)
                         {
-                            int page_ = j;
-                            EOResponse r = this.liveClass.eoBrowser.Get(this.liveClass.appConfig.ZbxsUrl + "/wxs/" + this.liveClass.schoolId + "/live/allstudents?livecourseid=" + this.liveClass.courseId + "&pagenum=" + page_ + "&pagesize=100");
-                            if (r.Status == 200)
+                            this.liveClass.nickNameList.Clear();
+                            this.liveClass.nickNameUserDic.Clear();
+                            this.liveClass.userIdList.Clear();
+                            for (int j = 0; j < 100; j++)
                             {
-                                JObject jo = Newtonsoft.Json.Linq.JObject.Parse(r.Content);
-                                IList<JToken> jAry = (IList<JToken>)jo["content"];
-                                if (jAry.Count == 0)
+                                int page_ = j;
+                                EOResponse r = this.liveClass.eoBrowser.Get(this.liveClass.appConfig.ZbxsUrl + "/wxs/" + this.liveClass.schoolId + "/live/allstudents?livecourseid=" + this.liveClass.courseId + "&pagenum=" + page_ + "&pagesize=100");
+                                if (r.Status == 200)
                                 {
-                                    break;
-                                }
-                                for (int i = 0; i < jAry.Count; i++)
-                                {
-                                    string name_ = (string)jAry[i]["name"];
-                                    long student_ = (long)jAry[i]["userId"];
-                                    if (this.liveClass.nickNameUserDic.ContainsKey(student_ + ""))
+                                    JObject jo = Newtonsoft.Json.Linq.JObject.Parse(r.Content);
+                                    IList<JToken> jAry = (IList<JToken>)jo["content"];
+                                    if (jAry.Count == 0)
                                     {
+                                        break;
+                                    }
+                                    for (int i = 0; i < jAry.Count; i++)
+                                    {
+                                        string name_ = (string)jAry[i]["name"];
+                                        long student_ = (long)jAry[i]["userId"];
+                                        if (this.liveClass.nickNameUserDic.ContainsKey(student_ + ""))
+                                        {
 
-                                    }
-                                    else
-                                    {
-                                        this.liveClass.nickNameList.Add(name_);
-                                        this.liveClass.nickNameUserDic.Add(student_ + "", name_);
-                                        this.liveClass.userIdList.Add(student_ + "");
+                                        }
+                                        else
+                                        {
+                                            this.liveClass.nickNameList.Add(name_);
+                                            this.liveClass.nickNameUserDic.Add(student_ + "", name_);
+                                            this.liveClass.userIdList.Add(student_ + "");
+                                        }
                                     }
                                 }
+
                             }
-
                         }
                     }
 
@@ -636,123 +659,127 @@ namespace FenneNex.live.liveClassService
         {
             if (this.liveClass.signWindow.Visibility == System.Windows.Visibility.Visible)
             {
-                // The new lists are assigned before the task starts. studentSigned and timeoutSign
-                // therefore work on these lists while they are still filling.
-                signStatusList = new List<int>();
-                signOnlineList = new List<int>();
-                signNickNameList = new List<string>();
-                signUserIdList = new List<string>();
-
                 Task tsk2 = new Task(() =>
                 {
+                    string sa_, ss_, os_;
+                    // The new lists are assigned and filled under signLock, so studentSigned,
+                    // timeoutSign, clearSignDic and another refresh never work on lists that are
+                    // still filling. The page is called after the lock is released.
+                    lock (signLock)
+                    {
+                        signStatusList = new List<int>();
+                        signOnlineList = new List<int>();
+                        signNickNameList = new List<string>();
+                        signUserIdList = new List<string>();
 
-                    if (this.liveClass.schoolLiveFlag == 1)
-                    {
-                        for (int i = 0; i < this.liveClass.nickNameList.Count; i++)
+                        if (this.liveClass.schoolLiveFlag == 1)
                         {
-                            string nickName_ = this.liveClass.nickNameList[i];
-                            // This relies on nickNameList and userIdList having the same length
-                            // and order.
-                            string userId_ = this.liveClass.userIdList[i];
-                            signNickNameList.Add(nickName_);
-                            signUserIdList.Add(userId_);
-                            signOnlineList.Add(0);
-                            signStatusList.Add(0);
+                            for (int i = 0; i < this.liveClass.nickNameList.Count; i++)
+                            {
+                                string nickName_ = this.liveClass.nickNameList[i];
+                                // This relies on nickNameList and userIdList having the same length
+                                // and order.
+                                string userId_ = this.liveClass.userIdList[i];
+                                signNickNameList.Add(nickName_);
+                                signUserIdList.Add(userId_);
+                                signOnlineList.Add(0);
+                                signStatusList.Add(0);
+                            }
                         }
-                    }
-                    else
-                    {
-                        for (int j = 0; j < 100; j++)
+                        else
+                        {
+                            for (int j = 0; j < 100; j++)
+                            {
+                                int page_ = j;
+                                EOResponse r = this.liveClass.eoBrowser.Get(this.liveClass.appConfig.ZbxsUrl + "/wxs/" + this.liveClass.schoolId + "/live/allstudents?livecourseid=" + this.liveClass.courseId + "&pagenum=" + page_ + "&pagesize=100");
+                                if (r.Status == 200)
+                                {
+                                    JObject jo = Newtonsoft.Json.Linq.JObject.Parse(r.Content);
+                                    IList<JToken> jAry = (IList<JToken>)jo["content"];
+                                    if (jAry.Count == 0)
+                                    {
+                                        break;
+                                    }
+                                    for (int i = 0; i < jAry.Count; i++)
+                                    {
+                                        string name_ = (string)jAry[i]["name"];
+                                        long student_ = (long)jAry[i]["userId"];
+                                        // Here the sign list is taken straight from the service, with
+                                        // no duplicate check, and does not use the cached roster.
+                                        signNickNameList.Add(name_);
+                                        signUserIdList.Add(student_ + "");
+                                        signOnlineList.Add(0);
+                                        signStatusList.Add(0);
+                                    }
+                                }
+
+                            }
+                        }
+                        for (int j = 0; j < 200; j++)
                         {
                             int page_ = j;
-                            EOResponse r = this.liveClass.eoBrowser.Get(this.liveClass.appConfig.ZbxsUrl + "/wxs/" + this.liveClass.schoolId + "/live/allstudents?livecourseid=" + this.liveClass.courseId + "&pagenum=" + page_ + "&pagesize=100");
+                            EOResponse r = this.liveClass.eoBrowser.Get(this.serverUrl + "/mstliveclassroom/room/member/" + this.liveClass.currentRoomNum + "?pageNum=" + page_ + "&pageSize=50");
                             if (r.Status == 200)
                             {
-                                JObject jo = Newtonsoft.Json.Linq.JObject.Parse(r.Content);
-                                IList<JToken> jAry = (IList<JToken>)jo["content"];
-                                if (jAry.Count == 0)
+                                if (r.Content != "[]")
                                 {
-                                    break;
-                                }
-                                for (int i = 0; i < jAry.Count; i++)
-                                {
-                                    string name_ = (string)jAry[i]["name"];
-                                    long student_ = (long)jAry[i]["userId"];
-                                    // Here the sign list is taken straight from the service, with
-                                    // no duplicate check, and does not use the cached roster.
-                                    signNickNameList.Add(name_);
-                                    signUserIdList.Add(student_ + "");
-                                    signOnlineList.Add(0);
-                                    signStatusList.Add(0);
-                                }
-                            }
-
-                        }
-                    }
-                    for (int j = 0; j < 200; j++)
-                    {
-                        int page_ = j;
-                        EOResponse r = this.liveClass.eoBrowser.Get(this.serverUrl + "/mstliveclassroom/room/member/" + this.liveClass.currentRoomNum + "?pageNum=" + page_ + "&pageSize=50");
-                        if (r.Status == 200)
-                        {
-                            if (r.Content != "[]")
-                            {
-                                JArray jAry = Newtonsoft.Json.Linq.JArray.Parse(r.Content);
-                                if (jAry.Count == 0)
-                                    break;
-                                for (int i = 0; i < jAry.Count; i++)
-                                {
-                                    long userId = (long)jAry[i]["userId"];
-                                    string userId_ = userId + "";
-                                    int role = (int)jAry[i]["role"];
-                                    string status_ = (string)jAry[i]["status"];
-
-                                    if (role != 1 && status_ == "Online")
+                                    JArray jAry = Newtonsoft.Json.Linq.JArray.Parse(r.Content);
+                                    if (jAry.Count == 0)
+                                        break;
+                                    for (int i = 0; i < jAry.Count; i++)
                                     {
-                                        if (this.liveClass.roomAssistantUserId != userId_)
+                                        long userId = (long)jAry[i]["userId"];
+                                        string userId_ = userId + "";
+                                        int role = (int)jAry[i]["role"];
+                                        string status_ = (string)jAry[i]["status"];
+
+                                        if (role != 1 && status_ == "Online")
                                         {
-                                            // Every matching index is marked, so a user listed
-                                            // twice has both copies shown as online.
-                                            for (int ij = 0; ij < signUserIdList.Count; ij++)
+                                            if (this.liveClass.roomAssistantUserId != userId_)
                                             {
-                                                if (signUserIdList[ij] == userId_)
+                                                // Every matching index is marked, so a user listed
+                                                // twice has both copies shown as online.
+                                                for (int ij = 0; ij < signUserIdList.Count; ij++)
                                                 {
-                                                    signOnlineList[ij] = 1;
+                                                    if (signUserIdList[ij] == userId_)
+                                                    {
+                                                        signOnlineList[ij] = 1;
+                                                    }
                                                 }
                                             }
                                         }
+
                                     }
 
                                 }
-
+                                else
+                                {
+                                    break;
+                                }
                             }
-                            else
+
+                        }
+
+
+                        // Statuses restored from the sign dictionary override the default 0. This
+                        // keeps records read from today's file or made earlier in this session.
+                        for (int i = 0; i < signUserIdList.Count; i++)
+                        {
+                            if (signnickNameUserDic.ContainsKey(signUserIdList[i]) && signnickNameUserDic[signUserIdList[i]] == "Signed")
                             {
-                                break;
+
+                                signStatusList[i] = 1;
+                            }
+                            if (signnickNameUserDic.ContainsKey(signUserIdList[i]) && signnickNameUserDic[signUserIdList[i]] == "unSigned")
+                            {
+                                signStatusList[i] = 2;
                             }
                         }
 
+                        sa_ = string.Join(",", signNickNameList.ToArray());
+                        ss_ = string.Join(",", signOnlineList.ToArray());
+                        os_ = string.Join(",", signStatusList.ToArray());
                     }
-
-
-                    // Statuses restored from the sign dictionary override the default 0. This
-                    // keeps records read from today's file or made earlier in this session.
-                    for (int i = 0; i < signUserIdList.Count; i++)
-                    {
-                        if (signnickNameUserDic.ContainsKey(signUserIdList[i]) && signnickNameUserDic[signUserIdList[i]] == "Signed")
-                        {
-
-                            signStatusList[i] = 1;
-                        }
-                        if (signnickNameUserDic.ContainsKey(signUserIdList[i]) && signnickNameUserDic[signUserIdList[i]] == "unSigned")
-                        {
-                            signStatusList[i] = 2;
-                        }
-                    }
-
-                    string sa_ = string.Join(",", signNickNameList.ToArray());
-                    string ss_ = string.Join(",", signOnlineList.ToArray());
-                    string os_ = string.Join(",", signStatusList.ToArray());
                     // All three values go in as comma-joined strings in the same index order. For
                     // example, names "A,B", online "1,0" and status "1,0".
                     EOBrowser.wrapEvalScript(this.liveClass.signWindow.webViewOuter, "window.initMemberOnline(" + JsonConvert.ToString(sa_) + "," + JsonConvert.ToString(ss_) + "," + JsonConvert.ToString(os_) + ")");
@@ -767,27 +794,30 @@ namespace FenneNex.live.liveClassService
         /// </summary>
         public void studentSigned(string userId)
         {
-            signnickNameUserDic.Add(userId + "", "Signed");
-            bool kk = false;
-            for (int i = 0; i < signUserIdList.Count; i++)
+            lock (signLock)
             {
-                if (signUserIdList[i] == userId)
+                signnickNameUserDic.Add(userId + "", "Signed");
+                bool kk = false;
+                for (int i = 0; i < signUserIdList.Count; i++)
                 {
-                    signStatusList[i] = 1;
-                    kk = true;
+                    if (signUserIdList[i] == userId)
+                    {
+                        signStatusList[i] = 1;
+                        kk = true;
+                    }
                 }
-            }
-            // If the user is not on the current sign list, the whole list is reloaded, and the
-            // dictionary entry then marks the user as signed. Otherwise only the status string is
-            // pushed to the page.
-            if (!kk)
-            {
-                updateSignList();
-            }
-            else
-            {
-                string os_ = string.Join(",", signStatusList.ToArray());
-                EOBrowser.wrapEvalScript(this.liveClass.signWindow.webViewOuter, "window.updateMemberOnline(\"" + os_ + "\")");
+                // If the user is not on the current sign list, the whole list is reloaded, and the
+                // dictionary entry then marks the user as signed. Otherwise only the status string is
+                // pushed to the page.
+                if (!kk)
+                {
+                    updateSignList();
+                }
+                else
+                {
+                    string os_ = string.Join(",", signStatusList.ToArray());
+                    EOBrowser.wrapEvalScript(this.liveClass.signWindow.webViewOuter, "window.updateMemberOnline(\"" + os_ + "\")");
+                }
             }
         }
         /// <summary>
@@ -796,19 +826,23 @@ namespace FenneNex.live.liveClassService
         /// </summary>
         public void timeoutSign()
         {
-            for (int i = 0; i < signUserIdList.Count; i++)
+            lock (signLock)
             {
-                if (signStatusList[i] == 0)
+                for (int i = 0; i < signUserIdList.Count; i++)
                 {
-                    signStatusList[i] = 2;
-                    // Add throws if this id already has an entry in the dictionary.
-                    signnickNameUserDic.Add(signUserIdList[i] + "", "unSigned");
-                }
+                    if (signStatusList[i] == 0)
+                    {
+                        signStatusList[i] = 2;
+                        // A user listed twice is pending at both indexes, so the entry is set, not
+                        // added, and the second index writes the same value again.
+                        signnickNameUserDic[signUserIdList[i] + ""] = "unSigned";
+                    }
 
+                }
+                string os_ = string.Join(",", signStatusList.ToArray());
+                EOBrowser.wrapEvalScript(this.liveClass.signWindow.webViewOuter, "window.updateMemberOnline(\"" + os_ + "\")");
+                saveSignRecord();
             }
-            string os_ = string.Join(",", signStatusList.ToArray());
-            EOBrowser.wrapEvalScript(this.liveClass.signWindow.webViewOuter, "window.updateMemberOnline(\"" + os_ + "\")");
-            saveSignRecord();
         }
         /// <summary>
         /// Resets all statuses to pending and forgets all sign entries so that a new roll call can
@@ -816,11 +850,14 @@ namespace FenneNex.live.liveClassService
         /// </summary>
         public void clearSignDic()
         {
-            for (int i = 0; i < signStatusList.Count; i++)
+            lock (signLock)
             {
-                signStatusList[i] = 0;
+                for (int i = 0; i < signStatusList.Count; i++)
+                {
+                    signStatusList[i] = 0;
+                }
+                signnickNameUserDic.Clear();
             }
-            signnickNameUserDic.Clear();
         }
         /// <summary>
         /// Writes the whole sign dictionary as a JSON object of user id to "Signed" or "unSigned".
