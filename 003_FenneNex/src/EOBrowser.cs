@@ -513,7 +513,7 @@ namespace FenneNex
             EO.WebBrowser.Runtime.SetDefaultBrowserOptions(new EO.WebEngine.BrowserOptions
             {
                 AllowJavaScriptCloseWindow = true,
-                EnableWebSecurity = false,
+                EnableWebSecurity = true,
                 AllowPlugins = true
             });
             EO.WebBrowser.Runtime.AutoScanCommonPlugins = true;

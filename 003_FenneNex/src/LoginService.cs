@@ -165,6 +165,12 @@ namespace FenneNex
                             {
                                 //查该老师是否是学校老师
                                 JObject jorgUserInfo = _eoBrowser.GetAsJson(_appConfig.YhptUrl + "/yhdh-pt/usernavigation/" + userInfo["userId"]);
+                                if (jorgUserInfo == null)
+                                {
+                                    _loginModel.ErrorMessage2 = "服务器出现问题, 请稍后重试";
+                                    Application.Current.Dispatcher.Invoke(onError);
+                                    return;
+                                }
                                 IList<JToken> lTemp = (IList<JToken>)jorgUserInfo["identities"];
                                 String teacherIds = "?";
                                 for (int j = 0; j < lTemp.Count; j++)
@@ -177,6 +183,12 @@ namespace FenneNex
                                 teacherIds = teacherIds + "teacherIds=" + "0";
 
                                 JArray jlist1 = _eoBrowser.GetAsJsonArray(_appConfig.EduSchoolLiveUrl + "/schoollive/teacherrole/search/teachers/schoollist" + teacherIds);
+                                if (jlist1 == null)
+                                {
+                                    _loginModel.ErrorMessage2 = "服务器出现问题, 请稍后重试";
+                                    Application.Current.Dispatcher.Invoke(onError);
+                                    return;
+                                }
                                 IList<JToken> resultsTemp = jlist1;
                                 if (resultsTemp.Count > 0)
                                 {
@@ -244,6 +256,12 @@ namespace FenneNex
                             {
                                 //查该老师是否是学校老师
                                 JObject jorgUserInfo = _eoBrowser.GetAsJson(_appConfig.YhptUrl + "/yhdh-pt/usernavigation/" + userInfo["userId"]);
+                                if (jorgUserInfo == null)
+                                {
+                                    _loginModel.ErrorMessage2 = "服务器出现问题, 请稍后重试";
+                                    Application.Current.Dispatcher.Invoke(onError);
+                                    return;
+                                }
                                 IList<JToken> lTemp = (IList<JToken>)jorgUserInfo["identities"];
                                 String teacherIds = "?";
                                 for (int j = 0; j < lTemp.Count; j++)
@@ -256,6 +274,12 @@ namespace FenneNex
                                 teacherIds = teacherIds + "teacherIds=" + "0";
 
                                 JArray jlist1 = _eoBrowser.GetAsJsonArray(_appConfig.EduSchoolLiveUrl + "/schoollive/teacherrole/search/teachers/schoollist" + teacherIds);
+                                if (jlist1 == null)
+                                {
+                                    _loginModel.ErrorMessage2 = "服务器出现问题, 请稍后重试";
+                                    Application.Current.Dispatcher.Invoke(onError);
+                                    return;
+                                }
                                 IList<JToken> resultsTemp = jlist1;
                                 if (resultsTemp.Count > 0)
                                 {
@@ -436,6 +460,7 @@ namespace FenneNex
             {
                 FenneNex.main.VstoStarter.destroy();
             }
+            base.OnClosed(e);
         }
 
         private void Grid_MouseMove(object sender, System.Windows.Input.MouseEventArgs e)

@@ -569,6 +569,7 @@ namespace FenneNex
             // Releases live class and plugin resources when the window closes.
             LiveClass.release();
             VstoStarter.destroy();
+            base.OnClosed(e);
         } 
          
     }

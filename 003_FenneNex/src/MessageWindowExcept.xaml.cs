@@ -26,7 +26,7 @@ namespace FenneNex
         {
 
             if (e.LeftButton == MouseButtonState.Pressed)
-                Application.Current.MainWindow.DragMove();
+                this.DragMove();
         }
 
         private void frame_MouseDoubleClick(object sender, MouseButtonEventArgs e)

@@ -42,6 +42,12 @@ namespace FenneNex
             }
         }
 
+        protected override void OnClosed(EventArgs e)
+        {
+            timeoutCloseTimer.Stop();
+            base.OnClosed(e);
+        }
+
         private void ResizeWindow()
         {
 
@@ -51,7 +57,7 @@ namespace FenneNex
         {
 
             if (e.LeftButton == MouseButtonState.Pressed)
-                Application.Current.MainWindow.DragMove();
+                this.DragMove();
         }
 
         private void frame_MouseDoubleClick(object sender, MouseButtonEventArgs e)
