@@ -376,13 +376,13 @@ namespace FenneNex
         }
 
         /*
-         * 保存用户名及密码
+         * 保存用户名及密码; the password is protected for the current Windows user
          */
         private void SaveUserInfo()
         {
             Dictionary<string, object> dic = new Dictionary<string, object>();
             dic.Add("username", _loginModel.UserName);
-            dic.Add("password", _loginModel.Password);
+            dic.Add("password", Convert.ToBase64String(ProtectedData.Protect(Encoding.UTF8.GetBytes(_loginModel.Password), null, DataProtectionScope.CurrentUser)));
             dic.Add("isIxretorYonghu", _loginModel.IxretorYonghu);
             dic.Add("isSyberioYonghu", _loginModel.SyberioYonghu);
             string content = JsonConvert.SerializeObject(dic);

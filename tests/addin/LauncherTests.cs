@@ -1,6 +1,8 @@
 using System;
 using System.IO;
 using System.Net.Sockets;
+using System.Security.Cryptography;
+using System.Text;
 using System.Threading;
 using EO.WebBrowser;
 using FenneNex.main;
@@ -29,7 +31,7 @@ namespace Tests.addin
         static void SaveUser(string password)
         {
             File.WriteAllText(Path.GetTempPath() + "MstLiveTeacherUser.json",
-                "{\"username\":\"wanglaoshi\",\"password\":\"" + password + "\",\"isIxretorYonghu\":false,\"isSyberioYonghu\":false}");
+                "{\"username\":\"wanglaoshi\",\"password\":\"" + Convert.ToBase64String(ProtectedData.Protect(Encoding.UTF8.GetBytes(password), null, DataProtectionScope.CurrentUser)) + "\",\"isIxretorYonghu\":false,\"isSyberioYonghu\":false}");
         }
 
         static void WaitFor(Func<bool> done)

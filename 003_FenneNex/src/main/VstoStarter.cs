@@ -6,6 +6,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
+using System.Security.Cryptography;
 using System.Text;
 using System.Threading;
 
@@ -90,7 +91,7 @@ namespace FenneNex.main
             JObject user = JObject.Parse(File.ReadAllText(userInfoFile, Encoding.UTF8));
             JObject udpInfo = new JObject();
             udpInfo.Add("username", (string)user["username"]);
-            udpInfo.Add("password", (string)user["password"]);
+            udpInfo.Add("password", Encoding.UTF8.GetString(ProtectedData.Unprotect(Convert.FromBase64String((string)user["password"]), null, DataProtectionScope.CurrentUser)));
             udpInfo.Add("isIxretorYonghu", (string)user["isIxretorYonghu"]);
             udpInfo.Add("isSyberioYonghu", (string)user["isSyberioYonghu"]);
             udpInfo.Add("uploadFileUrl", TkstglUrl);
