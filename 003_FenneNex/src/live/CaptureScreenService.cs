@@ -186,13 +186,19 @@ namespace FenneNex.live
 
 
                 }
+                else
+                {
+                    // No dispatcher to capture on: nothing runs exec, so mutex is cleared here.
+                    mutex = false;
+                }
               
 
             }
             else
             {
 
-                
+                // Only type 1 is captured; mutex is cleared so that a later type 1 is sent again.
+                mutex = false;
             }
            
             
@@ -206,7 +212,7 @@ namespace FenneNex.live
         {
             System.Drawing.Bitmap map = null;
             System.Drawing.Graphics g = null;
-            System.Drawing.Point p = liveClass.webMainControl.PointToScreen(liveClass.webMainControl.Location);
+            System.Drawing.Point p = liveClass.webMainControl.PointToScreen(new System.Drawing.Point(0, 0));
 
             map = new System.Drawing.Bitmap(liveClass.webMainControl.Width, liveClass.webMainControl.Height);
             g = System.Drawing.Graphics.FromImage(map);
@@ -227,6 +233,8 @@ namespace FenneNex.live
                 // A failed screen copy slows the timer to 1 s and releases mutex so that later
                 // ticks can retry.
                 sentImgTimer.Interval = 1000.0;
+                g.Dispose();
+                map.Dispose();
                 mutex = false;
                 return;
             }
@@ -243,6 +251,8 @@ namespace FenneNex.live
 
             System.IO.MemoryStream memoryStream = new MemoryStream();
             map.Save(memoryStream, myImageCodecInfo, myEncoderParameters);
+            g.Dispose();
+            map.Dispose();
             memoryStream.Seek(0, SeekOrigin.Begin);
             byte[] imgBytes = new byte[memoryStream.Length];
             memoryStream.Read(imgBytes, 0, imgBytes.Length);

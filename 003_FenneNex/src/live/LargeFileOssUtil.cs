@@ -64,12 +64,15 @@ namespace FenneNex.live
         {
             System.Timers.Timer processTimer = new System.Timers.Timer(1000);
 
+            // A new upload stops the previous one's timer and silences the previous upload.
+            restore();
             processTimerPre = processTimer;
             processTimer.Elapsed += new ElapsedEventHandler(processTimerFunc);
             processTimer.AutoReset = true;
             //句柄赋值
             secCnt = 0;
             webviewEx = webview;
+            webviewG = webview;
             fileSizeEx = fileSize;
 
             try
@@ -79,7 +82,7 @@ namespace FenneNex.live
                 EOResponse response = eoBrowser.Get(System.Configuration.ConfigurationManager.AppSettings["DpMstUrl"] + "/vod/sts?fileName=" + fileName);
                 JObject config = JObject.Parse(response.Content);
                 string bucketName = (string)config["bucketName"];
-                string endpoint = "http://oss-" + (string)config["endpointName"] + ".aliyuncs.com";
+                string endpoint = "https://oss-" + (string)config["endpointName"] + ".aliyuncs.com";
                 string accessKeyId = (string)config["stsTokenDTO"]["accessKeyId"];
                 string accessKeySecret = (string)config["stsTokenDTO"]["accessKeySecret"];
                 string token = (string)config["stsTokenDTO"]["securityToken"];
@@ -88,6 +91,8 @@ namespace FenneNex.live
                 // so restore() or a later upload silences this one.
                 seqId = token;
                 String localToken = token;
+                // Enabled before the upload starts, so that a quick upload's end stops it for good.
+                processTimer.Enabled = true;
                 new Task(() =>
                 {
                     try
@@ -144,8 +149,13 @@ namespace FenneNex.live
             catch (System.Exception ex)
             {
                 LogUtil.LogOut("Ex with error info: {0}", ex.Message);
+
+                // No upload grant: the page is told the upload failed and no progress is shown.
+                String jsTxt = @"window.closeUploadLargeFile(""""" + ");";
+                EOBrowser.wrapEvalScript(webview, jsTxt);
+                jsTxt = @"window.clientFailToast();";
+                EOBrowser.wrapEvalScript(webview, jsTxt);
             }
-            processTimer.Enabled = true;
             // Always returns null. The key reaches the page only through closeUploadLargeFile.
             return null;
         }

@@ -413,7 +413,7 @@ namespace FenneNex.live
                     if (currentType == 2 || currentType == 3 || currentType == 4)
                     { 
                     }
-                    if (retryCnt == 10)
+                    if (retryCnt >= 10)
                     {
                         mixStreamStartTimer.Enabled = false;
                         retryCnt = 0;

@@ -70,8 +70,8 @@ namespace FenneNex.live
         /// </summary>
         public static void PutObject(string key, Stream stream)
         {
-            // Failures are only logged, so callers cannot tell a failed upload from a successful
-            // one.
+            // Failures are logged and thrown on, so callers can tell a failed upload from a
+            // successful one.
             try
             {
                 client.PutObject(bucketName, key, stream);
@@ -83,10 +83,12 @@ namespace FenneNex.live
             {
                 LogUtil.LogOut("Failed with error code: {0}; Error info: {1}. \nRequestID:{2}\tHostID:{3}",
                     ex.ErrorCode, ex.Message, ex.RequestId, ex.HostId);
+                throw;
             }
             catch (System.Exception ex)
             {
                 LogUtil.LogOut("Failed with error info: {0}", ex.Message);
+                throw;
             }
         }
 
@@ -103,10 +105,12 @@ namespace FenneNex.live
             {
                 LogUtil.LogOut("Failed with error code: {0}; Error info: {1}. \nRequestID:{2}\tHostID:{3}",
                     ex.ErrorCode, ex.Message, ex.RequestId, ex.HostId);
+                throw;
             }
             catch (System.Exception ex)
             {
                 LogUtil.LogOut("Failed with error info: {0}", ex.Message);
+                throw;
             }
         }
         /// <summary>

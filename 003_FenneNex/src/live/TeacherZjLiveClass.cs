@@ -221,8 +221,10 @@ namespace FenneNex.live
 
                 System.Drawing.Bitmap map = new System.Drawing.Bitmap(baseLiveClass.webMainControl.Width, baseLiveClass.webMainControl.Height);
                 System.Drawing.Graphics g = System.Drawing.Graphics.FromImage(map);
-                System.Drawing.Point p = baseLiveClass.webMainControl.PointToScreen(baseLiveClass.webMainControl.Location);
+                System.Drawing.Point p = baseLiveClass.webMainControl.PointToScreen(new System.Drawing.Point(0, 0));
                 baseLiveClass.captureScreenService.update(p);
+                g.Dispose();
+                map.Dispose();
             });
 
             baseLiveClass.baseWebControl.WebView.RegisterJSExtensionFunction("notifyRemote", (sender, e) =>
@@ -317,6 +319,20 @@ namespace FenneNex.live
                 EOBrowser.wrapEvalScript(baseLiveClass.baseWebControl.WebView, "window.switchScreenShareOn()");
                 System.Threading.Thread.Sleep(10);
                 baseLiveClass.captureScreenService.stop();
+                // For large and small class teachers, a camera view that is still visible is
+                // closed and its page reloaded before that page joins to share, so the reload
+                // does not end the share.
+                if (baseLiveClass.roleType == RoleType.largeTeacher || baseLiveClass.roleType == RoleType.smallTeacher)
+                {
+                    if (baseLiveClass.parentWindow.vdMainContent.Visibility == System.Windows.Visibility.Visible)
+                    {
+                        baseLiveClass.parentWindow.vdMainContent.Visibility = System.Windows.Visibility.Hidden;
+                        EOBrowser.wrapEvalScript(baseLiveClass.auxVdWebControl.WebView, "window.exitRoom()");
+                        System.Threading.Thread.Sleep(10);
+                        baseLiveClass.auxVdWebControl.WebView.Reload();
+                        
+                    }
+                }
                 System.Threading.Thread.Sleep(500);
 
                 // The one-to-one teacher's page is already in the room and only opens the share.
@@ -334,20 +350,6 @@ namespace FenneNex.live
                 }
                 baseLiveClass.roomManagerService.openScreen();
                 
-
-                // For large and small class teachers, a camera view that is still visible is
-                // closed and its page reloaded after the share starts.
-                if (baseLiveClass.roleType == RoleType.largeTeacher || baseLiveClass.roleType == RoleType.smallTeacher)
-                {
-                    if (baseLiveClass.parentWindow.vdMainContent.Visibility == System.Windows.Visibility.Visible)
-                    {
-                        baseLiveClass.parentWindow.vdMainContent.Visibility = System.Windows.Visibility.Hidden;
-                        EOBrowser.wrapEvalScript(baseLiveClass.auxVdWebControl.WebView, "window.exitRoom()");
-                        System.Threading.Thread.Sleep(10);
-                        baseLiveClass.auxVdWebControl.WebView.Reload();
-                        
-                    }
-                }
               
             });
            
