@@ -284,6 +284,12 @@ namespace FenneNex.live
                                 this.liveClass.iLiveSendMsg(this.liveClass.roomTeacherUserId, "SmallStudentOnline", "", "IAmOnline");
                             }
                         }
+                        // The copied frame, the encoder parameters and both streams are released
+                        // each tick.
+                        img.Dispose();
+                        myEncoderParameters.Dispose();
+                        ms.Dispose();
+                        stream.Dispose();
                     }
                 }
                 catch (Exception) {
@@ -302,23 +308,35 @@ namespace FenneNex.live
             // for that user.
             if (!updateImgTimer.mutexUpdate) {
                 updateImgTimer.mutexUpdate = true;
-                // Fetches the same key that the remote student's sendImage writes, built with that
-                // user's id.
-                System.IO.Stream stream = OssUtil.GetObject(string.Format("{0}_{1}_SmallStuent.jpg", this.liveClass.currentRoomNum, updateImgTimer.userId));
-                if (stream != null) {
-                    ThreadStart operation = null;
-                    Image img = System.Drawing.Image.FromStream(stream);
+                try {
+                    // Fetches the same key that the remote student's sendImage writes, built with
+                    // that user's id.
+                    System.IO.Stream stream = OssUtil.GetObject(string.Format("{0}_{1}_SmallStuent.jpg", this.liveClass.currentRoomNum, updateImgTimer.userId));
+                    if (stream != null) {
+                        ThreadStart operation = null;
+                        Image img;
+                        // The decoded image is copied so the fetched stream can be closed now.
+                        using (stream)
+                        using (Image fetched = System.Drawing.Image.FromStream(stream)) {
+                            img = new Bitmap(fetched);
+                        }
 
-                    if (img != null) {
-                        if (operation == null) operation = delegate {
-                            this.pictureBoxUserIdDic[updateImgTimer.userId].Image = img;
-                        };
-                        // The image is assigned asynchronously on the UI thread, so this thread
-                        // does not wait for the paint.
-                        System.Windows.Application.Current.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Normal, operation);
+                        if (img != null) {
+                            if (operation == null) operation = delegate {
+                                PictureBox pictureBox = this.pictureBoxUserIdDic[updateImgTimer.userId];
+                                Image previous = pictureBox.Image;
+                                pictureBox.Image = img;
+                                if (previous != null) previous.Dispose();
+                            };
+                            // The image is assigned asynchronously on the UI thread, so this thread
+                            // does not wait for the paint.
+                            System.Windows.Application.Current.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Normal, operation);
+                        }
                     }
                 }
-                updateImgTimer.mutexUpdate = false;
+                finally {
+                    updateImgTimer.mutexUpdate = false;
+                }
             }
         }
 

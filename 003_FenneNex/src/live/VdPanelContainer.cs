@@ -548,8 +548,9 @@ namespace FenneNex.live
             // check the status read before any change, so only one of them runs per call.
             if (status == "enable")
             {
-                openCameraBtn.Image = Image.FromFile(appFilePath + "//view//image//camera_dis_l.png");
-                closeCameraBtn.Image = Image.FromFile(appFilePath + "//view//image//camera_dis_r.png");
+                // Each replaced button or placeholder image is disposed once the new one is set.
+                using (openCameraBtn.Image) openCameraBtn.Image = Image.FromFile(appFilePath + "//view//image//camera_dis_l.png");
+                using (closeCameraBtn.Image) closeCameraBtn.Image = Image.FromFile(appFilePath + "//view//image//camera_dis_r.png");
                 // The left half narrows from 17 to 12 pixels when turning on and widens back when
                 // turning off. The right half moves with it, at offset 16 or 11.
                 openCameraBtn.Size = new Size(17, 19);
@@ -560,7 +561,7 @@ namespace FenneNex.live
                 liveClass.sdkCameraOffOnStatus = 1;
                 openCameraBtn.Tag = vdUserName + "#diable#" + _type;
                 closeCameraBtn.Tag = vdUserName + "#diable#" + _type;
-                pictureBox.Image = Image.FromFile(appFilePath + "//view//image//closevd.png");
+                using (pictureBox.Image) pictureBox.Image = Image.FromFile(appFilePath + "//view//image//closevd.png");
                 pictureBox.Visible = true;
                 // Small-class students switch their camera through the embedded web page; other
                 // roles use the local player or the live service.
@@ -614,8 +615,8 @@ namespace FenneNex.live
             }
             if (status == "diable")
             {
-                openCameraBtn.Image = Image.FromFile(appFilePath + "//view//image//camera_en_l.png");
-                closeCameraBtn.Image = Image.FromFile(appFilePath + "//view//image//camera_en_r.png");
+                using (openCameraBtn.Image) openCameraBtn.Image = Image.FromFile(appFilePath + "//view//image//camera_en_l.png");
+                using (closeCameraBtn.Image) closeCameraBtn.Image = Image.FromFile(appFilePath + "//view//image//camera_en_r.png");
                 openCameraBtn.Size = new Size(12, 19);
                 closeCameraBtn.Location = new Point(openCameraBtn.Location.X + 11, openCameraBtn.Location.Y);
                 closeCameraBtn.Size = new Size(17, 19);
@@ -753,7 +754,7 @@ namespace FenneNex.live
             string status = closemicstatus.Split('#')[1];
             if (status == "enable")
             {
-                btn.Image = Image.FromFile(appFilePath + "//view//image//mic_dis.png");
+                using (btn.Image) btn.Image = Image.FromFile(appFilePath + "//view//image//mic_dis.png");
                 btn.Tag = vdUserId + "#diable";
                 micStatus = 1;//关闭状态
                 // Small-class students also report their own mic change to the room teacher.
@@ -793,7 +794,7 @@ namespace FenneNex.live
                     }
                 }
 
-                btn.Image = Image.FromFile(appFilePath + "//view//image//mic_en.png");
+                using (btn.Image) btn.Image = Image.FromFile(appFilePath + "//view//image//mic_en.png");
                 btn.Tag = vdUserId + "#enable";
                 micStatus = 0;//打开状态
                 if (vdUserId == liveClass.selfUserId)
@@ -842,7 +843,7 @@ namespace FenneNex.live
             string status = closemicstatus.Split('#')[1];
             if (status == "enable")
             {
-                closemicbtn.Image = Image.FromFile(appFilePath + "//view//image//mic_dis.png");
+                using (closemicbtn.Image) closemicbtn.Image = Image.FromFile(appFilePath + "//view//image//mic_dis.png");
                 closemicbtn.Tag = vdUserId + "#diable";
                 
                 MainWindow mainview = (MainWindow)System.Windows.Application.Current.MainWindow;
@@ -850,7 +851,7 @@ namespace FenneNex.live
             }
             if (status == "diable")
             {
-                closemicbtn.Image = Image.FromFile(appFilePath + "//view//image//mic_en.png");
+                using (closemicbtn.Image) closemicbtn.Image = Image.FromFile(appFilePath + "//view//image//mic_en.png");
                 closemicbtn.Tag = vdUserId + "#enable";
                 
                 MainWindow mainview = (MainWindow)System.Windows.Application.Current.MainWindow;
@@ -879,7 +880,7 @@ namespace FenneNex.live
             {
                 if (status == "diable")
                 {
-                    closemicbtn.Image = Image.FromFile(appFilePath + "//view//image//mic_en.png");
+                    using (closemicbtn.Image) closemicbtn.Image = Image.FromFile(appFilePath + "//view//image//mic_en.png");
                     closemicbtn.Tag = vdUserId + "#enable";
 
                     MainWindow mainview = (MainWindow)System.Windows.Application.Current.MainWindow;
@@ -892,7 +893,7 @@ namespace FenneNex.live
             {
                 if (status == "enable")
                 {
-                    closemicbtn.Image = Image.FromFile(appFilePath + "//view//image//mic_dis.png");
+                    using (closemicbtn.Image) closemicbtn.Image = Image.FromFile(appFilePath + "//view//image//mic_dis.png");
                     closemicbtn.Tag = vdUserId + "#diable";
                     MainWindow mainview = (MainWindow)System.Windows.Application.Current.MainWindow;
                     mainview.mainService.setMicStatus(0);
@@ -972,7 +973,7 @@ namespace FenneNex.live
                 if (t is PictureBox && t.Name == "basePictureBox")
                 {
                     PictureBox t1 = (PictureBox)t;
-                    t1.Image = Image.FromFile(System.AppDomain.CurrentDomain.BaseDirectory + "//view//image//mainvd.png");
+                    using (t1.Image) t1.Image = Image.FromFile(System.AppDomain.CurrentDomain.BaseDirectory + "//view//image//mainvd.png");
                     t1.Visible = true;
                 }
             }
@@ -987,7 +988,7 @@ namespace FenneNex.live
                 if (t is PictureBox && t.Name == "basePictureBox")
                 {
                     PictureBox t1 = (PictureBox)t;
-                    t1.Image = Image.FromFile(System.AppDomain.CurrentDomain.BaseDirectory + "//view//image//closevd.png");
+                    using (t1.Image) t1.Image = Image.FromFile(System.AppDomain.CurrentDomain.BaseDirectory + "//view//image//closevd.png");
                     t1.Visible = true;
                 }
             }

@@ -962,7 +962,8 @@ namespace FenneNex.live
                     // Coming from the local-preview swap, that swap is undone first through
                     // cameraSwitchType 6. The lock is then released by the type 13 callback
                     // instead of at the end of this method.
-                    if (this.vdMainStatus == VdMainStatus.teacherAuxVd)
+                    bool localSwapUndone = this.vdMainStatus == VdMainStatus.teacherAuxVd;
+                    if (localSwapUndone)
                     {
                         var vdPlayer = this.liveClass.localSmallVideoPlayer;
                         var fromPanel = (Panel)vdPlayer.Parent;
@@ -1011,7 +1012,7 @@ namespace FenneNex.live
                     this.liveClass.ovoRemoteVdSwitchTime = this.liveClass.currentServerTime;
                     this.liveClass.iLiveSendMsg("mainwindowRemoteVdOpen", "", "");
                     this.remoteSwitchFlag = true;
-                    if (!(this.vdMainStatus == VdMainStatus.teacherAuxVd))
+                    if (!localSwapUndone)
                     {
                         this.operateStatus = OperateStatus.close;
                     }
@@ -1542,8 +1543,10 @@ namespace FenneNex.live
                     vdPanelContainer.closeStatus = 0;
 
                     // Whether the main-size teacher video is shown depends on the container
-                    // currently on the main display, not on the one just reopened.
-                    if (this.currentVdPanelContainer.closeStatus == 0)
+                    // currently on the main display, not on the one just reopened. Before any
+                    // panel has been moved there, vdPanelMain itself is on the main display and
+                    // is shown.
+                    if (this.currentVdPanelContainer == null || this.currentVdPanelContainer.closeStatus == 0)
                     {
                         this.liveClass.vdPanelMain.Visible = true;
                         if (this.liveClass.vdPanelMain.Width >= this.liveClass.mainGridWidth)

@@ -285,6 +285,13 @@ namespace FenneNex.live.liveClass
                         {
                             OssUtil.PutObject(string.Format("{0}_Stu.jpg", liveClass.currentRoomNum), ms2);
                         }
+
+                        // The copied frame, the encoder parameters and both streams are released
+                        // each tick.
+                        img.Dispose();
+                        myEncoderParameters.Dispose();
+                        ms.Dispose();
+                        ms2.Dispose();
                     }
                 }
                 catch (Exception ssd)
@@ -305,52 +312,72 @@ namespace FenneNex.live.liveClass
             if (mutexUpdate == false)
             {
                 mutexUpdate = true;
-                Stream myStream;
-
-                if (liveClass.roleType == RoleType.otoTeacher)
+                try
                 {
-                    myStream = OssUtil.GetObject(string.Format("{0}_Stu.jpg", liveClass.currentRoomNum));
-                    if (myStream != null)
-                    {
-                        // Image.FromStream throws on an undecodable stream and nothing here
-                        // catches it, which would leave mutexUpdate true and stop all later
-                        // updates.
-                        Image img = Image.FromStream(myStream);
-                        if (img != null)
-                        {
+                    Stream myStream;
 
-                            // BeginInvoke queues the assignment and does not wait, so the next
-                            // poll can begin before this image is shown.
-                            System.Windows.Application.Current.Dispatcher.BeginInvoke(DispatcherPriority.Normal, new ThreadStart(delegate
+                    if (liveClass.roleType == RoleType.otoTeacher)
+                    {
+                        myStream = OssUtil.GetObject(string.Format("{0}_Stu.jpg", liveClass.currentRoomNum));
+                        if (myStream != null)
+                        {
+                            // Image.FromStream throws on an undecodable stream; the finally below
+                            // still clears mutexUpdate, so later updates go on. The decoded image
+                            // is copied so the fetched stream can be closed now.
+                            Image img;
+                            using (myStream)
+                            using (Image fetched = Image.FromStream(myStream))
                             {
-                                liveClass.ovoRemotePictureBox.Image = img;
-                            }));
+                                img = new Bitmap(fetched);
+                            }
+                            if (img != null)
+                            {
+
+                                // BeginInvoke queues the assignment and does not wait, so the next
+                                // poll can begin before this image is shown.
+                                System.Windows.Application.Current.Dispatcher.BeginInvoke(DispatcherPriority.Normal, new ThreadStart(delegate
+                                {
+                                    Image previous = liveClass.ovoRemotePictureBox.Image;
+                                    liveClass.ovoRemotePictureBox.Image = img;
+                                    if (previous != null) previous.Dispose();
+                                }));
+
+                            }
 
                         }
-
                     }
-                }
-                if (liveClass.roleType == RoleType.otoStudent)
-                {
-
-                    myStream = OssUtil.GetObject(string.Format("{0}_Tech.jpg", liveClass.currentRoomNum));
-                    if (myStream != null)
+                    if (liveClass.roleType == RoleType.otoStudent)
                     {
-                        Image img = Image.FromStream(myStream);
-                        if (img != null)
-                        {
 
-                            System.Windows.Application.Current.Dispatcher.BeginInvoke(DispatcherPriority.Normal, new ThreadStart(delegate
+                        myStream = OssUtil.GetObject(string.Format("{0}_Tech.jpg", liveClass.currentRoomNum));
+                        if (myStream != null)
+                        {
+                            Image img;
+                            // The decoded image is copied so the fetched stream can be closed now.
+                            using (myStream)
+                            using (Image fetched = Image.FromStream(myStream))
                             {
-                                liveClass.ovoRemotePictureBox.Image = img;
-                            }));
+                                img = new Bitmap(fetched);
+                            }
+                            if (img != null)
+                            {
+
+                                System.Windows.Application.Current.Dispatcher.BeginInvoke(DispatcherPriority.Normal, new ThreadStart(delegate
+                                {
+                                    Image previous = liveClass.ovoRemotePictureBox.Image;
+                                    liveClass.ovoRemotePictureBox.Image = img;
+                                    if (previous != null) previous.Dispose();
+                                }));
+
+                            }
 
                         }
-
                     }
                 }
-
-                mutexUpdate = false;
+                finally
+                {
+                    mutexUpdate = false;
+                }
             }
         }
     }
