@@ -84,14 +84,18 @@ namespace Aliyun.OSS
         public ObjectListing ListObjects(string bucketName, string prefix)
         {
             var bucket = new DirectoryInfo(Path.Combine(root, bucketName));
-            long length = 0;
+            var files = new FileInfo[0];
             if (bucket.Exists)
             {
-                length = bucket.GetFiles("*", SearchOption.AllDirectories)
+                files = bucket.GetFiles("*", SearchOption.AllDirectories)
                     .Where(f => f.FullName.Substring(bucket.FullName.Length + 1).Replace(Path.DirectorySeparatorChar, '/').StartsWith(prefix ?? ""))
-                    .Sum(f => f.Length);
+                    .ToArray();
             }
-            return new ObjectListing { ContentLength = length };
+            return new ObjectListing
+            {
+                ContentLength = files.Sum(f => f.Length),
+                ObjectSummaries = files.Select(f => new OssObjectSummary()).ToArray()
+            };
         }
     }
 
@@ -114,6 +118,11 @@ namespace Aliyun.OSS
     public class ObjectListing
     {
         public long ContentLength { get; internal set; }
+        public System.Collections.Generic.IEnumerable<OssObjectSummary> ObjectSummaries { get; internal set; }
+    }
+
+    public class OssObjectSummary
+    {
     }
 
     public class PutObjectResult

@@ -2,6 +2,7 @@ using EO.WebBrowser;
 using Newtonsoft.Json.Linq;
 using System;
 using System.IO;
+using System.Linq;
 using System.Threading;
 
 namespace FenneNex.live
@@ -152,8 +153,8 @@ namespace FenneNex.live
 
 
         /// <summary>
-        /// True when listing the playback bucket under this prefix reports a length above zero;
-        /// errors give false.
+        /// True when listing the playback bucket under this prefix finds an object; errors give
+        /// false.
         /// </summary>
         public static Boolean checkZJAliRecordObject(string url)
         {
@@ -161,7 +162,7 @@ namespace FenneNex.live
             {
                 var mainobj = clientAliZJ.ListObjects(zjBucket, url);
                 Console.WriteLine(url + " ZjPushStreamBucket "+ zjBucket +" " + mainobj.ContentLength);
-                if (mainobj.ContentLength > 0)
+                if (mainobj.ObjectSummaries.Any())
                 {
                     return true;
                 }
