@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using EO.WebBrowser.WinForm;
 using Microsoft.CSharp;
 using Microsoft.Office.Interop.Word;
@@ -99,7 +100,7 @@ namespace import_questions_c
                     this.root.answer.deleteBookmark();
                     this.root.explanations.deleteBookmark();
 
-                    foreach (InlineShape s in this.document.Content.InlineShapes)
+                    foreach (InlineShape s in this.document.Content.InlineShapes.Cast<InlineShape>().ToList())
                     {
                         if(s.AlternativeText!=null && Regex.IsMatch(s.AlternativeText,"(stem|answer|explanations)_(start|end)_(\\d+\\.)+png"))
                         {

@@ -497,14 +497,22 @@ namespace Microsoft.Office.Interop.Word
         public string ListString { get; private set; }
     }
 
+    /// <summary>
+    /// The pictures in a range, live as Word's: read again at each step, so a picture deleted while
+    /// enumerating shifts the ones after it down and the next one is passed over.
+    /// </summary>
     public partial class InlineShapes : IEnumerable
     {
         readonly Range range;
-        readonly List<InlineShape> shapes = new List<InlineShape>();
 
         internal InlineShapes(Range range)
         {
             this.range = range;
+        }
+
+        List<InlineShape> Shapes()
+        {
+            List<InlineShape> shapes = new List<InlineShape>();
             for (int i = range.start; i < range.end; i++)
             {
                 if (range.document.text[i].Shape != null)
@@ -512,16 +520,20 @@ namespace Microsoft.Office.Interop.Word
                     shapes.Add(range.document.text[i].Shape);
                 }
             }
+            return shapes;
         }
 
         public int Count
         {
-            get { return shapes.Count; }
+            get { return Shapes().Count; }
         }
 
         public IEnumerator GetEnumerator()
         {
-            return shapes.GetEnumerator();
+            for (int i = 0; i < Shapes().Count; i++)
+            {
+                yield return Shapes()[i];
+            }
         }
 
         /// <summary>Puts the picture in at the range's start.</summary>

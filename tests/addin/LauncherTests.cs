@@ -72,6 +72,34 @@ namespace Tests.addin
         }
 
         [Fact]
+        public void AddInStillHearsTheLauncherAfterALoginThatFailed()
+        {
+            string url;
+            var platform = StartPlatform(out url);
+            var page = new WebView();
+            VstoStarter.registerJSExtension(page);
+            SaveUser("123456");
+            VstoStarter.AuthUrl = "http://127.0.0.1:1/auth/login?"; // the platform cannot be reached
+            UdpClientHelper.udpInfoVO = null;
+            VstoStarter.initRecv();
+            UdpClientHelper.initRecv();
+            try
+            {
+                WaitFor(() => UdpClientHelper.udpInfoVO != null);
+                Thread.Sleep(500);
+                VstoStarter.AuthUrl = url + "/auth/login?";
+                page.CallPageFunction("batchImportQuestions", 1);
+                WaitFor(() => UdpClientHelper.udpInfoVO.batchQuestionBankQuestionCmdId == "1");
+            }
+            finally
+            {
+                UdpClientHelper.distroy();
+                VstoStarter.destroy();
+                platform.Stop();
+            }
+        }
+
+        [Fact]
         public void LauncherRefusesASecondClient()
         {
             VstoStarter.destroy();

@@ -42,6 +42,21 @@ namespace Tests.addin
         }
 
         [Fact]
+        public void AutoIdentificationOfAnEnglishPaperGivesEachNumberedQuestionItsNumberedAnswer()
+        {
+            var paper = new Paper();
+            paper.application.ActiveDocument.Content.Text = "英语测试卷\r第一节 阅读理解\r1. Who is he?\r2. Where is he?\r【答案】\r1. Tom\r2. Home\r";
+            paper.pane.PARAMS.subjectType = SubjectType.English;
+
+            paper.pane.autoIdentification.identification();
+
+            var section = paper.root.children.Single();
+            Assert.Equal("2. Where is he?", paper.Marked("q_", section.children[1]));
+            Assert.Equal("1. Tom", paper.Marked("a_", section.children[0]));
+            Assert.Equal("2. Home", paper.Marked("a_", section.children[1]));
+        }
+
+        [Fact]
         public void GlobalMarkingTakesAStartAndAnEndClickPerRegionAndStopsWhenEveryQuestionHasOne()
         {
             var paper = new Paper();

@@ -175,6 +175,23 @@ namespace Tests.addin
         }
 
         [Fact]
+        public void ClosingRemovesAdjacentMarksThatNoQuestionHolds()
+        {
+            // the marks of an earlier marking, saved with the paper
+            var paper = new Paper();
+            string picture = System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "stem_end_back.png");
+            foreach (string mark in new[] { "stem_end_1.png", "stem_start_1.png" })
+            {
+                paper.document.Range(paper.At("1. 计算"), paper.At("1. 计算")).InlineShapes.AddPicture(picture).AlternativeText = mark;
+            }
+
+            Paper.Answering(DialogResult.OK, () => paper.document.Close(Word.WdSaveOptions.wdPromptToSaveChanges, Type.Missing, Type.Missing));
+
+            Assert.Empty(paper.Pictures());
+            Assert.Equal(Paper.Typed, paper.document.Content.Text);
+        }
+
+        [Fact]
         public void ASelectionHoldingAStampPictureIsCollapsedUnlessThePageHighlightsAPart()
         {
             var paper = new Paper();

@@ -63,8 +63,6 @@ namespace import_questions_c.cutting
             cleanFiles(target);
 
             object oMissing = System.Type.Missing;
-            Microsoft.Office.Interop.Word.Application app = new Microsoft.Office.Interop.Word.Application();
-            app.Visible = false;
             Microsoft.Office.Interop.Word.Document c = null;
 
             /**
@@ -80,6 +78,9 @@ namespace import_questions_c.cutting
             Aspose.Words.DocumentBuilder srcBuilder = new Aspose.Words.DocumentBuilder(src);
             stream.Close();
 
+            // Started only here, where the finally below quits it.
+            Microsoft.Office.Interop.Word.Application app = new Microsoft.Office.Interop.Word.Application();
+            app.Visible = false;
             try
             { 
                 foreach(PaperQuestion question in root.children)
@@ -172,13 +173,16 @@ namespace import_questions_c.cutting
                     // Offsets come from the combined _qa file, so they are positions inside that
                     // file and not inside the source paper.
                     recordRange(c, question);
+                    ((_Document)c).Close(ref oMissing, ref oMissing, ref oMissing);
+                    if (System.Runtime.InteropServices.Marshal.IsComObject(c)) System.Runtime.InteropServices.Marshal.ReleaseComObject(c);
+                    c = null;
                     #endregion
                 }
             }
             catch (Exception e)
             {
-                // Only the last opened document is held in c. Earlier ones stay open until Quit
-                // below shuts the whole instance down.
+                // Each opened document is closed once its offsets are read; c holds one only when
+                // the failure came while it was open.
                 logger.Info(e);
                 throw new ConvertDocxToHtmlException("cuttingWord exception");
             }
@@ -215,7 +219,7 @@ namespace import_questions_c.cutting
                     Aspose.Words.Document doc = new Aspose.Words.Document(file.FullName);
                     Aspose.Words.BookmarkCollection bookmarks = doc.Range.Bookmarks;
 
-                    foreach (Aspose.Words.Bookmark bookmark in bookmarks)
+                    foreach (Aspose.Words.Bookmark bookmark in bookmarks.Cast<Aspose.Words.Bookmark>().ToList())
                     {
                         if(!Regex.IsMatch(bookmark.Name, @"^(a|q|e)_\w{32}$"))
                         { 
@@ -509,7 +513,7 @@ namespace import_questions_c.cutting
 
             Aspose.Words.NodeCollection nodes = document.GetChildNodes(Aspose.Words.NodeType.Shape, true);
 
-            foreach (Aspose.Words.Drawing.Shape shape in nodes)
+            foreach (Aspose.Words.Drawing.Shape shape in nodes.Cast<Aspose.Words.Drawing.Shape>().ToList())
             {
                 // Marker pictures are recognised by alt text such as "stem_start_1.png".
                 if (shape.AlternativeText != null && Regex.IsMatch(shape.AlternativeText, @"(stem|answer|explanations)_(start|end)_(\d+\.)+png"))

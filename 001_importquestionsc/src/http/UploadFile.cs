@@ -123,27 +123,28 @@ namespace import_questions_c.http
 
         /// <summary>
         /// Streams the URL to the file in 1 KB chunks. It returns false on any error, in which case
-        /// the streams are not closed and a partly written file may remain.
+        /// the streams are closed and a partly written file may remain.
         /// </summary>
         public static bool DownloadFile(string URL, string filename)
         {
             try
             {
                 HttpWebRequest httpRequest = (HttpWebRequest)WebRequest.Create(URL);
-                HttpWebResponse httpResponse = (HttpWebResponse)httpRequest.GetResponse();
-                Stream responseStream = httpResponse.GetResponseStream();
-                Stream stream = new FileStream(filename, FileMode.Create);
-
-                byte[] bArr = new byte[1024];
-                int size = responseStream.Read(bArr, 0, bArr.Length);
-                while (size > 0)
+                using (HttpWebResponse httpResponse = (HttpWebResponse)httpRequest.GetResponse())
+                using (Stream responseStream = httpResponse.GetResponseStream())
+                using (Stream stream = new FileStream(filename, FileMode.Create))
                 {
-                    stream.Write(bArr, 0, size);
-                    size = responseStream.Read(bArr, 0, bArr.Length);
+                    byte[] bArr = new byte[1024];
+                    int size = responseStream.Read(bArr, 0, bArr.Length);
+                    while (size > 0)
+                    {
+                        stream.Write(bArr, 0, size);
+                        size = responseStream.Read(bArr, 0, bArr.Length);
+                    }
+                    stream.Close();
+                    responseStream.Close();
+                    httpResponse.Close();
                 }
-                stream.Close();
-                responseStream.Close();
-                httpResponse.Close();
                 httpRequest.Abort();
 
                 return true;

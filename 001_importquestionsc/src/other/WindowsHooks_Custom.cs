@@ -77,7 +77,7 @@ namespace import_questions_c.other
             }
 
             // always call next hook in the chain
-            return SafeNativeMethods.CallNextHookEx(_hookIdKeyboard, nCode, wParam, lParam);
+            return SafeNativeMethods.CallNextHookEx(_hookIdMouse, nCode, wParam, lParam);
         }
 
         /// <summary>

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Text.RegularExpressions;
 using Microsoft.Office.Interop.Word;
 using import_questions_c.stamp;
@@ -204,7 +205,7 @@ namespace import_questions_c.question
             {
                 Range currentRange = this.bookmark.Range;
 
-                foreach (InlineShape s in currentRange.InlineShapes)
+                foreach (InlineShape s in currentRange.InlineShapes.Cast<InlineShape>().ToList())
                 {
                     if (s.AlternativeText != null && Regex.IsMatch(s.AlternativeText, "stem_(start|end)_" + this.fullIndexName + ".png"))
                     {

@@ -132,7 +132,7 @@ namespace import_questions_c.question
             {
                 Range currentRange = this.bookmark.Range;
 
-                foreach (InlineShape s in currentRange.InlineShapes)
+                foreach (InlineShape s in currentRange.InlineShapes.Cast<InlineShape>().ToList())
                 {
                     // Matches only this question's own answer stamps, with names such as
                     // answer_start_1.2.png, so stamps of child questions inside the same range

@@ -117,7 +117,7 @@ namespace import_questions_c.question
             {
                 Range currentRange = this.bookmark.Range;
 
-                foreach (InlineShape s in currentRange.InlineShapes)
+                foreach (InlineShape s in currentRange.InlineShapes.Cast<InlineShape>().ToList())
                 {
                     // Matches only this question's explanations stamps, such as
                     // explanations_end_1.2.png, leaving child stamps in the range alone.

@@ -152,12 +152,16 @@ namespace import_questions_c.util
             // Text wider than the background puts the crop outside the bitmap, so Clone throws and
             // the caller reports GenerateImageException.
             Rectangle date = new Rectangle(_currentX, _currentY, _currentW, _currentH);
-            bitmap = bitmap.Clone(date, bitmap.PixelFormat);
+            Bitmap _fullBitmap = bitmap;
+            bitmap = _fullBitmap.Clone(date, _fullBitmap.PixelFormat);
+            _fullBitmap.Dispose();
             Graphics graphics = Graphics.FromImage(bitmap);
             Brush brush = new SolidBrush(Color.White);
             graphics.DrawString(text, font, brush, _rectangleF);
             bitmap.Save(_filenImagePath, ImageFormat.Png);
             graphics.Dispose();
+            brush.Dispose();
+            font.Dispose();
             bitmap.Dispose();
             _backImage.Dispose();
             return _filenImagePath;

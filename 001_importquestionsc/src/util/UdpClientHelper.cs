@@ -40,6 +40,7 @@ namespace import_questions_c.util
         /// </summary>
         public static UdpInfoVO udpInfoVO;
         private static System.Timers.Timer heartbeatTimer;
+        private static readonly object sendLock = new object();
 
         /// <summary>
         /// 创建UDP客户端接收信息并启动心跳
@@ -72,12 +73,16 @@ namespace import_questions_c.util
             byte[] messageBytes = Encoding.Unicode.GetBytes(message);
             IPEndPoint localSendSocket = new IPEndPoint(IPAddress.Parse("127.0.0.1"), 7777);
             // Sends from fixed local port 7777 to the launcher on port 1111. A socket is opened
-            // and closed for each message.
-            udpcSend = new UdpClient(localSendSocket);
-            IPEndPoint remoteSendSocket = new IPEndPoint(IPAddress.Parse("127.0.0.1"), 1111);
-            //发送消息
-            udpcSend.Send(messageBytes, messageBytes.Length, remoteSendSocket);
-            udpcSend.Close();
+            // and closed for each message, one message at a time, as heartbeat ticks run on
+            // thread-pool threads.
+            lock (sendLock)
+            {
+                udpcSend = new UdpClient(localSendSocket);
+                IPEndPoint remoteSendSocket = new IPEndPoint(IPAddress.Parse("127.0.0.1"), 1111);
+                //发送消息
+                udpcSend.Send(messageBytes, messageBytes.Length, remoteSendSocket);
+                udpcSend.Close();
+            }
         }
 
         /// <summary>
@@ -110,16 +115,20 @@ namespace import_questions_c.util
                 catch (Exception ex)
                 {
                     logger.Info(ex);
-                    // Any error ends the loop for good. This includes the exception Receive throws
-                    // once distroy closes the socket.
-                    break;
+                    // Only the exception Receive throws once distroy closes the socket ends the
+                    // loop; a failed login leaves it listening for the launcher's next message.
+                    if (ex is SocketException || ex is ObjectDisposedException)
+                    {
+                        break;
+                    }
                 }
 
             }
         }
 
         /// <summary>
-        /// Every 100 ms, sends VSTOActived with the command id from the last received message.
+        /// Every 100 ms, sends VSTOActived with the command id from the last received message
+        /// (none before the first).
         /// Elapsed runs on a thread-pool thread.
         /// </summary>
         private static void initVSTOActivedHeartBeat()
@@ -133,8 +142,9 @@ namespace import_questions_c.util
             heartbeatTimer.Enabled = true;
             heartbeatTimer.Elapsed += (source, e) => {
                 Dictionary<string, object> actionDic = new Dictionary<string, object>();
+                UdpInfoVO info = udpInfoVO;
                 actionDic.Add("type", "VSTOActived");
-                actionDic.Add("batchQuestionBankQuestionCmdId", udpInfoVO.batchQuestionBankQuestionCmdId);
+                actionDic.Add("batchQuestionBankQuestionCmdId", info == null ? null : info.batchQuestionBankQuestionCmdId);
                 SendMassage(JsonHelper.SerializeObject(actionDic));
 
             };

@@ -28,7 +28,7 @@ namespace import_questions_c.auto_identification.question
         /**
          * 全局标注时识别答案范围
          */
-        public void identification() {
+        public void identification(SubjectType subjectType) {
             /*
              * 获取下一级题目类型
              * 题干（一级）->答案（二级） 
@@ -40,7 +40,7 @@ namespace import_questions_c.auto_identification.question
              * 获取标记点
              * 在题干（一级）范围内，答案（二级）的范围
              */
-            LinkedList<RangeVO> cutList = AutoIdentification.confirmCuttingPoint(temp, SearchQuestionSymbol.obtainQuestionMatchRegex(questionLevel));
+            LinkedList<RangeVO> cutList = AutoIdentification.confirmCuttingPoint(temp, SearchQuestionSymbol.obtainQuestionMatchRegex(questionLevel, subjectType));
             // The first interval runs from the start of the range to the first match and carries
             // an empty match text, so it is dropped; what remains starts at each next-level
             // marker.

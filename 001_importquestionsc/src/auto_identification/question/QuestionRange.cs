@@ -58,8 +58,8 @@ namespace import_questions_c.auto_identification.question
             explanationsRange = new ExplanationsRange(this);
             options = new LinkedList<string>();
 
-            // Subscribes to static events on every construction and never unsubscribes, so every
-            // QuestionRange ever built keeps receiving them and stays reachable.
+            // Subscribes to static events on every construction; draw unsubscribes the range and
+            // its children once they are drawn.
             PaperQuestion.AddQuestionEvent += AddQuestionEvent;
             PaperQuestion.AddQuestionBeforeEvent += AddQuestionBeforeEvent;
         }
@@ -111,7 +111,7 @@ namespace import_questions_c.auto_identification.question
             // 由于第一级题干的题目没有叠加在其他题目的范围内，所以无需识别答案
             if (!QuestionLevel.Root.Equals(level) && answerRange.getRange().hasRange() && !answerRange.getRange().isPointRange())
             {
-                answerRange.identification();
+                answerRange.identification(subjectType);
             }
             
             if (children.Count > 0)
@@ -191,6 +191,13 @@ namespace import_questions_c.auto_identification.question
                     // stamping above; without that the children would attach to a stale question.
                     questionRange.draw(currentQuestion, document);
                 }
+            }
+            PaperQuestion.AddQuestionEvent -= AddQuestionEvent;
+            PaperQuestion.AddQuestionBeforeEvent -= AddQuestionBeforeEvent;
+            foreach (QuestionRange questionRange in children)
+            {
+                PaperQuestion.AddQuestionEvent -= questionRange.AddQuestionEvent;
+                PaperQuestion.AddQuestionBeforeEvent -= questionRange.AddQuestionBeforeEvent;
             }
         }
 
