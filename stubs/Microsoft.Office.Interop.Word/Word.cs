@@ -530,9 +530,10 @@ namespace Microsoft.Office.Interop.Word
 
         public IEnumerator GetEnumerator()
         {
-            for (int i = 0; i < Shapes().Count; i++)
+            List<InlineShape> shapes;
+            for (int i = 0; i < (shapes = Shapes()).Count; i++)
             {
-                yield return Shapes()[i];
+                yield return shapes[i];
             }
         }
 
