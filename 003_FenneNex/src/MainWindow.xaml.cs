@@ -319,34 +319,34 @@ namespace FenneNex
             // different type or too few values.
             webView.RegisterJSExtensionFunction("gotoLivePlayback", (object sender, JSExtInvokeArgs e)=>
             {
-                string classTimeName = ((object[])e.Arguments)[0] as string;
-                int classId = (int)((object[])e.Arguments)[1];
-                int type = (int)((object[])e.Arguments)[2];
+                string classTimeName = e.Arguments[0] as string;
+                int classId = (int)e.Arguments[1];
+                int type = (int)e.Arguments[2];
                 this.gotoLivePlayback(classTimeName, classId, type);
             });
             webView.RegisterJSExtensionFunction("gotoLiveRoom", (object sender, JSExtInvokeArgs e)=>
             {
-                string classTimeName = ((object[])e.Arguments)[0] as string;
-                string schoolIdStr = ((object[])e.Arguments)[1] as string;
+                string classTimeName = e.Arguments[0] as string;
+                string schoolIdStr = e.Arguments[1] as string;
                 int schoolId = 0;
                 // The school id may arrive as a string or a number; both are accepted.
                 if(schoolIdStr == null)
                 {
-                    schoolId = (int)((object[])e.Arguments)[1];
+                    schoolId = (int)e.Arguments[1];
                 }
                 else
                 {
                     schoolId = int.Parse(schoolIdStr);
                 }
-                int classTime = (int)((object[])e.Arguments)[2];
-                int type = (int)((object[])e.Arguments)[3];
-                int identity = (int)((object[])e.Arguments)[4];
+                int classTime = (int)e.Arguments[2];
+                int type = (int)e.Arguments[3];
+                int identity = (int)e.Arguments[4];
 
                 // JavaScript numbers arrive as double; the millisecond times are truncated to
                 // long.
-                double startTimeStr = (double)((object[])e.Arguments)[5];
+                double startTimeStr = (double)e.Arguments[5];
 
-                double endTimeStr = (double)((object[])e.Arguments)[6];
+                double endTimeStr = (double)e.Arguments[6];
                 long endTime = (long)endTimeStr;
 
                 int schoolLiveFlag = 0;
@@ -355,11 +355,11 @@ namespace FenneNex
 
                 // The three school-live arguments are read only when more than 8 arguments are
                 // passed; index 7 is never read.
-                if (((object[])e.Arguments).Length > 8)
+                if (e.Arguments.Length > 8)
                 {
-                    schoolLiveFlag = (int)((object[])e.Arguments)[8];
-                    orgUserId = (string)((object[])e.Arguments)[9];
-                    orgUserName = (string)((object[])e.Arguments)[10];
+                    schoolLiveFlag = (int)e.Arguments[8];
+                    orgUserId = (string)e.Arguments[9];
+                    orgUserName = (string)e.Arguments[10];
                 }
 
                 this.gotoClassRoom(classTimeName, schoolId, classTime, type, identity, (long)startTimeStr, endTime, schoolLiveFlag, orgUserId, orgUserName);
@@ -367,7 +367,7 @@ namespace FenneNex
             
             webView.RegisterJSExtensionFunction("originalImportQuestions", (object sender, JSExtInvokeArgs e) =>
             {
-                JSRealObject obj = (JSRealObject)((object[])e.Arguments)[0];
+                JSRealObject obj = (JSRealObject)e.Arguments[0];
                 int classId = (int)((object[])obj.ToArray())[0];
                 int gradeId = (int)((object[])obj.ToArray())[1];
                 int subject = (int)((object[])obj.ToArray())[2];
@@ -378,9 +378,9 @@ namespace FenneNex
             webView.RegisterJSExtensionFunction("uploadLargeFile", (object sender, JSExtInvokeArgs e) =>
             {
                 int mode = 0;
-                if (((object[])e.Arguments).Length > 0)
+                if (e.Arguments.Length > 0)
                 {
-                    mode = (int)((object[])e.Arguments)[0];
+                    mode = (int)e.Arguments[0];
                 }
 
                 string fileName = "";
@@ -456,25 +456,25 @@ namespace FenneNex
             webView.RegisterJSExtensionFunction("_gotoClassRoomPage", (object sender, JSExtInvokeArgs e) =>
             {
                 //事件名称仍然使用_gotoClassRoomPage,会在桌面客户端或web端调用
-                string sipDomain = ((object[])e.Arguments)[0] as string;
+                string sipDomain = e.Arguments[0] as string;
 
-                string lectureName = ((object[])e.Arguments)[1] as string;
+                string lectureName = e.Arguments[1] as string;
 
-                string subject = ((object[])e.Arguments)[2] as string;
+                string subject = e.Arguments[2] as string;
 
-                string formatTime = ((object[])e.Arguments)[3] as string;
+                string formatTime = e.Arguments[3] as string;
 
                 // These arguments may arrive as numbers or strings; converting through ToString
                 // then long.Parse accepts either.
-                long loginName = long.Parse(((object[])e.Arguments)[4].ToString());
+                long loginName = long.Parse(e.Arguments[4].ToString());
 
-                long userName = long.Parse(((object[])e.Arguments)[5].ToString());
+                long userName = long.Parse(e.Arguments[5].ToString());
 
-                long fileId = long.Parse(((object[])e.Arguments)[6].ToString());
+                long fileId = long.Parse(e.Arguments[6].ToString());
 
-                long currentUserName = long.Parse(((object[])e.Arguments)[7].ToString());
+                long currentUserName = long.Parse(e.Arguments[7].ToString());
 
-                string currentUserId = ((object[])e.Arguments)[8].ToString();
+                string currentUserId = e.Arguments[8].ToString();
 
                 mainService.GotoClassRoomPage(sipDomain, lectureName, subject, formatTime, loginName, userName, fileId, currentUserName, currentUserId, RoleType.otoTeacher);  
             });
@@ -520,7 +520,7 @@ namespace FenneNex
             RegistryKey objRk = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Macromedia\FlashPlayerPepper");
             if (objRk != null)
             {
-                Object objRes = objRk.GetValue("Version") as Object;
+                Object objRes = objRk.GetValue("Version");
                 return objRes.ToString();
             }
             return null;

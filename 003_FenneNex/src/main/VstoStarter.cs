@@ -114,7 +114,7 @@ namespace FenneNex.main
         {
             webView.RegisterJSExtensionFunction("batchImportQuestions", (object sender, JSExtInvokeArgs e) =>
             {
-                batchQuestionBankQuestionCmdId = Convert.ToString(((object[])e.Arguments)[0]);
+                batchQuestionBankQuestionCmdId = Convert.ToString(e.Arguments[0]);
                 if ((DateTime.Now - vstoActivedTime).TotalSeconds < 1)
                 {
                     SendLoginUser();
