@@ -28,7 +28,7 @@ namespace UnInstaller
             if (e.Args.Length > 0)
             {
                 updateModel.exeDel = e.Args[0];
-                updateModel.exePath = e.Args[1];
+                updateModel.installPath = e.Args[1];
                 updateModel.InitVisibility = Visibility.Visible;    //初始化下载过程的视图是否显示
                 updateModel.ProcessVisibility = System.Windows.Visibility.Hidden;
                 updateModel.CompleteVisibility = System.Windows.Visibility.Hidden;

@@ -39,9 +39,9 @@ namespace UnInstaller
         {
             // DragMove throws unless the left button is pressed.
             if (e.LeftButton != System.Windows.Input.MouseButtonState.Pressed) return;
-            UIElement uIElement = Keyboard.FocusedElement as UIElement;
+            UIElement focusedElement = Keyboard.FocusedElement as UIElement;
             // This lets focused text input keep mouse selection instead of dragging the window.
-            if (uIElement is TextBox || uIElement is PasswordBox) return;
+            if (focusedElement is TextBox || focusedElement is PasswordBox) return;
             System.Windows.Application.Current.MainWindow.DragMove();
         }
 
@@ -54,10 +54,10 @@ namespace UnInstaller
             this.Close();
         }
 
-        //开始下载
+        //开始卸载
         private void btnStart_Click(object sender, RoutedEventArgs e)
         {
-            updateService.StartDownload();
+            updateService.StartUninstall();
         }
 
         /// <summary>

@@ -36,7 +36,7 @@ namespace UnInstaller
         /// <summary>
         /// 安装位置
         /// </summary>
-        public string exePath { get; set; }
+        public string installPath { get; set; }
 
         /// <summary>
         /// 提醒描述
@@ -79,7 +79,7 @@ namespace UnInstaller
             }
         }
         /// <summary>
-        /// ProcessVisibility is set on the UI thread in StartDownload.
+        /// ProcessVisibility is set on the UI thread in StartUninstall.
         /// </summary>
         public Visibility ProcessVisibility
         {
@@ -97,7 +97,7 @@ namespace UnInstaller
         private Visibility _processVisibility;
 
         /// <summary>
-        /// CompleteVisibility is set from the worker task in UpdateService.StartDownload, so
+        /// CompleteVisibility is set from the worker task in UpdateService.StartUninstall, so
         /// PropertyChanged handlers for it run off the UI thread.
         /// </summary>
         public Visibility CompleteVisibility {

@@ -31,24 +31,24 @@ namespace UnInstaller
             {
                
                 // The copy gets a folder of its own in the temp folder, which MEFContainer scans.
-                var tempDir = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "OnlineSchoolUnInstaller", "OnlineSchoolUnInstaller.exe"); //获取临时目录
+                var tempExePath = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "OnlineSchoolUnInstaller", "OnlineSchoolUnInstaller.exe"); //获取临时目录
                 var exeDir = System.AppDomain.CurrentDomain.BaseDirectory.TrimEnd('\\');    // 取得应用程序所在目录，即安装目录
                 var exePath = exeDir + "\\OnlineSchoolUnInstaller.exe";    //可执行文件的路径
-                System.Console.WriteLine(tempDir);
+                System.Console.WriteLine(tempExePath);
                 var overwrite = true;
                 // Overwriting keeps a copy left by an earlier run from making Copy throw.
-                Directory.CreateDirectory(Path.GetDirectoryName(tempDir));
-                System.IO.File.Copy(exePath, tempDir, overwrite); // 覆盖已有文件
+                Directory.CreateDirectory(Path.GetDirectoryName(tempExePath));
+                System.IO.File.Copy(exePath, tempExePath, overwrite); // 覆盖已有文件
 
                 // The quotes keep a path with spaces as one argument, which arrives as e.Args[1]
                 // in App.
                 string directory = "\"" + exeDir + "\"";    //文件的路径
                 var arguments = string.Format("{0} {1}", "ExeDel", directory);   //调用删除exe方法的参数 ，多个参数以空格分开
 
-                ProcessStartInfo info = new ProcessStartInfo(tempDir, arguments); //创建一个启动程序的信息示例 ，第一个参数表示程序的路径地址 ，第二个参数表示启动程序的参数
+                ProcessStartInfo info = new ProcessStartInfo(tempExePath, arguments); //创建一个启动程序的信息示例 ，第一个参数表示程序的路径地址 ，第二个参数表示启动程序的参数
                 // The copy's own folder becomes the new process's current directory, so it holds no
                 // handle inside the install folder.
-                info.WorkingDirectory = Directory.GetParent(tempDir).FullName;  //修改当前应用程序的目录为上一级的目录  
+                info.WorkingDirectory = Directory.GetParent(tempExePath).FullName;  //修改当前应用程序的目录为上一级的目录  
 
                 // The window is closed before the copy starts.
                 Application.Current.Dispatcher.Invoke(
@@ -68,11 +68,11 @@ namespace UnInstaller
         /// Only the relaunched copy performs deletion. The steps run on a task so the window stays
         /// responsive: desktop shortcut, start-menu folder, install folder, then the complete view.
         /// </summary>
-        public void StartDownload() {
+        public void StartUninstall() {
             if (updateModel.exeDel == "ExeDel")
             {
                 updateModel.ProcessVisibility = Visibility.Visible;
-                string path = updateModel.exePath;
+                string path = updateModel.installPath;
 
                 Task task = new Task(
                  () =>
@@ -110,7 +110,7 @@ namespace UnInstaller
                      }
 
 
-                     //删除update目录中的文件
+                     //删除安装目录中的文件
                      if (Directory.Exists(path))
                      {
                          string[] files = Directory.GetFiles(path);
@@ -128,7 +128,7 @@ namespace UnInstaller
                              }
                          }
 
-                         //删除update目录
+                         //删除安装目录
                          try
                          {
                              var parentPath = Directory.GetParent(path).FullName;
