@@ -91,11 +91,11 @@ namespace FenneNex.live
 
                 if (baseLiveClass.shareFlag == 1)
                 {
-                    baseLiveClass.CloseScreenShare(0);
+                    baseLiveClass.CloseScreenShare((int)OpScreenShareType.STUDENTACTIVECLOSE);
                 }
                 MainWindow mainWindow = (MainWindow)System.Windows.Application.Current.MainWindow;
                 // Steps 10 and 5 go to the class list with 1, while step 9 goes with 0.
-                mainWindow.mainService.GotoClassListPage(1);
+                mainWindow.mainService.GotoClassListPage((int)OpLiveType.CLASSLIST);
             }
             else if (step == 5)
             {
@@ -113,10 +113,10 @@ namespace FenneNex.live
 
                 if (baseLiveClass.shareFlag == 1)
                 {
-                    baseLiveClass.CloseScreenShare(0);
+                    baseLiveClass.CloseScreenShare((int)OpScreenShareType.STUDENTACTIVECLOSE);
                 }
                 MainWindow mainWindow = (MainWindow)System.Windows.Application.Current.MainWindow;
-                mainWindow.mainService.GotoClassListPage(1);
+                mainWindow.mainService.GotoClassListPage((int)OpLiveType.CLASSLIST);
             }
             else if (step == 9)
             {
@@ -133,10 +133,10 @@ namespace FenneNex.live
                 var result = messageWindow.ShowDialog().Value;
                 if (baseLiveClass.shareFlag == 1)
                 {
-                    baseLiveClass.CloseScreenShare(0);
+                    baseLiveClass.CloseScreenShare((int)OpScreenShareType.STUDENTACTIVECLOSE);
                 }
                 MainWindow mainWindow = (MainWindow)System.Windows.Application.Current.MainWindow;
-                mainWindow.mainService.GotoClassListPage(0);
+                mainWindow.mainService.GotoClassListPage((int)OpLiveType.NORMAL);
             }
         }
 

@@ -173,7 +173,7 @@ namespace FenneNex.live
 
                 if (commonLiveClass.roleType == RoleType.largeTeacher || commonLiveClass.roleType == RoleType.smallTeacher || commonLiveClass.roleType == RoleType.otoTeacher)//课堂发起端，上课不推流
                 {
-                        if (commonLiveClass.classStatus == 7)//断线重连
+                        if (commonLiveClass.classStatus == ClassStatus.reload)//断线重连
                         {
                             EOBrowser.wrapEvalScript(commonLiveClass.baseWebControl.WebView, "window.startCall(\"" + commonLiveClass.deviceService.mainCameraId + "\",\""
                             + commonLiveClass.deviceService.micId + "\")");
@@ -185,7 +185,7 @@ namespace FenneNex.live
                     {
                         EOBrowser.wrapEvalScript(commonLiveClass.baseWebControl.WebView, "window.startCall(\"" + commonLiveClass.deviceService.mainCameraId + "\",\"" + commonLiveClass.deviceService.micId + "\")");
                     }
-                    if (commonLiveClass.classStatus == 7)//断线重连
+                    if (commonLiveClass.classStatus == ClassStatus.reload)//断线重连
                     {
                         EOBrowser.wrapEvalScript(commonLiveClass.baseWebControl.WebView, "window.startCall(\"" + commonLiveClass.deviceService.mainCameraId + "\",\""
                         + commonLiveClass.deviceService.micId + "\")");
@@ -229,7 +229,7 @@ namespace FenneNex.live
 
                 if (commonLiveClass.schoolLiveFlag == 1)
                 {
-                    MainWindow.mainService.GotoClassListPage(1);
+                    MainWindow.mainService.GotoClassListPage((int)OpLiveType.CLASSLIST);
                 }
                 else
                 {
@@ -250,7 +250,7 @@ namespace FenneNex.live
                 if (commonLiveClass.roleType == RoleType.largeTeacher || commonLiveClass.roleType == RoleType.smallTeacher || commonLiveClass.roleType == RoleType.otoTeacher)
                 {
                     commonLiveClass.captureScreenService.stop();
-                    commonLiveClass.classStatus = 7;
+                    commonLiveClass.classStatus = ClassStatus.reload;
                     commonLiveClass.prepareService = 4;
                     Thread.Sleep(1000);
                     commonLiveClass.baseWebControl.WebView.Reload();

@@ -174,7 +174,7 @@ namespace FenneNex.live
             // 各服务的构造要用到 appConfig，所以在这里而不是在构造函数里创建
             baseDelegate.Constructor();
             liveUtilService = new LiveUtilService(this, baseDelegate);
-            if (serviceType == 1)
+            if (serviceType == LiveType.NativeService)
             {
                 sdkLiveService = liveService;
             }
@@ -220,7 +220,7 @@ namespace FenneNex.live
         public virtual void Init()
         {
             baseDelegate.Init();
-            if (serviceType == 1)
+            if (serviceType == LiveType.NativeService)
             {
                 imService.onImMsgInit();
             }
@@ -238,7 +238,7 @@ namespace FenneNex.live
             baseWebControl.Name = "webBrowser0";
             baseWebControl.Size = new System.Drawing.Size((int)(width / WidthRatio), (int)(height / HeightRatio));
             baseWebControl.WebView = new EO.WebBrowser.WebView();
-            EOBrowser.InitLiveEvent(baseWebControl.WebView, "", 1);
+            EOBrowser.InitLiveEvent(baseWebControl.WebView, "", BrowserType.CLASSROOM);
 
             WindowsFormsHost host = new WindowsFormsHost();
             host.Child = baseWebControl;

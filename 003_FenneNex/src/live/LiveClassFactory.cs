@@ -31,7 +31,7 @@ namespace FenneNex.live {
         /// </summary>
         public static CommonLiveDelegateClass createCommonLiveClass(CommonLiveClass baseLiveClass, int serviceType) {
             CommonLiveDelegateClass newClass = null;
-            if (serviceType == 1) {
+            if (serviceType == LiveType.NativeService) {
                 newClass = new CommonLiveTcClass(baseLiveClass);
 
             } else
@@ -47,7 +47,7 @@ namespace FenneNex.live {
             /// </summary>
             public static LargeTeacherDelegateLiveClass createLargeTeacherDelegateClass(LargeTeacherLiveClass baseLiveClass, int serviceType) {
             LargeTeacherDelegateLiveClass newClass = null;
-            if (serviceType == 1) {
+            if (serviceType == LiveType.NativeService) {
                 newClass = new LargeTeacherTcLiveClass(baseLiveClass);
 
             }else
@@ -62,7 +62,7 @@ namespace FenneNex.live {
         /// </summary>
         public static LargeStudentDelegateLiveClass createLargeStudentDelegateClass(LargeStudentLiveClass baseLiveClass, int serviceType) {
             LargeStudentDelegateLiveClass newClass = null;
-            if (serviceType == 1) {
+            if (serviceType == LiveType.NativeService) {
                 newClass = new LargeStudentTcLiveClass(baseLiveClass);
 
             }else
@@ -77,7 +77,7 @@ namespace FenneNex.live {
         /// </summary>
         public static SmallTeacherDelegateLiveClass createSmallTeacherDelegateClass(SmallTeacherLiveClass baseLiveClass, int serviceType) {
             SmallTeacherDelegateLiveClass newClass = null;
-            if (serviceType == 1) {
+            if (serviceType == LiveType.NativeService) {
                 newClass = new SmallTeacherTcLiveClass(baseLiveClass);
 
             }else
@@ -89,7 +89,7 @@ namespace FenneNex.live {
         }
         public static SmallStudentDelegateLiveClass createSmallStudentDelegateClass(SmallStudentLiveClass baseLiveClass, int serviceType) {
             SmallStudentDelegateLiveClass newClass = null;
-            if (serviceType == 1) {
+            if (serviceType == LiveType.NativeService) {
                 newClass = new SmallStudentTcLiveClass(baseLiveClass);
 
             }else
@@ -104,7 +104,7 @@ namespace FenneNex.live {
         /// </summary>
         public static OvoTeacherDelegateLiveClass createOvoTeacherDelegateClass(OvoTeacherLiveClass baseLiveClass, int serviceType) {
             OvoTeacherDelegateLiveClass newClass = null;
-            if (serviceType == 1) {
+            if (serviceType == LiveType.NativeService) {
                 newClass = new OvoTeacherTcLiveClass(baseLiveClass);
 
             }else
@@ -119,7 +119,7 @@ namespace FenneNex.live {
         /// </summary>
         public static OvoStudentDelegateLiveClass createOvoStudentDelegateClass(OvoStudentLiveClass baseLiveClass, int serviceType) {
             OvoStudentDelegateLiveClass newClass = null;
-            if (serviceType == 1) {
+            if (serviceType == LiveType.NativeService) {
                 newClass = new OvoStudentTcLiveClass(baseLiveClass);
 
             }else
@@ -134,7 +134,7 @@ namespace FenneNex.live {
         /// </summary>
         public static TeacherDelegateLiveClass createTeacherDelegateLiveClass(TeacherLiveClass baseLiveClass, int serviceType) {
             TeacherDelegateLiveClass newClass = null;
-            if (serviceType == 1) {
+            if (serviceType == LiveType.NativeService) {
                 newClass = new TeacherTcLiveClass(baseLiveClass);
 
             } else
@@ -150,7 +150,7 @@ namespace FenneNex.live {
         /// </summary>
         public static StudentDelegateLiveClass createStudentDelegateLiveClass(StudentLiveClass baseLiveClass, int serviceType) {
             StudentDelegateLiveClass newClass = null;
-            if (serviceType == 1) {
+            if (serviceType == LiveType.NativeService) {
                 newClass = new StudentTcLiveClass(baseLiveClass);
 
             } else
@@ -166,7 +166,7 @@ namespace FenneNex.live {
         /// </summary>
         public static BaseDelegateLiveClass createBaseDelegateLiveClass(LiveClass baseLiveClass, int serviceType) {
             BaseDelegateLiveClass newClass = null;
-            if (serviceType == 1) {
+            if (serviceType == LiveType.NativeService) {
                 newClass = new BaseTcLiveClass(baseLiveClass);
 
             } else

@@ -41,7 +41,7 @@ using System.Windows;
            
             // Only one of the two setting windows is created, chosen by serviceType. For any other
             // value both stay null, so OpenSetting does nothing and destroy skips both windows.
-            if (this.liveClass.serviceType == 1)
+            if (this.liveClass.serviceType == LiveType.NativeService)
             {
                 this.liveClass.settingWindow = new SettingWindow(liveClass);
                 this.liveClass.settingWindow.WindowStartupLocation = WindowStartupLocation.Manual;
@@ -114,7 +114,7 @@ using System.Windows;
             if (this.liveClass.roleType == RoleType.smallTeacher || this.liveClass.roleType == RoleType.smallStudent || this.liveClass.roleType == RoleType.largeTeacher)
             {
                 iMWindow.Topmost = true;
-                if (this.liveClass.serviceType == 1)
+                if (this.liveClass.serviceType == LiveType.NativeService)
                 {
                     this.liveClass.settingWindow.Topmost = true;
                 }
@@ -311,7 +311,7 @@ using System.Windows;
 
                     if (liveClass.roleType == RoleType.largeTeacher || liveClass.roleType == RoleType.smallTeacher)
                     {
-                        if (liveClass.serviceType == 1)
+                        if (liveClass.serviceType == LiveType.NativeService)
                         {
                             // The mix stream is cancelled only for teacher creators on serviceType
                             // 1.
@@ -553,7 +553,7 @@ using System.Windows;
                                     MainWindow mw = (MainWindow)Application.Current.MainWindow;
                                     // The client navigates back to the class list only after the
                                     // server accepts the finish call.
-                                    mw.mainService.GotoClassListPage(1);
+                                    mw.mainService.GotoClassListPage((int)OpLiveType.CLASSLIST);
                                 }
                             }
                             else
@@ -562,7 +562,7 @@ using System.Windows;
                                 if (result1.Status == 200)
                                 {
                                     MainWindow mw = (MainWindow)Application.Current.MainWindow;
-                                    mw.mainService.GotoClassListPage(1);
+                                    mw.mainService.GotoClassListPage((int)OpLiveType.CLASSLIST);
                                 }
                             }
                         }
@@ -584,7 +584,7 @@ using System.Windows;
         public void OpenSetting()
         {
             
-            if (liveClass.serviceType == 1)
+            if (liveClass.serviceType == LiveType.NativeService)
             {
                 ToggleSubWindow(liveClass.settingWindow);
             }

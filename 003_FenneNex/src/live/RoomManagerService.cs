@@ -541,7 +541,7 @@ namespace FenneNex.live
 
 
                }
-               if (liveClass.serviceType == 1)
+               if (liveClass.serviceType == LiveType.NativeService)
                {
                    LogUtil.LogOut("liveClass.liveService.login Teacher " + DateTime.Now);
                    
@@ -609,7 +609,7 @@ namespace FenneNex.live
                                {
                                    if (liveClass.roleType == RoleType.smallStudent || liveClass.roleType == RoleType.smallAssistant)
                                    {
-                                       if (liveClass.serviceType == 1)
+                                       if (liveClass.serviceType == LiveType.NativeService)
                                        {
                                            liveClass.liveService.setTeacherUserId(userId + "");
                                            // The panel keyed by the old teacher id is moved to the
@@ -719,8 +719,8 @@ namespace FenneNex.live
                 if (liveClass.prepareService == 1)
                 {
                     EOBrowser.wrapEvalScript(liveClass.baseWebControl.WebView, "window.startCall(\"" + liveClass.deviceService.aimCameraId + "\",\"\")");
-                    // Role value 0 and otoStudent also start the camera in the auxiliary view.
-                    if ((int)liveClass.roleType == 0 || liveClass.roleType == RoleType.otoStudent)
+                    // otoTeacher and otoStudent also start the camera in the auxiliary view.
+                    if (liveClass.roleType == RoleType.otoTeacher || liveClass.roleType == RoleType.otoStudent)
                     {
                         EOBrowser.wrapEvalScript(liveClass.auxVdWebControl.WebView, "window.startCall(\"" + liveClass.deviceService.aimCameraId + "\",\"\")");
                     }
@@ -728,7 +728,7 @@ namespace FenneNex.live
                 else
                 {
                     // Status 7 marks that the call was not started from the front end.
-                    liveClass.classStatus = 7;
+                    liveClass.classStatus = ClassStatus.reload;
                 }
         }
 
@@ -892,7 +892,7 @@ namespace FenneNex.live
                 
                 LogUtil.LogOut("onBusinessJoinRoomSuccess " + liveClass.prepareService);
                 EOBrowser.wrapEvalScript(liveClass.baseWebControl.WebView, "window.startCall(\"" + liveClass.deviceService.aimCameraId + "\",\"\")");
-                if ((int)liveClass.roleType == 0 || liveClass.roleType == RoleType.otoStudent)
+                if (liveClass.roleType == RoleType.otoTeacher || liveClass.roleType == RoleType.otoStudent)
                 {
                     EOBrowser.wrapEvalScript(liveClass.auxVdWebControl.WebView, "window.startCall(\"" + liveClass.deviceService.aimCameraId + "\",\"\")");
                 }
@@ -900,7 +900,7 @@ namespace FenneNex.live
             else
             {
                 LogUtil.LogOut("onBusinessJoinRoomSuccess liveClass.classStatus " + liveClass.prepareService);
-                liveClass.classStatus = 7;
+                liveClass.classStatus = ClassStatus.reload;
             }
         }
 
@@ -927,7 +927,7 @@ namespace FenneNex.live
                 EOBrowser.wrapEvalScript(liveClass.baseWebControl.WebView, script);
             }
 
-            if (liveClass.roleType == RoleType.otoStudent && liveClass.serviceType == 1)
+            if (liveClass.roleType == RoleType.otoStudent && liveClass.serviceType == LiveType.NativeService)
             {
                 liveClass.liveService.openMic(liveClass.deviceService.micId);
                 
@@ -947,7 +947,7 @@ namespace FenneNex.live
             {
                 liveClass.userType = 2;
             }
-            if (liveClass.roleType == RoleType.smallStudent && liveClass.serviceType == 1)
+            if (liveClass.roleType == RoleType.smallStudent && liveClass.serviceType == LiveType.NativeService)
             {
                 System.Windows.Forms.Panel panelSml = liveClass.panelUserIdDic[liveClass.selfUserId];
                 VdPanelContainer vdPanelContainer = (VdPanelContainer)panelSml.Parent;

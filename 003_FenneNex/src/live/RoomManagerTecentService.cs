@@ -154,7 +154,7 @@ namespace FenneNex.live
                     }
 
                     MainWindow window = (MainWindow)System.Windows.Application.Current.MainWindow;
-                    window.mainService.GotoClassListPage(1);
+                    window.mainService.GotoClassListPage((int)OpLiveType.CLASSLIST);
                 }
 
                 return;
@@ -275,9 +275,9 @@ namespace FenneNex.live
                 {
                     liveClass.retryEnterRoomCnt = 0;
                     step = 2;
-                    // Role value 0 and largeTeacher use the teacher_mainVd panel; other roles look
+                    // otoTeacher and largeTeacher use the teacher_mainVd panel; other roles look
                     // up the panel by the room teacher's id.
-                    if ((int)liveClass.roleType == 0 || liveClass.roleType == RoleType.largeTeacher)
+                    if (liveClass.roleType == RoleType.otoTeacher || liveClass.roleType == RoleType.largeTeacher)
                     {
                         Panel panel = (Panel)liveClass.panelUserIdDic["teacher_mainVd"];
                         VdPanelContainer vdPanelContainer = (VdPanelContainer)panel.Parent;

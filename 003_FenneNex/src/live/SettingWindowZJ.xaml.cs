@@ -49,7 +49,7 @@ namespace FenneNex.live
                 this.baseWebControl.MinimumSize = new System.Drawing.Size(20, 20);
                 this.baseWebControl.Name = "webBrowser1";
                 this.baseWebControl.WebView = new EO.WebBrowser.WebView();
-                EOBrowser.InitLiveEvent(this.baseWebControl.WebView, "", 1);
+                EOBrowser.InitLiveEvent(this.baseWebControl.WebView, "", BrowserType.CLASSROOM);
 
                 WindowsFormsHost host = new WindowsFormsHost();
                 host.Child = this.baseWebControl;
@@ -58,7 +58,7 @@ namespace FenneNex.live
                 this.content2.Children.Add(host);
                 this.webView = this.baseWebControl.WebView;
                 this.webView.Url = "file://" + path + "//view//main_setting.html";
-                EOBrowser.InitLiveEvent(this.webView, "", 1);
+                EOBrowser.InitLiveEvent(this.webView, "", BrowserType.CLASSROOM);
                 this.mainCameraList.SelectedValuePath = "value";
                 this.mainCameraList.DisplayMemberPath = "name";
                 this.mainCameraList.SelectionChanged += mainCameraList_SelectionChanged;

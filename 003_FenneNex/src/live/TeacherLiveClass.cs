@@ -80,7 +80,7 @@ namespace FenneNex.live
             webMainControl.Size = new System.Drawing.Size(mainGridWidth, mainGridHeight);
             webMainControl.Size = new System.Drawing.Size((int)(mainGridWidth / WidthRatio), (int)(mainGridHeight / HeightRatio));
             webMainControl.WebView = new WebView();
-            EOBrowser.InitLiveEvent(webMainControl.WebView,"",1);
+            EOBrowser.InitLiveEvent(webMainControl.WebView,"",BrowserType.CLASSROOM);
 
             WindowsFormsHost host = new WindowsFormsHost();
             host.Child = webMainControl;

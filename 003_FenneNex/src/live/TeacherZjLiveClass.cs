@@ -84,7 +84,7 @@ namespace FenneNex.live
        
             WebView view = new EO.WebBrowser.WebView();
             baseLiveClass.auxVdWebControl.WebView = view;
-            EOBrowser.InitLiveEvent(baseLiveClass.auxVdWebControl.WebView, "", 1);
+            EOBrowser.InitLiveEvent(baseLiveClass.auxVdWebControl.WebView, "", BrowserType.CLASSROOM);
             
             WindowsFormsHost host = new WindowsFormsHost();
             host.Child = baseLiveClass.auxVdWebControl;

@@ -930,7 +930,7 @@ namespace FenneNex.live
             
             
             //school teacher and small teacher and large teacher can click
-            if (type==0 && (liveClass.roleType == RoleType.largeTeacher || (int)liveClass.roleType == 0 || liveClass.roleType == RoleType.smallTeacher))
+            if (type==0 && (liveClass.roleType == RoleType.largeTeacher || liveClass.roleType == RoleType.otoTeacher || liveClass.roleType == RoleType.smallTeacher))
             {
                 panel.MouseDoubleClick += new MouseEventHandler(liveClass.vdSwitchService.vdPanel_MouseDoubleClick);
                 panel.MouseEnter += new EventHandler(vdPanel_MouseEnter);
