@@ -49,7 +49,7 @@ namespace FenneNex
             {
                 if (curWebView.IsReady)
                 {
-                    var ret = curWebView.QueueScriptCall(jsCmd);
+                    curWebView.QueueScriptCall(jsCmd);
                 }
             }
         }
@@ -360,8 +360,7 @@ namespace FenneNex
             EOResponse r = this.Get(url);
             if (r.Status == 200)
             {
-                JObject j = JObject.Parse(r.Content);
-                return j;
+                return JObject.Parse(r.Content);
             }
             else
                 return null;
@@ -372,8 +371,7 @@ namespace FenneNex
             EOResponse r = this.Get(url);
             if (r.Status == 200)
             {
-                JArray ja = JArray.Parse(r.Content);
-                return ja;
+                return JArray.Parse(r.Content);
             }
             else
                 return null;
@@ -436,7 +434,7 @@ namespace FenneNex
             webView.NewWindow += (object sender, EO.WebBrowser.NewWindowEventArgs e) =>
             {
                 MessageWindowOK tipWindowOK = new MessageWindowOK("客户端不支持该操作，请你到web浏览器操作");
-                var result = tipWindowOK.ShowDialog();
+                tipWindowOK.ShowDialog();
             };
 
             if (type == 1)

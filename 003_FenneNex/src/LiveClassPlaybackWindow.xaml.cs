@@ -24,8 +24,6 @@ namespace FenneNex
             InitializeComponent();
             // MEF imports are injected after InitializeComponent, so appConfig is unusable before
             // this point.
-            string dd = Environment.CurrentDirectory;
-
             MEFContainer.Inject(this);
         }
 

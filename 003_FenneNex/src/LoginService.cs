@@ -542,12 +542,12 @@ namespace FenneNex
                         }
                     } else {
                         MessageWindowOK message = new MessageWindowOK("讲堂客户端已经打开，不支持同时打开多个客户端！");
-                        bool? result = message.ShowDialog();
+                        message.ShowDialog();
                         this.Close();
                     }
                 } else {
                     MessageWindowOK message = new MessageWindowOK("讲堂客户端已经打开，不支持同时打开多个客户端！");
-                    bool? result = message.ShowDialog();
+                    message.ShowDialog();
                     this.Close();
                 }
                 return;

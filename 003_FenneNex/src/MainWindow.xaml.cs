@@ -234,7 +234,6 @@ namespace FenneNex
                 }
                 else
                 {
-                    serverType = serverType;
                     if (schoolLiveFlag == 1)
                     {
                         serverType = 0;
@@ -421,9 +420,8 @@ namespace FenneNex
                     string str2 = @"window.startUploadLargeFile(""" + openPicDialog.SafeFileName + @""","
                     + info.Length + ");";
                     webView.EvalScript(str2);
-                    string path = fileName;
                     // Size is passed in MiB: 3,145,728 bytes gives 3.0.
-                    string OpenOSSUrl = mainService.uploadLargeFile(webView,path, openPicDialog.SafeFileName, info.Length / 1048576.0);
+                    mainService.uploadLargeFile(webView,fileName, openPicDialog.SafeFileName, info.Length / 1048576.0);
                 }
             });
             // 上传成功
