@@ -33,26 +33,26 @@ internal partial class Module1
 
   internal static unsafe void AllocatorTraitsDestroy(jb* allocator, Json.Reader.ErrorInfo* _Ptr) => AllocatorTraitsDestroy((ji*) allocator, _Ptr);
 
-  internal static unsafe void DestroyRange(er* _First, er* _Last, ib* _Al)
+  internal static unsafe void DestroyRange(basic_string* _First, basic_string* _Last, ib* _Al)
   {
     _Nonscalar_ptr_iterator_tag Nonscalar_ptr_iterator_tag = PointerCategory(_First, _Last);
     DestroyRange(_First, _Last, _Al, Nonscalar_ptr_iterator_tag);
   }
 
-  internal static unsafe ii** Move(ii** _Val)
+  internal static unsafe _Tree_node** Move(_Tree_node** _Val)
   {
-    ii** iiPtr = _Val;
+    _Tree_node** iiPtr = _Val;
     return iiPtr;
   }
 
-  internal static unsafe void AllocatorTraitsDestroy(jl* allocator, ii** _Ptr) => AllocatorTraitsDestroy((jw*) allocator, _Ptr);
+  internal static unsafe void AllocatorTraitsDestroy(jl* allocator, _Tree_node** _Ptr) => AllocatorTraitsDestroy((jw*) allocator, _Ptr);
 
   /// <summary>
   /// The compare result's sign bit is shifted down, so the result is true exactly when
   /// StringCompare is negative. For example, -1 gives 1 and 0 or 5 gives 0.
   /// </summary>
   [return: MarshalAs(UnmanagedType.U1)]
-  internal static unsafe bool StringLess(er* _Left, er* _Right) => (uint) StringCompare(_Left, _Right) >> 31 > 0U;
+  internal static unsafe bool StringLess(basic_string* _Left, basic_string* _Right) => (uint) StringCompare(_Left, _Right) >> 31 > 0U;
 
   /// <summary>
   /// A zero count returns null without allocating. 536870911 is 0xFFFFFFFF / 8, so the byte count
@@ -71,7 +71,7 @@ internal partial class Module1
     return (_Container_proxy*) obj;
   }
 
-  internal static unsafe er* Allocate(uint _Count, er* unused)
+  internal static unsafe basic_string* Allocate(uint _Count, basic_string* unused)
   {
     void* obj = (void*) null;
     if ((int) _Count != 0)
@@ -82,7 +82,7 @@ internal partial class Module1
       else if ((obj = @new(_Count * 28U)) == null)
         ThrowBadAlloc();
     }
-    return (er*) obj;
+    return (basic_string*) obj;
   }
 
   internal static unsafe sbyte* Allocate(uint _Count, sbyte* unused)
@@ -98,9 +98,9 @@ internal partial class Module1
     return (sbyte*) obj;
   }
 
-  internal static unsafe void AllocatorTraitsConstruct(jl* allocator, ii** _Ptr, ii** value) => AllocatorTraitsConstruct((jw*) allocator, _Ptr, Forward(value));
+  internal static unsafe void AllocatorTraitsConstruct(jl* allocator, _Tree_node** _Ptr, _Tree_node** value) => AllocatorTraitsConstruct((jw*) allocator, _Ptr, Forward(value));
 
-  internal static unsafe ii* Allocate(uint _Count, ii* unused)
+  internal static unsafe _Tree_node* Allocate(uint _Count, _Tree_node* unused)
   {
     void* obj = (void*) null;
     if ((int) _Count != 0)
@@ -111,16 +111,16 @@ internal partial class Module1
       else if ((obj = @new(_Count * 44U)) == null)
         ThrowBadAlloc();
     }
-    return (ii*) obj;
+    return (_Tree_node*) obj;
   }
 
-  internal static unsafe er* StringAssignOperator(er* str, sbyte* _Ptr) => StringAssign(str, _Ptr);
+  internal static unsafe basic_string* StringAssignOperator(basic_string* str, sbyte* _Ptr) => StringAssign(str, _Ptr);
 
   /// <summary>
   /// Nothing is done when the length at offset 20 already exceeds the request or the offset-24
   /// value equals it. The length read before growing is written back after a successful StringGrow.
   /// </summary>
-  internal static unsafe void StringReserve(er* str, uint _Newcap)
+  internal static unsafe void StringReserve(basic_string* str, uint _Newcap)
   {
     if (*(uint*) ((byte*) str + 20) > _Newcap || *(int*) ((byte*) str + 24) == (int) _Newcap)
       return;
@@ -135,7 +135,7 @@ internal partial class Module1
   }
 
   [return: MarshalAs(UnmanagedType.U1)]
-  internal static unsafe bool LessInvoke(dc* comparer, er* _Left, er* _Right)
+  internal static unsafe bool LessInvoke(dc* comparer, basic_string* _Left, basic_string* _Right)
   {
     return StringLess(_Left, _Right);
   }
@@ -147,7 +147,7 @@ internal partial class Module1
   /// </summary>
   internal static unsafe fr* TreeIteratorDecrement(fr* iterator)
   {
-    ii** current = (ii**) ((byte*) iterator + 8);
+    _Tree_node** current = (_Tree_node**) ((byte*) iterator + 8);
     if (*TreeIsNil(*current) != 0)
     {
       *current = *TreeRight(*current);
@@ -158,7 +158,7 @@ internal partial class Module1
     }
     else
     {
-      ii* node;
+      _Tree_node* node;
       while (true)
       {
         node = *TreeParent(*current);
@@ -172,11 +172,11 @@ internal partial class Module1
     return iterator;
   }
 
-  internal static unsafe er* Move(er* _Arg) => _Arg;
+  internal static unsafe basic_string* Move(basic_string* _Arg) => _Arg;
 
-  internal static unsafe void AllocatorTraitsConstruct(hz* _Al, er* _Ptr, er* value) => AllocatorConstruct(_Al, _Ptr, ForwardConst(value));
+  internal static unsafe void AllocatorTraitsConstruct(hz* _Al, basic_string* _Ptr, basic_string* value) => AllocatorConstruct(_Al, _Ptr, ForwardConst(value));
 
-  internal static unsafe er* Forward(er* _Arg) => _Arg;
+  internal static unsafe basic_string* Forward(basic_string* _Arg) => _Arg;
 
   internal static unsafe sbyte** Forward(sbyte** _Arg) => _Arg;
 
@@ -203,26 +203,26 @@ internal partial class Module1
 
   internal static unsafe void AllocatorTraitsDestroy(ji* _Al, Json.Reader.ErrorInfo* _Ptr) => AllocatorDestroy(_Al, _Ptr);
 
-  internal static unsafe _Nonscalar_ptr_iterator_tag PointerCategory(er* first, er* second)
+  internal static unsafe _Nonscalar_ptr_iterator_tag PointerCategory(basic_string* first, basic_string* second)
   {
     return default(_Nonscalar_ptr_iterator_tag);
   }
 
-  internal static unsafe void DestroyRange(er* _First, er* _Last, ib* _Al, _Nonscalar_ptr_iterator_tag tag)
+  internal static unsafe void DestroyRange(basic_string* _First, basic_string* _Last, ib* _Al, _Nonscalar_ptr_iterator_tag tag)
   {
     while (_First != _Last)
     {
       AllocatorTraitsDestroy(_Al, _First);
-      // The stride of 28 bytes matches the element size used by Allocate for er.
-      _First = (er*) ((byte*) _First + 28);
+      // The stride of 28 bytes matches the element size used by Allocate for basic_string.
+      _First = (basic_string*) ((byte*) _First + 28);
     }
   }
 
-  internal static unsafe void AllocatorTraitsDestroy(jw* _Al, ii** _Ptr) => AllocatorDestroy(_Al, _Ptr);
+  internal static unsafe void AllocatorTraitsDestroy(jw* _Al, _Tree_node** _Ptr) => AllocatorDestroy(_Al, _Ptr);
 
-  internal static unsafe ii** Forward(ii** _Arg) => _Arg;
+  internal static unsafe _Tree_node** Forward(_Tree_node** _Arg) => _Arg;
 
-  internal static unsafe void AllocatorTraitsConstruct(jw* _Al, ii** _Ptr, ii** value) => AllocatorConstruct(_Al, _Ptr, Forward(value));
+  internal static unsafe void AllocatorTraitsConstruct(jw* _Al, _Tree_node** _Ptr, _Tree_node** value) => AllocatorConstruct(_Al, _Ptr, Forward(value));
 
   internal static unsafe uint AllocatorTraitsMaxSize(jl* allocator)
   {
@@ -245,7 +245,7 @@ internal partial class Module1
   {
   }
 
-  internal static unsafe ii* TreeBuyNode(hf* tree, _Nil nil, er* _Val) => TreeBuyNode((hi*) tree, Forward(_Val));
+  internal static unsafe _Tree_node* TreeBuyNode(hf* tree, _Nil nil, basic_string* _Val) => TreeBuyNode((hi*) tree, Forward(_Val));
 
   internal static unsafe fp* Forward(fp* _Arg) => _Arg;
 
@@ -262,26 +262,26 @@ internal partial class Module1
     DeletingDestroy(_Ptr, 0U);
   }
 
-  internal static unsafe void AllocatorTraitsDestroy(ib* allocator, er* _Ptr)
+  internal static unsafe void AllocatorTraitsDestroy(ib* allocator, basic_string* _Ptr)
   {
     AllocatorTraitsDestroy((hz*) allocator, _Ptr);
   }
 
-  internal static unsafe er* Unchecked(er* _Src) => _Src;
+  internal static unsafe basic_string* Unchecked(basic_string* _Src) => _Src;
 
-  internal static unsafe er* UninitializedMove(er* _First, er* _Last, er* _Dest, ib* _Al)
+  internal static unsafe basic_string* UninitializedMove(basic_string* _First, basic_string* _Last, basic_string* _Dest, ib* _Al)
   {
     _Nonscalar_ptr_iterator_tag tag = PointerCategory(_First, _Dest);
     return UninitializedMove(_First, _Last, _Dest, _Al, ValueTypeTag(_First), tag);
   }
 
-  internal static unsafe er** ConstructPointer(er** _Dest, er* _Src)
+  internal static unsafe basic_string** ConstructPointer(basic_string** _Dest, basic_string* _Src)
   {
     *_Dest = _Src;
     return _Dest;
   }
 
-  internal static unsafe void AllocatorDestroy(jw* allocator, ii** _Ptr)
+  internal static unsafe void AllocatorDestroy(jw* allocator, _Tree_node** _Ptr)
   {
   }
 
@@ -297,7 +297,7 @@ internal partial class Module1
     return (void*) errorInfo;
   }
 
-  internal static unsafe void* DeletingDestroy(er* str, uint flags)
+  internal static unsafe void* DeletingDestroy(basic_string* str, uint flags)
   {
     StringDestroy(str);
     if (((int) flags & 1) != 0)
@@ -310,24 +310,24 @@ internal partial class Module1
   /// </summary>
   internal static unsafe void ErrorInfoDestroy(Json.Reader.ErrorInfo* errorInfo)
   {
-    StringDestroy((er*) ((byte*) errorInfo + 12));
+    StringDestroy((basic_string*) ((byte*) errorInfo + 12));
   }
 
-  internal static unsafe void AllocatorTraitsDestroy(hz* _Al, er* _Ptr)
+  internal static unsafe void AllocatorTraitsDestroy(hz* _Al, basic_string* _Ptr)
   {
     AllocatorDestroy(_Al, _Ptr);
   }
 
-  internal static unsafe er* ValueTypeTag(er* iterator) => (er*) null;
+  internal static unsafe basic_string* ValueTypeTag(basic_string* iterator) => (basic_string*) null;
 
-  internal static unsafe void AllocatorTraitsConstruct(jl* allocator, er* _Ptr, er* value) => AllocatorTraitsConstruct((jw*) allocator, _Ptr, Forward(value));
+  internal static unsafe void AllocatorTraitsConstruct(jl* allocator, basic_string* _Ptr, basic_string* value) => AllocatorTraitsConstruct((jw*) allocator, _Ptr, Forward(value));
 
-  internal static unsafe void AllocatorDestroy(hz* allocator, er* _Ptr)
+  internal static unsafe void AllocatorDestroy(hz* allocator, basic_string* _Ptr)
   {
     DeletingDestroy(_Ptr, 0U);
   }
 
-  internal static unsafe void AllocatorTraitsConstruct(jw* _Al, er* _Ptr, er* value) => AllocatorConstruct(_Al, _Ptr, Forward(value));
+  internal static unsafe void AllocatorTraitsConstruct(jw* _Al, basic_string* _Ptr, basic_string* value) => AllocatorConstruct(_Al, _Ptr, Forward(value));
 
   internal static unsafe sbyte* strstr(sbyte* _Str, sbyte* _SubStr)
   {
@@ -437,7 +437,7 @@ internal partial class Module1
     return sbytePtr;
   }
 
-  internal static unsafe void PathArgumentDestroy(Json.PathArgument* argument) => StringDestroy((er*) argument);
+  internal static unsafe void PathArgumentDestroy(Json.PathArgument* argument) => StringDestroy((basic_string*) argument);
 
   internal static unsafe void ValueIteratorDestroy(Json.ValueConstIterator* iterator) => ValueIteratorDestroy((Json.ValueIteratorBase*) iterator);
 
@@ -650,12 +650,12 @@ internal partial class Module1
   internal static unsafe void StringStreamVBaseDestroy(ov* stream)
   {
     StringStreamDestroy((ov*) ((byte*) stream + 96));
-    BasicIosDestroy((gs*) ((byte*) stream + 96));
+    BasicIosDestroy((basic_ios*) ((byte*) stream + 96));
   }
 
   internal static unsafe Json.Reader.ErrorInfo* ErrorInfoConstruct(Json.Reader.ErrorInfo* errorInfo)
   {
-    StringConstruct((er*) ((byte*) errorInfo + 12));
+    StringConstruct((basic_string*) ((byte*) errorInfo + 12));
     return errorInfo;
   }
 
@@ -664,7 +664,7 @@ internal partial class Module1
   /// returns.
   /// </summary>
   [return: MarshalAs(UnmanagedType.U1)]
-  internal static unsafe bool AddErrorAndRecover(Json.Reader* reader, er* message, Json.Reader.Token* token, Json.Reader.TokenType skipUntilToken)
+  internal static unsafe bool AddErrorAndRecover(Json.Reader* reader, basic_string* message, Json.Reader.Token* token, Json.Reader.TokenType skipUntilToken)
   {
     AddError(reader, message, token, (sbyte*) null);
     return RecoverFromError(reader, skipUntilToken);
@@ -710,11 +710,11 @@ internal partial class Module1
 
   internal static unsafe Json.Reader.StructuredError* StructuredErrorConstruct(Json.Reader.StructuredError* error)
   {
-    StringConstruct((er*) ((byte*) error + 8));
+    StringConstruct((basic_string*) ((byte*) error + 8));
     return error;
   }
 
-  internal static unsafe void StructuredErrorDestroy(Json.Reader.StructuredError* error) => StringDestroy((er*) ((byte*) error + 8));
+  internal static unsafe void StructuredErrorDestroy(Json.Reader.StructuredError* error) => StringDestroy((basic_string*) ((byte*) error + 8));
 
   /// <summary>
   /// Good means no error is queued in the deque at offset 20.
@@ -859,16 +859,16 @@ internal partial class Module1
 
   internal static unsafe Json.OurReader.ErrorInfo* ErrorInfoConstruct(Json.OurReader.ErrorInfo* errorInfo)
   {
-    StringConstruct((er*) ((byte*) errorInfo + 12));
+    StringConstruct((basic_string*) ((byte*) errorInfo + 12));
     return errorInfo;
   }
 
-  internal static unsafe void ErrorInfoDestroy(Json.OurReader.ErrorInfo* errorInfo) => StringDestroy((er*) ((byte*) errorInfo + 12));
+  internal static unsafe void ErrorInfoDestroy(Json.OurReader.ErrorInfo* errorInfo) => StringDestroy((basic_string*) ((byte*) errorInfo + 12));
 
   [return: MarshalAs(UnmanagedType.U1)]
   internal static unsafe bool AddErrorAndRecover(
     Json.OurReader* reader,
-    er* message,
+    basic_string* message,
     Json.OurReader.Token* token,
     Json.OurReader.TokenType skipUntilToken)
   {
@@ -908,11 +908,11 @@ internal partial class Module1
 
   internal static unsafe Json.OurReader.StructuredError* StructuredErrorConstruct(Json.OurReader.StructuredError* error)
   {
-    StringConstruct((er*) ((byte*) error + 8));
+    StringConstruct((basic_string*) ((byte*) error + 8));
     return error;
   }
 
-  internal static unsafe void StructuredErrorDestroy(Json.OurReader.StructuredError* error) => StringDestroy((er*) ((byte*) error + 8));
+  internal static unsafe void StructuredErrorDestroy(Json.OurReader.StructuredError* error) => StringDestroy((basic_string*) ((byte*) error + 8));
 
   [return: MarshalAs(UnmanagedType.U1)]
   internal static unsafe bool Good(Json.OurReader* reader)
@@ -925,7 +925,7 @@ internal partial class Module1
   internal static unsafe void StringStreamVBaseDestroy(oz* stream)
   {
     StringStreamDestroy((oz*) ((byte*) stream + 80));
-    BasicIosDestroy((gs*) ((byte*) stream + 80));
+    BasicIosDestroy((basic_ios*) ((byte*) stream + 80));
   }
 
   /// <summary>
