@@ -41,8 +41,7 @@ internal partial class Module1
 
   internal static unsafe _Tree_node** Move(_Tree_node** _Val)
   {
-    _Tree_node** iiPtr = _Val;
-    return iiPtr;
+    return _Val;
   }
 
   internal static unsafe void AllocatorTraitsDestroy(jl* allocator, _Tree_node** _Ptr) => AllocatorTraitsDestroy((jw*) allocator, _Ptr);
@@ -60,10 +59,10 @@ internal partial class Module1
   /// </summary>
   internal static unsafe _Container_proxy* Allocate(uint _Count, _Container_proxy* unused)
   {
-    void* obj = (void*) null;
-    if ((int) _Count != 0)
+    void* obj = null;
+    if (_Count != 0)
     {
-      if ((long) _Count > 536870911L)
+      if (_Count > 536870911L)
         ThrowBadAlloc();
       else if ((obj = @new(_Count * 8U)) == null)
         ThrowBadAlloc();
@@ -73,11 +72,11 @@ internal partial class Module1
 
   internal static unsafe basic_string* Allocate(uint _Count, basic_string* unused)
   {
-    void* obj = (void*) null;
-    if ((int) _Count != 0)
+    void* obj = null;
+    if (_Count != 0)
     {
       // 153391689 * 28 = 4294967292, the largest multiple of 28 that fits in a uint.
-      if ((long) _Count > 153391689L)
+      if (_Count > 153391689L)
         ThrowBadAlloc();
       else if ((obj = @new(_Count * 28U)) == null)
         ThrowBadAlloc();
@@ -87,10 +86,10 @@ internal partial class Module1
 
   internal static unsafe sbyte* Allocate(uint _Count, sbyte* unused)
   {
-    void* obj = (void*) null;
-    if ((int) _Count != 0)
+    void* obj = null;
+    if (_Count != 0)
     {
-      if ((long) _Count > 4294967295L)
+      if (_Count > 4294967295L)
         ThrowBadAlloc();
       else if ((obj = @new(_Count)) == null)
         ThrowBadAlloc();
@@ -102,11 +101,11 @@ internal partial class Module1
 
   internal static unsafe _Tree_node* Allocate(uint _Count, _Tree_node* unused)
   {
-    void* obj = (void*) null;
-    if ((int) _Count != 0)
+    void* obj = null;
+    if (_Count != 0)
     {
       // 97612893 * 44 = 4294967292. AllocatorMaxSize reports the same limit.
-      if ((long) _Count > 97612893L)
+      if (_Count > 97612893L)
         ThrowBadAlloc();
       else if ((obj = @new(_Count * 44U)) == null)
         ThrowBadAlloc();
@@ -292,7 +291,7 @@ internal partial class Module1
   internal static unsafe void* DeletingDestroy(Json.Reader.ErrorInfo* errorInfo, uint flags)
   {
     ErrorInfoDestroy(errorInfo);
-    if (((int) flags & 1) != 0)
+    if ((flags & 1) != 0)
       delete((void*) errorInfo);
     return (void*) errorInfo;
   }
@@ -300,7 +299,7 @@ internal partial class Module1
   internal static unsafe void* DeletingDestroy(basic_string* str, uint flags)
   {
     StringDestroy(str);
-    if (((int) flags & 1) != 0)
+    if ((flags & 1) != 0)
       delete((void*) str);
     return (void*) str;
   }
@@ -331,20 +330,17 @@ internal partial class Module1
 
   internal static unsafe sbyte* strstr(sbyte* _Str, sbyte* _SubStr)
   {
-    sbyte* sbytePtr = CrtStrstr(_Str, _SubStr);
-    return sbytePtr;
+    return CrtStrstr(_Str, _SubStr);
   }
 
   internal static unsafe char* wmemcpy(char* _S1, char* _S2, uint _N)
   {
-    char* charPtr = (char*) memcpy((void*) _S1, (void*) _S2, _N * 2U);
-    return charPtr;
+    return (char*) memcpy((void*) _S1, (void*) _S2, _N * 2U);
   }
 
   internal static unsafe char* wmemmove(char* _S1, char* _S2, uint _N)
   {
-    char* charPtr = (char*) memmove((void*) _S1, (void*) _S2, _N * 2U);
-    return charPtr;
+    return (char*) memmove((void*) _S1, (void*) _S2, _N * 2U);
   }
 
   /// <summary>
@@ -361,16 +357,15 @@ internal partial class Module1
     return _Count == 0U ? _First1 : wmemmove(_First1, _First2, _Count);
   }
 
-  internal static unsafe void CharTraitsAssign(char* _Left, char* _Right) => *(short*) _Left = *(short*) _Right;
+  internal static unsafe void CharTraitsAssign(char* _Left, char* _Right) => *_Left = *_Right;
 
   internal static unsafe sbyte* CharTraitsAssign(sbyte* _First, uint _Count, sbyte _Ch)
   {
-    sbyte* sbytePtr = (sbyte*) memset((void*) _First, _Ch, _Count);
-    return sbytePtr;
+    return (sbyte*) memset((void*) _First, _Ch, _Count);
   }
 
   [return: MarshalAs(UnmanagedType.U1)]
-  internal static unsafe bool CharTraitsEq(sbyte* _Left, sbyte* _Right) => (int) *_Left == (int) *_Right;
+  internal static unsafe bool CharTraitsEq(sbyte* _Left, sbyte* _Right) => *_Left == *_Right;
 
   internal static unsafe sbyte ToCharType(int* _Meta)
   {
@@ -383,7 +378,7 @@ internal partial class Module1
   /// </summary>
   internal static unsafe int ToIntType(sbyte* _Ch)
   {
-    return (int) (byte) *_Ch;
+    return (byte) *_Ch;
   }
 
   [return: MarshalAs(UnmanagedType.U1)]
@@ -433,8 +428,7 @@ internal partial class Module1
 
   internal static unsafe sbyte* StaticStringCStr(Json.StaticString* staticString)
   {
-    sbyte* sbytePtr = *(sbyte**) staticString;
-    return sbytePtr;
+    return *(sbyte**) staticString;
   }
 
   internal static unsafe void PathArgumentDestroy(Json.PathArgument* argument) => StringDestroy((basic_string*) argument);
@@ -448,7 +442,7 @@ internal partial class Module1
   /// only 1 to 31 qualify.
   /// </summary>
   [return: MarshalAs(UnmanagedType.U1)]
-  internal static bool IsControlCharacter(sbyte ch) => (int) ch <= 31 && (int) ch > 0;
+  internal static bool IsControlCharacter(sbyte ch) => ch <= 31 && ch > 0;
 
   /// <summary>
   /// Rewrites each 44 to 46 in place, over the half-open range [begin, end).
@@ -457,8 +451,8 @@ internal partial class Module1
   {
     while (begin < end)
     {
-      if (*begin == (sbyte) 44)
-        *begin = (sbyte) 46;
+      if (*begin == 44)
+        *begin = 46;
       ++begin;
     }
   }
@@ -478,7 +472,7 @@ internal partial class Module1
       default:
         while (begin < end)
         {
-          if (*begin == (sbyte) 46)
+          if (*begin == 46)
             *begin = decimalPoint;
           ++begin;
         }
@@ -491,10 +485,10 @@ internal partial class Module1
   /// </summary>
   internal static unsafe Json.Features* FeaturesConstruct(Json.Features* features)
   {
-    *(sbyte*) features = (sbyte) 1;
-    *((sbyte*) features + 1) = (sbyte) 0;
-    *((sbyte*) features + 2) = (sbyte) 0;
-    *((sbyte*) features + 3) = (sbyte) 0;
+    *(sbyte*) features = 1;
+    *((sbyte*) features + 1) = 0;
+    *((sbyte*) features + 2) = 0;
+    *((sbyte*) features + 3) = 0;
     return features;
   }
 
@@ -515,7 +509,7 @@ internal partial class Module1
   {
     while (begin < end)
     {
-      if (*begin == (sbyte) 10 || *begin == (sbyte) 13)
+      if (*begin == 10 || *begin == 13)
         return true;
       ++begin;
     }
@@ -528,7 +522,7 @@ internal partial class Module1
   /// </summary>
   internal static unsafe void SkipCommentTokens(Json.Reader* reader, Json.Reader.Token* token)
   {
-    if ((int) *(byte*) ((byte*) reader + 116) != 0)
+    if (*(byte*) ((byte*) reader + 116) != 0)
     {
       do
       {
@@ -548,29 +542,29 @@ internal partial class Module1
   [return: MarshalAs(UnmanagedType.U1)]
   internal static unsafe bool ReadComment(Json.Reader* reader)
   {
-    bool flag1 = false;
-    sbyte* sbytePtr1 = *(sbyte**) ((byte*) reader + 76) - 1;
-    sbyte num1 = GetNextChar(reader);
-    if ((int) num1 == 42)
-      flag1 = ReadCStyleComment(reader);
-    else if ((int) num1 == 47)
-      flag1 = ReadCppStyleComment(reader);
-    if (!flag1)
+    bool successful = false;
+    sbyte* commentBegin = *(sbyte**) ((byte*) reader + 76) - 1;
+    sbyte c = GetNextChar(reader);
+    if (c == 42)
+      successful = ReadCStyleComment(reader);
+    else if (c == 47)
+      successful = ReadCppStyleComment(reader);
+    if (!successful)
       return false;
     // Comments are kept only when the byte at offset 120 is set. Otherwise the comment is still
     // consumed and true is returned.
-    if ((int) *(byte*) ((byte*) reader + 120) != 0)
+    if (*(byte*) ((byte*) reader + 120) != 0)
     {
       Json.CommentPlacement placement = Json.CommentPlacement.commentBefore;
       // A comment counts as on the same line only when there is an offset-80 position, no CR or LF
       // lies between it and the comment, and a C-style comment itself spans no line break.
       // Otherwise it attaches before the next value.
-      if (*(sbyte**) ((byte*) reader + 80) != null && !ContainsNewLine(*(sbyte**) ((byte*) reader + 80), sbytePtr1))
+      if (*(sbyte**) ((byte*) reader + 80) != null && !ContainsNewLine(*(sbyte**) ((byte*) reader + 80), commentBegin))
       {
-        if ((int) num1 != 42 || !ContainsNewLine(sbytePtr1, *(sbyte**) ((byte*) reader + 76)))
+        if (c != 42 || !ContainsNewLine(commentBegin, *(sbyte**) ((byte*) reader + 76)))
           placement = Json.CommentPlacement.commentAfterOnSameLine;
       }
-      AddComment(reader, sbytePtr1, *(sbyte**) ((byte*) reader + 76), placement);
+      AddComment(reader, commentBegin, *(sbyte**) ((byte*) reader + 76), placement);
     }
     return true;
   }
@@ -582,45 +576,39 @@ internal partial class Module1
   /// </summary>
   internal static unsafe void ReadNumber(Json.Reader* reader)
   {
-    sbyte* array_Begin = *(sbyte**) ((byte*) reader + 76);
+    sbyte* current = *(sbyte**) ((byte*) reader + 76);
     // Starting at 48 forces the first pass of the digit loop, so zero or more digits are taken.
     // The fraction and exponent parts follow only when the byte that stopped the loop calls for
     // them.
-    sbyte num = 48;
-    while ((int) num >= 48 && (int) num <= 57)
+    sbyte c = 48;
+    while (c >= 48 && c <= 57)
     {
-      *(sbyte**) ((byte*) reader + 76) = array_Begin;
-      sbyte num1 = array_Begin >= *(sbyte**) ((byte*) reader + 72) ? (sbyte) 0 : *array_Begin++;
-      num = num1;
+      *(sbyte**) ((byte*) reader + 76) = current;
+      c = current >= *(sbyte**) ((byte*) reader + 72) ? (sbyte) 0 : *current++;
     }
-    if ((int) num == 46)
+    if (c == 46)
     {
-      *(sbyte**) ((byte*) reader + 76) = array_Begin;
-      sbyte num1 = array_Begin >= *(sbyte**) ((byte*) reader + 72) ? (sbyte) 0 : *array_Begin++;
-      num = num1;
-      while ((int) num >= 48 && (int) num <= 57)
+      *(sbyte**) ((byte*) reader + 76) = current;
+      c = current >= *(sbyte**) ((byte*) reader + 72) ? (sbyte) 0 : *current++;
+      while (c >= 48 && c <= 57)
       {
-        *(sbyte**) ((byte*) reader + 76) = array_Begin;
-        sbyte num2 = array_Begin >= *(sbyte**) ((byte*) reader + 72) ? (sbyte) 0 : *array_Begin++;
-        num = num2;
+        *(sbyte**) ((byte*) reader + 76) = current;
+        c = current >= *(sbyte**) ((byte*) reader + 72) ? (sbyte) 0 : *current++;
       }
     }
-    if ((int) num != 101 && (int) num != 69)
+    if (c != 101 && c != 69)
       return;
-    *(sbyte**) ((byte*) reader + 76) = array_Begin;
-    sbyte num3 = array_Begin >= *(sbyte**) ((byte*) reader + 72) ? (sbyte) 0 : *array_Begin++;
-    num = num3;
-    if ((int) num == 43 || (int) num == 45)
+    *(sbyte**) ((byte*) reader + 76) = current;
+    c = current >= *(sbyte**) ((byte*) reader + 72) ? (sbyte) 0 : *current++;
+    if (c == 43 || c == 45)
     {
-      *(sbyte**) ((byte*) reader + 76) = array_Begin;
-      sbyte num1 = array_Begin >= *(sbyte**) ((byte*) reader + 72) ? (sbyte) 0 : *array_Begin++;
-      num = num1;
+      *(sbyte**) ((byte*) reader + 76) = current;
+      c = current >= *(sbyte**) ((byte*) reader + 72) ? (sbyte) 0 : *current++;
     }
-    while ((int) num >= 48 && (int) num <= 57)
+    while (c >= 48 && c <= 57)
     {
-      *(sbyte**) ((byte*) reader + 76) = array_Begin;
-      sbyte num1 = array_Begin >= *(sbyte**) ((byte*) reader + 72) ? (sbyte) 0 : *array_Begin++;
-      num = num1;
+      *(sbyte**) ((byte*) reader + 76) = current;
+      c = current >= *(sbyte**) ((byte*) reader + 72) ? (sbyte) 0 : *current++;
     }
   }
 
@@ -632,16 +620,16 @@ internal partial class Module1
   [return: MarshalAs(UnmanagedType.U1)]
   internal static unsafe bool ReadString(Json.Reader* reader)
   {
-    sbyte num = 0;
+    sbyte c = 0;
     while (*(sbyte**) ((byte*) reader + 76) != *(sbyte**) ((byte*) reader + 72))
     {
-      num = GetNextChar(reader);
-      if ((int) num == 92)
+      c = GetNextChar(reader);
+      if (c == 92)
         GetNextChar(reader);
-      else if ((int) num == 34)
+      else if (c == 34)
         break;
     }
-    return (int) num == 34;
+    return c == 34;
   }
 
   /// <summary>
@@ -682,27 +670,27 @@ internal partial class Module1
   /// </summary>
   internal static unsafe void GetLocationLineAndColumn(Json.Reader* reader, sbyte* location, int* line, int* column)
   {
-    sbyte* array_Begin = *(sbyte**) ((byte*) reader + 68);
-    sbyte* sbytePtr = array_Begin;
+    sbyte* current = *(sbyte**) ((byte*) reader + 68);
+    sbyte* lastLineStart = current;
     *line = 0;
-    while (array_Begin < location && array_Begin != *(sbyte**) ((byte*) reader + 72))
+    while (current < location && current != *(sbyte**) ((byte*) reader + 72))
     {
-      sbyte num2 = *array_Begin;
-      ++array_Begin;
-      if ((int) num2 == 13)
+      sbyte c = *current;
+      ++current;
+      if (c == 13)
       {
-        if ((int) *array_Begin == 10)
-          ++array_Begin;
-        sbytePtr = array_Begin;
+        if (*current == 10)
+          ++current;
+        lastLineStart = current;
         *line = *line + 1;
       }
-      else if ((int) num2 == 10)
+      else if (c == 10)
       {
-        sbytePtr = array_Begin;
+        lastLineStart = current;
         *line = *line + 1;
       }
     }
-    *column = (int) (location - sbytePtr) + 1;
+    *column = (int) (location - lastLineStart) + 1;
     *line = *line + 1;
   }
 
@@ -727,7 +715,7 @@ internal partial class Module1
 
   internal static unsafe void SkipCommentTokens(Json.OurReader* reader, Json.OurReader.Token* token)
   {
-    if ((int) *(byte*) ((byte*) reader + 116) != 0)
+    if (*(byte*) ((byte*) reader + 116) != 0)
     {
       do
       {
@@ -742,26 +730,26 @@ internal partial class Module1
   [return: MarshalAs(UnmanagedType.U1)]
   internal static unsafe bool ReadComment(Json.OurReader* reader)
   {
-    bool flag1 = false;
-    sbyte* sbytePtr1 = *(sbyte**) ((byte*) reader + 76) - 1;
-    sbyte num1 = GetNextChar(reader);
-    if ((int) num1 == 42)
-      flag1 = ReadCStyleComment(reader);
-    else if ((int) num1 == 47)
-      flag1 = ReadCppStyleComment(reader);
-    if (!flag1)
+    bool successful = false;
+    sbyte* commentBegin = *(sbyte**) ((byte*) reader + 76) - 1;
+    sbyte c = GetNextChar(reader);
+    if (c == 42)
+      successful = ReadCStyleComment(reader);
+    else if (c == 47)
+      successful = ReadCppStyleComment(reader);
+    if (!successful)
       return false;
     // The OurReader flag for keeping comments sits at offset 128, not 120. The rest matches the
     // Reader overload.
-    if ((int) *(byte*) ((byte*) reader + 128) != 0)
+    if (*(byte*) ((byte*) reader + 128) != 0)
     {
       Json.CommentPlacement placement = Json.CommentPlacement.commentBefore;
-      if (*(sbyte**) ((byte*) reader + 80) != null && !ContainsNewLine(*(sbyte**) ((byte*) reader + 80), sbytePtr1))
+      if (*(sbyte**) ((byte*) reader + 80) != null && !ContainsNewLine(*(sbyte**) ((byte*) reader + 80), commentBegin))
       {
-        if ((int) num1 != 42 || !ContainsNewLine(sbytePtr1, *(sbyte**) ((byte*) reader + 76)))
+        if (c != 42 || !ContainsNewLine(commentBegin, *(sbyte**) ((byte*) reader + 76)))
           placement = Json.CommentPlacement.commentAfterOnSameLine;
       }
-      AddComment(reader, sbytePtr1, *(sbyte**) ((byte*) reader + 76), placement);
+      AddComment(reader, commentBegin, *(sbyte**) ((byte*) reader + 76), placement);
     }
     return true;
   }
@@ -773,50 +761,44 @@ internal partial class Module1
   [return: MarshalAs(UnmanagedType.U1)]
   internal static unsafe bool ReadNumber(Json.OurReader* reader, [MarshalAs(UnmanagedType.U1)] bool checkInf)
   {
-    sbyte* array_Begin = *(sbyte**) ((byte*) reader + 76);
+    sbyte* current = *(sbyte**) ((byte*) reader + 76);
     bool flag;
-    if (checkInf && array_Begin != *(sbyte**) ((byte*) reader + 72) && (int) *array_Begin == 73)
+    if (checkInf && current != *(sbyte**) ((byte*) reader + 72) && *current == 73)
     {
-      *(sbyte**) ((byte*) reader + 76) = ++array_Begin;
+      *(sbyte**) ((byte*) reader + 76) = ++current;
       flag = false;
     }
     else
     {
-      sbyte num = 48;
-      while ((int) num >= 48 && (int) num <= 57)
+      sbyte c = 48;
+      while (c >= 48 && c <= 57)
       {
-        *(sbyte**) ((byte*) reader + 76) = array_Begin;
-        sbyte num1 = array_Begin >= *(sbyte**) ((byte*) reader + 72) ? (sbyte) 0 : *array_Begin++;
-        num = num1;
+        *(sbyte**) ((byte*) reader + 76) = current;
+        c = current >= *(sbyte**) ((byte*) reader + 72) ? (sbyte) 0 : *current++;
       }
-      if ((int) num == 46)
+      if (c == 46)
       {
-        *(sbyte**) ((byte*) reader + 76) = array_Begin;
-        sbyte num1 = array_Begin >= *(sbyte**) ((byte*) reader + 72) ? (sbyte) 0 : *array_Begin++;
-        num = num1;
-        while ((int) num >= 48 && (int) num <= 57)
+        *(sbyte**) ((byte*) reader + 76) = current;
+        c = current >= *(sbyte**) ((byte*) reader + 72) ? (sbyte) 0 : *current++;
+        while (c >= 48 && c <= 57)
         {
-          *(sbyte**) ((byte*) reader + 76) = array_Begin;
-          sbyte num2 = array_Begin >= *(sbyte**) ((byte*) reader + 72) ? (sbyte) 0 : *array_Begin++;
-          num = num2;
+          *(sbyte**) ((byte*) reader + 76) = current;
+          c = current >= *(sbyte**) ((byte*) reader + 72) ? (sbyte) 0 : *current++;
         }
       }
-      if ((int) num == 101 || (int) num == 69)
+      if (c == 101 || c == 69)
       {
-        *(sbyte**) ((byte*) reader + 76) = array_Begin;
-        sbyte num1 = array_Begin >= *(sbyte**) ((byte*) reader + 72) ? (sbyte) 0 : *array_Begin++;
-        num = num1;
-        if ((int) num == 43 || (int) num == 45)
+        *(sbyte**) ((byte*) reader + 76) = current;
+        c = current >= *(sbyte**) ((byte*) reader + 72) ? (sbyte) 0 : *current++;
+        if (c == 43 || c == 45)
         {
-          *(sbyte**) ((byte*) reader + 76) = array_Begin;
-          sbyte num2 = array_Begin >= *(sbyte**) ((byte*) reader + 72) ? (sbyte) 0 : *array_Begin++;
-          num = num2;
+          *(sbyte**) ((byte*) reader + 76) = current;
+          c = current >= *(sbyte**) ((byte*) reader + 72) ? (sbyte) 0 : *current++;
         }
-        while ((int) num >= 48 && (int) num <= 57)
+        while (c >= 48 && c <= 57)
         {
-          *(sbyte**) ((byte*) reader + 76) = array_Begin;
-          sbyte num2 = array_Begin >= *(sbyte**) ((byte*) reader + 72) ? (sbyte) 0 : *array_Begin++;
-          num = num2;
+          *(sbyte**) ((byte*) reader + 76) = current;
+          c = current >= *(sbyte**) ((byte*) reader + 72) ? (sbyte) 0 : *current++;
         }
       }
       flag = true;
@@ -827,16 +809,16 @@ internal partial class Module1
   [return: MarshalAs(UnmanagedType.U1)]
   internal static unsafe bool ReadString(Json.OurReader* reader)
   {
-    sbyte num = 0;
+    sbyte c = 0;
     while (*(sbyte**) ((byte*) reader + 76) != *(sbyte**) ((byte*) reader + 72))
     {
-      num = GetNextChar(reader);
-      if ((int) num == 92)
+      c = GetNextChar(reader);
+      if (c == 92)
         GetNextChar(reader);
-      else if ((int) num == 34)
+      else if (c == 34)
         break;
     }
-    return (int) num == 34;
+    return c == 34;
   }
 
   /// <summary>
@@ -845,16 +827,16 @@ internal partial class Module1
   [return: MarshalAs(UnmanagedType.U1)]
   internal static unsafe bool ReadStringSingleQuote(Json.OurReader* reader)
   {
-    sbyte num = 0;
+    sbyte c = 0;
     while (*(sbyte**) ((byte*) reader + 76) != *(sbyte**) ((byte*) reader + 72))
     {
-      num = GetNextChar(reader);
-      if ((int) num == 92)
+      c = GetNextChar(reader);
+      if (c == 92)
         GetNextChar(reader);
-      else if ((int) num == 39)
+      else if (c == 39)
         break;
     }
-    return (int) num == 39;
+    return c == 39;
   }
 
   internal static unsafe Json.OurReader.ErrorInfo* ErrorInfoConstruct(Json.OurReader.ErrorInfo* errorInfo)
@@ -880,27 +862,27 @@ internal partial class Module1
 
   internal static unsafe void GetLocationLineAndColumn(Json.OurReader* reader, sbyte* location, int* line, int* column)
   {
-    sbyte* array_Begin = *(sbyte**) ((byte*) reader + 68);
-    sbyte* sbytePtr = array_Begin;
+    sbyte* current = *(sbyte**) ((byte*) reader + 68);
+    sbyte* lastLineStart = current;
     *line = 0;
-    while (array_Begin < location && array_Begin != *(sbyte**) ((byte*) reader + 72))
+    while (current < location && current != *(sbyte**) ((byte*) reader + 72))
     {
-      sbyte num2 = *array_Begin;
-      ++array_Begin;
-      if ((int) num2 == 13)
+      sbyte c = *current;
+      ++current;
+      if (c == 13)
       {
-        if ((int) *array_Begin == 10)
-          ++array_Begin;
-        sbytePtr = array_Begin;
+        if (*current == 10)
+          ++current;
+        lastLineStart = current;
         *line = *line + 1;
       }
-      else if ((int) num2 == 10)
+      else if (c == 10)
       {
-        sbytePtr = array_Begin;
+        lastLineStart = current;
         *line = *line + 1;
       }
     }
-    *column = (int) (location - sbytePtr) + 1;
+    *column = (int) (location - lastLineStart) + 1;
     *line = *line + 1;
   }
 
