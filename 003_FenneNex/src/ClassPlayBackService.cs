@@ -6,7 +6,7 @@ namespace FenneNex
     public class ClassPlayBackService
     {
         [Import]
-        private ClassPlayBackModel classRoomModel { get; set; }
+        private ClassPlayBackModel classPlayBackModel { get; set; }
 
         /// <summary>
         /// Throws if courseTimeNm is null. A title shorter than 20 characters gets four trailing
@@ -15,14 +15,14 @@ namespace FenneNex
         public void Init(string courseTimeNm)
         {
             // Reset first so repeated calls do not keep appending to the old title.
-            classRoomModel.courseTimeNm = "";
+            classPlayBackModel.courseTimeNm = "";
             if (courseTimeNm.Length < 20)
             {
-                classRoomModel.courseTimeNm += courseTimeNm + "    ";
+                classPlayBackModel.courseTimeNm += courseTimeNm + "    ";
             }
             else
             {
-                classRoomModel.courseTimeNm += courseTimeNm + "   ";
+                classPlayBackModel.courseTimeNm += courseTimeNm + "   ";
             }
         }
 

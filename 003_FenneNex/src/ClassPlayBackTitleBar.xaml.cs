@@ -13,10 +13,10 @@ namespace FenneNex
         private MainService mainService { get; set; }
 
         [Import]
-        private ClassPlayBackModel classRoomModel { get; set; }
+        private ClassPlayBackModel classPlayBackModel { get; set; }
 
         [Import]
-        private ClassPlayBackService classRoomService { get; set; }
+        private ClassPlayBackService classPlayBackService { get; set; }
 
         public ClassPlayBackTitleBar()
         {
@@ -26,7 +26,7 @@ namespace FenneNex
             MEFContainer.Inject(this);
             // courseTimeNm does not notify, so Init must run before this page binds to see the
             // title.
-            this.DataContext = classRoomModel;
+            this.DataContext = classPlayBackModel;
 
         }
 

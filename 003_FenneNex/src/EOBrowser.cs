@@ -26,7 +26,7 @@ namespace FenneNex
 
         public static void wrapEvalScript(EO.WebBrowser.WebView curWebView, String jsCmd)
         {
-            bool flag = false;
+            bool evaluated = false;
             for (int i = 0; i < 5; i++)
             {
                 if (curWebView.CanEvalScript)
@@ -34,7 +34,7 @@ namespace FenneNex
                     try
                     {
                         curWebView.EvalScript(jsCmd);
-                        flag = true;
+                        evaluated = true;
                         break;
                     }
                     catch (Exception e)
@@ -45,7 +45,7 @@ namespace FenneNex
 
                 System.Threading.Thread.Sleep(10 * (i + 1));
             }
-            if (!flag)
+            if (!evaluated)
             {
                 if (curWebView.IsReady)
                 {
@@ -399,13 +399,13 @@ namespace FenneNex
             webView.BeforeContextMenu += (object sender, EO.WebBrowser.BeforeContextMenuEventArgs e) =>
             {
                 e.Menu.Items.Clear();
-                MenuItem addOne = new MenuItem("刷新", 102);
-                MenuItem minusOne = new MenuItem("后退", 100);
+                MenuItem reloadItem = new MenuItem("刷新", 102);
+                MenuItem backItem = new MenuItem("后退", 100);
 
-                e.Menu.Items.Add(addOne);
+                e.Menu.Items.Add(reloadItem);
                 if (pdfFlag == 1)
                 {
-                    e.Menu.Items.Add(minusOne);
+                    e.Menu.Items.Add(backItem);
                 }
             };
 

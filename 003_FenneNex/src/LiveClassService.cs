@@ -12,7 +12,7 @@ namespace FenneNex
         private AppConfig appConfig { get; set; }
 
         [Import]
-        private LiveClassModel mainModel { get; set; }
+        private LiveClassModel liveClassModel { get; set; }
          
         [Import]
         private EOBrowser eoBrowser { get; set; }

@@ -171,25 +171,25 @@ namespace FenneNex
                                     Application.Current.Dispatcher.Invoke(onError);
                                     return;
                                 }
-                                IList<JToken> lTemp = (IList<JToken>)jorgUserInfo["identities"];
+                                IList<JToken> identities = (IList<JToken>)jorgUserInfo["identities"];
                                 String teacherIds = "?";
-                                for (int j = 0; j < lTemp.Count; j++)
+                                for (int j = 0; j < identities.Count; j++)
                                 {
-                                    if ((string)lTemp[j]["role"]["code"] == "teacher")
+                                    if ((string)identities[j]["role"]["code"] == "teacher")
                                     {
-                                        teacherIds = teacherIds + "teacherIds=" + (string)lTemp[j]["orgUserInfo"]["orgUserId"] + '&';
+                                        teacherIds = teacherIds + "teacherIds=" + (string)identities[j]["orgUserInfo"]["orgUserId"] + '&';
                                     }
                                 }
                                 teacherIds = teacherIds + "teacherIds=" + "0";
 
-                                JArray jlist1 = _eoBrowser.GetAsJsonArray(_appConfig.EduSchoolLiveUrl + "/schoollive/teacherrole/search/teachers/schoollist" + teacherIds);
-                                if (jlist1 == null)
+                                JArray schoolList = _eoBrowser.GetAsJsonArray(_appConfig.EduSchoolLiveUrl + "/schoollive/teacherrole/search/teachers/schoollist" + teacherIds);
+                                if (schoolList == null)
                                 {
                                     _loginModel.ErrorMessage2 = "服务器出现问题, 请稍后重试";
                                     Application.Current.Dispatcher.Invoke(onError);
                                     return;
                                 }
-                                IList<JToken> resultsTemp = jlist1;
+                                IList<JToken> resultsTemp = schoolList;
                                 if (resultsTemp.Count > 0)
                                 {
                                     //有班课权限
@@ -262,25 +262,25 @@ namespace FenneNex
                                     Application.Current.Dispatcher.Invoke(onError);
                                     return;
                                 }
-                                IList<JToken> lTemp = (IList<JToken>)jorgUserInfo["identities"];
+                                IList<JToken> identities = (IList<JToken>)jorgUserInfo["identities"];
                                 String teacherIds = "?";
-                                for (int j = 0; j < lTemp.Count; j++)
+                                for (int j = 0; j < identities.Count; j++)
                                 {
-                                    if ((string)lTemp[j]["role"]["code"] == "teacher")
+                                    if ((string)identities[j]["role"]["code"] == "teacher")
                                     {
-                                        teacherIds = teacherIds + "teacherIds=" + (string)lTemp[j]["orgUserInfo"]["orgUserId"] + '&';
+                                        teacherIds = teacherIds + "teacherIds=" + (string)identities[j]["orgUserInfo"]["orgUserId"] + '&';
                                     }
                                 }
                                 teacherIds = teacherIds + "teacherIds=" + "0";
 
-                                JArray jlist1 = _eoBrowser.GetAsJsonArray(_appConfig.EduSchoolLiveUrl + "/schoollive/teacherrole/search/teachers/schoollist" + teacherIds);
-                                if (jlist1 == null)
+                                JArray schoolList = _eoBrowser.GetAsJsonArray(_appConfig.EduSchoolLiveUrl + "/schoollive/teacherrole/search/teachers/schoollist" + teacherIds);
+                                if (schoolList == null)
                                 {
                                     _loginModel.ErrorMessage2 = "服务器出现问题, 请稍后重试";
                                     Application.Current.Dispatcher.Invoke(onError);
                                     return;
                                 }
-                                IList<JToken> resultsTemp = jlist1;
+                                IList<JToken> resultsTemp = schoolList;
                                 if (resultsTemp.Count > 0)
                                 {
                                     //有班课权限
@@ -339,18 +339,18 @@ namespace FenneNex
         private bool validate()
         {
             _loginModel.ErrorMessage1 = _loginModel.ErrorMessage2 = null;
-            bool flag = true;
+            bool valid = true;
             if (_loginModel.UserName == null || _loginModel.UserName.Trim().Length == 0)
             {
                 _loginModel.ErrorMessage1 = "●请输入用户名";
-                flag = false;
+                valid = false;
             }
             if (_loginModel.Password == null || _loginModel.Password.Trim().Length == 0)
             {
                 _loginModel.ErrorMessage2 = "●请输入密码";
-                flag = false;
+                valid = false;
             }
-            return flag;
+            return valid;
         }
 
 
@@ -516,22 +516,22 @@ namespace FenneNex
                 FenneNex.main.VstoStarter.initRecv();
             } catch (System.Exception) {
                 //归赶快关闭掉收发进程，但是打开的一端显示“课堂已打开”，一定关闭掉之后显示课堂
-                int ie = 0;
-                int ib = 0;
+                int otherClientRunning = 0;
+                int pusherKilled = 0;
                 Process[] curProcesses = Process.GetProcesses();
                 foreach (Process process in curProcesses) {
                     if(Process.GetCurrentProcess().Id != process.Id&&process.ProcessName.Equals("OnlineSchoolMgt")) {
-                        ie = 1;
+                        otherClientRunning = 1;
                     }
                 }
-                if(ie == 0) {
+                if(otherClientRunning == 0) {
                     foreach (Process process in curProcesses) {
                         if(process.ProcessName.Contains("mstlivepushrmp")) {
-                            ib = 1;
+                            pusherKilled = 1;
                             process.Kill();
                         }
                     }
-                    if(ib == 1) {
+                    if(pusherKilled == 1) {
                         System.Threading.Thread.Sleep(10000);
                         try {
                             FenneNex.main.VstoStarter.initRecv();

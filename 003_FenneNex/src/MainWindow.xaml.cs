@@ -267,12 +267,12 @@ namespace FenneNex
 
                 // Re-entering a type 0 room within 5 seconds of leaving is refused and the flag
                 // released.
-                long clagTime = (currentTime - preLeaveRoomTime) / 10000000;
-                if (serverType == 0 && clagTime < 5)
+                long leaveLag = (currentTime - preLeaveRoomTime) / 10000000;
+                if (serverType == 0 && leaveLag < 5)
                 {
                     MessageWindowOK wn = new MessageWindowOK("您刚刚离开课堂，稍后再进入！");
-                    bool? household = wn.ShowDialog();
-                    if (household == true)
+                    bool? dialogResult = wn.ShowDialog();
+                    if (dialogResult == true)
                     {
 
                     }
@@ -343,10 +343,10 @@ namespace FenneNex
 
                 // JavaScript numbers arrive as double; the millisecond times are truncated to
                 // long.
-                double startTimeStr = (double)e.Arguments[5];
+                double startTimeMs = (double)e.Arguments[5];
 
-                double endTimeStr = (double)e.Arguments[6];
-                long endTime = (long)endTimeStr;
+                double endTimeMs = (double)e.Arguments[6];
+                long endTime = (long)endTimeMs;
 
                 int schoolLiveFlag = 0;
                 string orgUserId = "";
@@ -361,7 +361,7 @@ namespace FenneNex
                     orgUserName = (string)e.Arguments[10];
                 }
 
-                this.gotoClassRoom(classTimeName, schoolId, classTime, type, identity, (long)startTimeStr, endTime, schoolLiveFlag, orgUserId, orgUserName);
+                this.gotoClassRoom(classTimeName, schoolId, classTime, type, identity, (long)startTimeMs, endTime, schoolLiveFlag, orgUserId, orgUserName);
             });
             
             webView.RegisterJSExtensionFunction("originalImportQuestions", (object sender, JSExtInvokeArgs e) =>
@@ -404,22 +404,22 @@ namespace FenneNex
                         // 1073741824 bytes is 1 GiB.
                         if (info.Length > 1073741824)
                         {
-                            var MessageWindowOK = new MessageWindowOK("资料大小不超过1G！");
-                            MessageWindowOK.ShowDialog();
+                            var tipWindow = new MessageWindowOK("资料大小不超过1G！");
+                            tipWindow.ShowDialog();
                             return;
                         }
                     }
                     else if (info.Length > 2147483648)
                     {
-                        var MessageWindowOK = new MessageWindowOK("支持mp4,avi格式，大小不超过2G！");
-                        MessageWindowOK.ShowDialog();
+                        var tipWindow = new MessageWindowOK("支持mp4,avi格式，大小不超过2G！");
+                        tipWindow.ShowDialog();
                         return;
                     }
                     // The file name is placed inside a JavaScript string literal, so a double
                     // quote in it breaks the script.
-                    string str2 = @"window.startUploadLargeFile(""" + openPicDialog.SafeFileName + @""","
+                    string startUploadScript = @"window.startUploadLargeFile(""" + openPicDialog.SafeFileName + @""","
                     + info.Length + ");";
-                    webView.EvalScript(str2);
+                    webView.EvalScript(startUploadScript);
                     // Size is passed in MiB: 3,145,728 bytes gives 3.0.
                     mainService.uploadLargeFile(webView,fileName, openPicDialog.SafeFileName, info.Length / 1048576.0);
                 }
@@ -485,9 +485,9 @@ namespace FenneNex
             // Overrides the page's open call, which the embedded client does not support.
             webView.RegisterJSExtensionFunction("open", (object sender, JSExtInvokeArgs e) =>
             {
-                var MessageWindowOK = new MessageWindowOK("客户端不支持该操作，请你到web浏览器操作");
-                bool? household = MessageWindowOK.ShowDialog();
-                if (household == true)
+                var tipWindow = new MessageWindowOK("客户端不支持该操作，请你到web浏览器操作");
+                bool? dialogResult = tipWindow.ShowDialog();
+                if (dialogResult == true)
                 {
 
                 }

@@ -27,7 +27,7 @@ namespace FenneNex.main
         public static string CssFontFilePath;
 
         static string userInfoFile = Path.GetTempPath() + "MstLiveTeacherUser.json";
-        static IPEndPoint vstoSocket = new IPEndPoint(IPAddress.Parse("127.0.0.1"), 2222);
+        static IPEndPoint vstoEndPoint = new IPEndPoint(IPAddress.Parse("127.0.0.1"), 2222);
         static UdpClient udpcRecv;
         static string batchQuestionBankQuestionCmdId;
         static DateTime vstoActivedTime = DateTime.MinValue;
@@ -104,7 +104,7 @@ namespace FenneNex.main
             udpInfo.Add("cssFontFilePath", CssFontFilePath);
             udpInfo.Add("batchQuestionBankQuestionCmdId", batchQuestionBankQuestionCmdId);
             byte[] bytes = Encoding.Unicode.GetBytes(udpInfo.ToString(Formatting.None));
-            udpcRecv.Send(bytes, bytes.Length, vstoSocket);
+            udpcRecv.Send(bytes, bytes.Length, vstoEndPoint);
         }
 
         /// <summary>
