@@ -2,7 +2,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.ComponentModel.Composition;
-using System.Windows.Input;
 
 namespace FenneNex
 {
