@@ -126,7 +126,7 @@ namespace FenneNex
                 mainModel.TitleBarSource = classList;
                 mainWindow.webControl.Visibility = Visibility.Visible;
 
-                mainWindow.frame3.Visibility = Visibility.Hidden;
+                mainWindow.frameLiveClass.Visibility = Visibility.Hidden;
                 ((LiveClassPlayBackWindow)mainWindow.framePlayBack.Content).Exit();
                 mainWindow.framePlayBack.Visibility = Visibility.Hidden;
                 return;
@@ -150,11 +150,11 @@ namespace FenneNex
                     return;
                 }
                 going = 1;
-                LiveClassWindow classWindow = (LiveClassWindow)(mainWindow.frame3.Content);
+                LiveClassWindow classWindow = (LiveClassWindow)(mainWindow.frameLiveClass.Content);
                 classWindow.destroy(type);
                 mainModel.TitleBarSource = classList;
                 mainWindow.webControl.Visibility = Visibility.Visible;
-                mainWindow.frame3.Visibility = Visibility.Hidden;
+                mainWindow.frameLiveClass.Visibility = Visibility.Hidden;
                 //刷新班课列表
                 going = 2;
 
@@ -181,7 +181,7 @@ namespace FenneNex
             int type = 0;
             if (type == 0)
             {
-                LiveClassWindow classWindow = (LiveClassWindow)(mainWindow.frame3.Content);
+                LiveClassWindow classWindow = (LiveClassWindow)(mainWindow.frameLiveClass.Content);
                 classWindow.CloseScreenShare();
             }
             mainModel.TitleBarSource = classRoom;
@@ -191,7 +191,7 @@ namespace FenneNex
         public void CloseClass()
         {
             MainWindow mainWindow = ((MainWindow)Application.Current.MainWindow);
-            LiveClassWindow classWindow = (LiveClassWindow)(mainWindow.frame3.Content);
+            LiveClassWindow classWindow = (LiveClassWindow)(mainWindow.frameLiveClass.Content);
             classWindow.CloseClass();
         }
 
@@ -204,14 +204,14 @@ namespace FenneNex
         public void StartClass(int level)
         {
             MainWindow mainWindow = ((MainWindow)Application.Current.MainWindow);
-            LiveClassWindow classWindow = (LiveClassWindow)(mainWindow.frame3.Content);
+            LiveClassWindow classWindow = (LiveClassWindow)(mainWindow.frameLiveClass.Content);
             classWindow.Start(level);
         }
 
         public void OpenSetting()
         {
             MainWindow mainWindow = ((MainWindow)Application.Current.MainWindow);
-            LiveClassWindow classWindow = (LiveClassWindow)(mainWindow.frame3.Content);
+            LiveClassWindow classWindow = (LiveClassWindow)(mainWindow.frameLiveClass.Content);
             classWindow.OpenSetting();
         }
 

@@ -64,7 +64,7 @@ namespace FenneNex
             mainService.Init((string js)=> { webView.EvalScript(js); }, webView);
             this.DataContext = mainModel;
             webView.Url = $@"{appConfig.HomeUrl}{LoginService.schoolId}/index";
-            frame3.Visibility = Visibility.Hidden;
+            frameLiveClass.Visibility = Visibility.Hidden;
 
             // Fires once a second, but delayReload turns itself off after one reload, so each
             // enable yields a single Reload. Elapsed runs on a thread-pool thread, not the UI
@@ -302,9 +302,9 @@ namespace FenneNex
                     LogUtil.LogOut("liveClassWindow 2222222222  ");
 
                     mutexFlag = false;
-                    frame3.Visibility = System.Windows.Visibility.Visible;
-                    // frame3 must already hold a LiveClassWindow or this cast throws.
-                    LiveClassWindow liveClassWindow = (LiveClassWindow)frame3.Content;
+                    frameLiveClass.Visibility = System.Windows.Visibility.Visible;
+                    // frameLiveClass must already hold a LiveClassWindow or this cast throws.
+                    LiveClassWindow liveClassWindow = (LiveClassWindow)frameLiveClass.Content;
                     webControl.Visibility = Visibility.Hidden;
                 
                     liveClassWindow.Init(serverType, role, sipName, classUserId
