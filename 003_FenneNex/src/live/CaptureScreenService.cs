@@ -19,7 +19,7 @@ namespace FenneNex.live
     public class CaptureScreenService {
 
 
-        LiveClass liveClass = (LiveClass)null;
+        LiveClass liveClass = null;
         int x = 0;
         int y = 0;
         int width = 0;

@@ -243,7 +243,7 @@ namespace FenneNex.live
             //断线
             commonLiveClass.baseWebControl.WebView.RegisterJSExtensionFunction("callDisconnected", delegate (object senderJs, JSExtInvokeArgs e)
             {
-                string s = ((object[])e.Arguments)[0] as string;
+                string s = e.Arguments[0] as string;
                 LogUtil.LogOut("callDisconnectedHandler " + s + DateTime.Now);
                 commonLiveClass.reloadFlag = commonLiveClass.vdSwitchZJService.otoAuxStatus ? 1 : 0;
 
@@ -289,7 +289,7 @@ namespace FenneNex.live
             {
                 commonLiveClass.auxVdWebControl.WebView.RegisterJSExtensionFunction("callDisconnected", delegate (object senderJs, JSExtInvokeArgs e)
                 {
-                    string s = ((object[])e.Arguments)[0] as string;
+                    string s = e.Arguments[0] as string;
                     LogUtil.LogOut("Axu callDisconnectedHandler " + s + DateTime.Now);
                     Thread.Sleep(1000);
                     commonLiveClass.auxVdWebControl.WebView.Reload();
@@ -308,7 +308,7 @@ namespace FenneNex.live
             //错误信息回调给前端
             commonLiveClass.baseWebControl.WebView.RegisterJSExtensionFunction("callError", delegate (object senderJs, JSExtInvokeArgs e)
             {
-                string result = ((object[])e.Arguments)[0] as string;
+                string result = e.Arguments[0] as string;
                 LogUtil.LogOut("callError " + result + DateTime.Now);
                 //记录错误信息
                 logErrorInDB(result);
@@ -328,7 +328,7 @@ namespace FenneNex.live
             {
                 commonLiveClass.auxVdWebControl.WebView.RegisterJSExtensionFunction("callError", delegate (object senderJs, JSExtInvokeArgs e)
                 {
-                    string result = ((object[])e.Arguments)[0] as string;
+                    string result = e.Arguments[0] as string;
                     LogUtil.LogOut("callError aux " + result + DateTime.Now);
                     //记录错误信息
                     logErrorInDB(result);
@@ -342,9 +342,9 @@ namespace FenneNex.live
                     if (commonLiveClass.classStatus >= 99)
                         return;
 
-                    String textMsg = (String)((object[])e.Arguments)[0];
-                    String userId = (String)((object[])e.Arguments)[1];
-                    double userSeqNo = Convert.ToDouble(((object[])e.Arguments)[2]);
+                    String textMsg = (String)e.Arguments[0];
+                    String userId = (String)e.Arguments[1];
+                    double userSeqNo = Convert.ToDouble(e.Arguments[2]);
                     String[] textMsgArr = textMsg.Split(new[] { "\t" }, StringSplitOptions.None);
                     StringBuilder recvUserPin = new StringBuilder(textMsgArr[0]);
                     StringBuilder recvUserId = new StringBuilder(textMsgArr[1]);//消息接收者 to
@@ -428,7 +428,7 @@ namespace FenneNex.live
 
                 if (commonLiveClass.classStatus >= 99)
                     return;
-                var imSeqNo = (string)((object[])e.Arguments)[7];
+                var imSeqNo = (string)e.Arguments[7];
                 if (imSeqNoSet.Contains(imSeqNo))
                 {
                     return;
@@ -437,19 +437,19 @@ namespace FenneNex.live
                 string decodeBase641 = "";
                 try
                 {
-                    byte[] textMsgCxtArr = Convert.FromBase64String((string)((object[])e.Arguments)[4]);
+                    byte[] textMsgCxtArr = Convert.FromBase64String((string)e.Arguments[4]);
                     decodeBase641 = Encoding.UTF8.GetString(textMsgCxtArr);
                 }
                 catch (Exception)
                 {
                 }
-                commonLiveClass.imService.onImMsgCallback(Convert.ToInt32(((object[])e.Arguments)[0]),
-                    new StringBuilder((string)((object[])e.Arguments)[8]),
-                    new StringBuilder((string)((object[])e.Arguments)[1]),
-                    new StringBuilder((string)((object[])e.Arguments)[2]),
+                commonLiveClass.imService.onImMsgCallback(Convert.ToInt32(e.Arguments[0]),
+                    new StringBuilder((string)e.Arguments[8]),
+                    new StringBuilder((string)e.Arguments[1]),
+                    new StringBuilder((string)e.Arguments[2]),
                     new StringBuilder(decodeBase641),
-                    new StringBuilder((string)((object[])e.Arguments)[3]),
-                    Convert.ToInt32(((object[])e.Arguments)[5]));
+                    new StringBuilder((string)e.Arguments[3]),
+                    Convert.ToInt32(e.Arguments[5]));
 
             });
 
@@ -499,7 +499,7 @@ namespace FenneNex.live
             }
             commonLiveClass.baseWebControl.WebView.RegisterJSExtensionFunction("preRetryAsync", (sender, e) =>
             {
-                int level = Convert.ToInt32(((object[])e.Arguments)[0]);
+                int level = Convert.ToInt32(e.Arguments[0]);
                 commonLiveClass.preRetryAsync(level);
             });
 
@@ -521,7 +521,7 @@ namespace FenneNex.live
 
             commonLiveClass.baseWebControl.WebView.RegisterJSExtensionFunction("showMessageBoxWin", (sender, e) =>
             {
-                string result = ((object[])e.Arguments)[0] as string;
+                string result = e.Arguments[0] as string;
                 MessageWindowOK w = new MessageWindowOK(result);
                 w.ShowDialog();
             });

@@ -92,7 +92,7 @@ namespace FenneNex.live
             double vdContentLeft = (SystemParameters.WorkArea.Width - vdWidth);
             // pHeight centers the panel within the top 30% band. The bottom margin keeps it out of
             // the remaining 70%.
-            int pHeight = (int)(vdHeight - baseLiveClass.vdPanelGridHeight) / 2;
+            int pHeight = (vdHeight - baseLiveClass.vdPanelGridHeight) / 2;
             this.baseLiveClass.parentWindow.VdContent1.Margin = new Thickness(vdContentLeft, pHeight, vdWidth - baseLiveClass.vdPanelGridWidth, pHeight + (int)((SystemParameters.WorkArea.Height - 50) * 0.7));
         }
 

@@ -57,12 +57,12 @@ namespace FenneNex.live
             //清除个人的举手状态
             mikeWindow.webViewOuter.RegisterJSExtensionFunction("clearMike", delegate(object sender, JSExtInvokeArgs e)
             {
-                String nickName = (((object[])e.Arguments)[0] as string);
+                String nickName = (e.Arguments[0] as string);
                 iLiveSendMsg(nickName,"clearMike", "", "");
             });
             mikeWindow.webViewOuter.RegisterJSExtensionFunction("selectMike", delegate(object sender, JSExtInvokeArgs e)
             {
-                String nickName = (((object[])e.Arguments)[0] as string);
+                String nickName = (e.Arguments[0] as string);
                 iLiveSendMsg(nickName, "selectMike", "", "");
             });
             #endregion

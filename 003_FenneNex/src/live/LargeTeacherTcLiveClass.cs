@@ -38,8 +38,8 @@ namespace FenneNex.live
             int currentWidth = (int)(SystemParameters.WorkArea.Width * 0.16); //右侧摄像头区域初始宽度
             int currentHeight = (int)((SystemParameters.WorkArea.Height - LiveClass.TOP_HEIGTH) * 0.3); //右侧摄像头区域初始高度
             double vdRatio = (double)4 / (double)3; //4/3比例计算
-            int defindVdWidth = (int)(currentWidth) - LiveClass.VD_PANEL_SPACE;  //4/3比例计算
-            int defindVdHeight = (int)(currentHeight);  //4/3比例计算
+            int defindVdWidth = currentWidth - LiveClass.VD_PANEL_SPACE;  //4/3比例计算
+            int defindVdHeight = currentHeight;  //4/3比例计算
             // Fit a 4:3 picture below the panel header: if the header-free height at 4:3 is wider
             // than the column, shrink the height to what the column width allows.
             if ((defindVdHeight - LiveClass.VD_PANEL_HEAD_HEIGHT) * vdRatio > currentWidth)

@@ -43,8 +43,8 @@ namespace FenneNex.live
             // four stacked camera slots.
             int currentHeight = (int)((SystemParameters.WorkArea.Height - LiveClass.TOP_HEIGTH - 50) * 0.25); //右侧摄像头区域初始高度
             double vdRatio = (double)4 / (double)3; //4/3比例计算
-            int defindVdWidth = (int)(currentWidth);  //4/3比例计算
-            int defindVdHeight = (int)(currentHeight);  //4/3比例计算
+            int defindVdWidth = currentWidth;  //4/3比例计算
+            int defindVdHeight = currentHeight;  //4/3比例计算
             if ((defindVdHeight - LiveClass.VD_PANEL_HEAD_HEIGHT) * vdRatio > currentWidth)
             {  //如果按区域高度计算的宽度大于区域的宽度则按比例减小高度直到满足，反之不变
                 defindVdHeight = (int)((currentWidth) / vdRatio) + LiveClass.VD_PANEL_HEAD_HEIGHT;

@@ -39,8 +39,8 @@ namespace FenneNex.live
             int currentWidth = (int)(SystemParameters.WorkArea.Width * 0.16); //右侧摄像头区域初始宽度
             int currentHeight = (int)((SystemParameters.WorkArea.Height - LiveClass.TOP_HEIGTH - 50) * 0.25); //右侧摄像头区域初始高度
             double vdRatio = (double)4 / (double)3; //4/3比例计算
-            int defindVdWidth = (int)(currentWidth);  //4/3比例计算
-            int defindVdHeight = (int)(currentHeight);  //4/3比例计算
+            int defindVdWidth = currentWidth;  //4/3比例计算
+            int defindVdHeight = currentHeight;  //4/3比例计算
             // Same 4:3 fit as the student layout: the picture below the header is limited by
             // whichever of column width and quarter height binds.
             if ((defindVdHeight - LiveClass.VD_PANEL_HEAD_HEIGHT) * vdRatio > currentWidth)

@@ -185,11 +185,11 @@ namespace FenneNex.live
                         {
                             if (liveClass.firstStartClassTime == 0)
                             {
-                                liveClass.firstStartClassTime = (int)serverTime;
+                                liveClass.firstStartClassTime = serverTime;
                             }
                             if (liveClass.startClassTime == 0)
                             {
-                                liveClass.startClassTime = (int)serverTime;
+                                liveClass.startClassTime = serverTime;
                             }
                             liveClass.currentServerTime = serverTime;
                             // The IM clock is seeded from server time only once, when it is still

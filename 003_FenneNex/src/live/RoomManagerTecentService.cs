@@ -279,14 +279,14 @@ namespace FenneNex.live
                     // up the panel by the room teacher's id.
                     if (liveClass.roleType == RoleType.otoTeacher || liveClass.roleType == RoleType.largeTeacher)
                     {
-                        Panel panel = (Panel)liveClass.panelUserIdDic["teacher_mainVd"];
+                        Panel panel = liveClass.panelUserIdDic["teacher_mainVd"];
                         VdPanelContainer vdPanelContainer = (VdPanelContainer)panel.Parent;
 
                         vdPanelContainer.openVdPanelContainerCamera();
                     }
                     else
                     {
-                        Panel panel = (Panel)liveClass.panelUserIdDic[liveClass.roomTeacherUserId];
+                        Panel panel = liveClass.panelUserIdDic[liveClass.roomTeacherUserId];
                         VdPanelContainer vdPanelContainer = (VdPanelContainer)panel.Parent;
 
                         vdPanelContainer.openVdPanelContainerCamera();
@@ -371,14 +371,14 @@ namespace FenneNex.live
                    
                         if (liveClass.roleType == RoleType.otoStudent)
                         {
-                            Panel panel = (Panel)liveClass.panelUserIdDic["student_mainVd"];
+                            Panel panel = liveClass.panelUserIdDic["student_mainVd"];
                             VdPanelContainer vdPanelContainer = (VdPanelContainer)panel.Parent;
 
                             vdPanelContainer.openVdPanelContainerCamera();
                         }
                         else
                         {
-                            Panel panel = (Panel)liveClass.panelUserIdDic[liveClass.selfUserId];
+                            Panel panel = liveClass.panelUserIdDic[liveClass.selfUserId];
                             VdPanelContainer vdPanelContainer = (VdPanelContainer)panel.Parent;
 
                             vdPanelContainer.openVdPanelContainerCamera();
@@ -430,14 +430,14 @@ namespace FenneNex.live
                         // never runs here.
                         if (liveClass.roleType == RoleType.otoStudent)
                         {
-                            Panel panel = (Panel)liveClass.panelUserIdDic["student_mainVd"];
+                            Panel panel = liveClass.panelUserIdDic["student_mainVd"];
                             VdPanelContainer vdPanelContainer = (VdPanelContainer)panel.Parent;
 
                             vdPanelContainer.openVdPanelContainerCamera();
                         }
                         else
                         {
-                            Panel panel = (Panel)liveClass.panelUserIdDic[liveClass.selfUserId];
+                            Panel panel = liveClass.panelUserIdDic[liveClass.selfUserId];
                             VdPanelContainer vdPanelContainer = (VdPanelContainer)panel.Parent;
 
                             vdPanelContainer.openVdPanelContainerCamera();
@@ -451,7 +451,7 @@ namespace FenneNex.live
 
                     if (liveClass.roleType == RoleType.smallStudent)
                     {
-                        Panel panel = (Panel)liveClass.panelUserIdDic[liveClass.selfUserId];
+                        Panel panel = liveClass.panelUserIdDic[liveClass.selfUserId];
                         VdPanelContainer vdPanelContainer = (VdPanelContainer)panel.Parent;
 
                         vdPanelContainer.openVdPanelContainerCamera();

@@ -99,8 +99,8 @@ namespace FenneNex.live
             }
 
 
-            baseLiveClass.vdPanelBigGridWidth = (int)boardWidth;
-            baseLiveClass.vdPanelBigGridHeight = (int)boardHeight;
+            baseLiveClass.vdPanelBigGridWidth = boardWidth;
+            baseLiveClass.vdPanelBigGridHeight = boardHeight;
 
             baseLiveClass.vdPanelBigWidth = baseLiveClass.vdPanelBigGridWidth;
             // The video panel is the grid minus the 30 px name strip, for example 297 - 30 = 267.
@@ -138,7 +138,7 @@ namespace FenneNex.live
             int topHeight = (int)((SystemParameters.WorkArea.Height - 50 -
                 (boardHeight * 3 + boardHeight)) / 5);
 
-            int leftWidth = (int)((vdTotalWidth - boardWidth) / 2);
+            int leftWidth = (vdTotalWidth - boardWidth) / 2;
 
 
 
@@ -149,9 +149,9 @@ namespace FenneNex.live
             // 4:3 again.
             if (topHeight > 2 * leftWidth)
             {
-                boardWidth = (int)(vdTotalWidth - topHeight);
-                boardHeight = (int)(vdTotalHeight);
-                vdTotalWidth = (int)(vdTotalWidth - topHeight);
+                boardWidth = vdTotalWidth - topHeight;
+                boardHeight = vdTotalHeight;
+                vdTotalWidth = vdTotalWidth - topHeight;
                 if ((vdTotalHeight - 30) * ratio > vdTotalWidth)  //宽度偏小
                 {
                     boardHeight = (int)((vdTotalWidth / ratio)+30);
@@ -168,8 +168,8 @@ namespace FenneNex.live
 
 
 
-            baseLiveClass.vdPanelGridWidth = (int)boardWidth;
-            baseLiveClass.vdPanelGridHeight = (int)boardHeight;
+            baseLiveClass.vdPanelGridWidth = boardWidth;
+            baseLiveClass.vdPanelGridHeight = boardHeight;
 
             baseLiveClass.vdPanelWidth = baseLiveClass.vdPanelGridWidth;
             baseLiveClass.vdPanelHeight = baseLiveClass.vdPanelGridHeight-30;
@@ -238,7 +238,7 @@ namespace FenneNex.live
             // The teacher tile is centred horizontally inside a column 32% of the work-area width
             // wide; the right margin is set so that the left margin, the tile width and the right
             // margin add up to the full work-area width.
-            int topLeft = (int)(totalBigWidth - baseLiveClass.vdPanelBigGridWidth) / 2;
+            int topLeft = (totalBigWidth - baseLiveClass.vdPanelBigGridWidth) / 2;
             baseLiveClass.parentWindow.VdContent1.Margin = new System.Windows.Thickness(topLeft, topHeight,
                 SystemParameters.WorkArea.Width - totalBigWidth + topLeft    //表示距右侧距离
                 , SystemParameters.WorkArea.Height - 50 - (topVdHeight));  //距下方距离
@@ -252,7 +252,7 @@ namespace FenneNex.live
 
             // Half the row gap is used as the horizontal offset of the student columns.
             int left2Height = topHeight / 2; //距离上方视频间距
-            int leftLeft2 = (int)(leftTotalWidth - baseLiveClass.vdPanelGridWidth) / 2; //距离左侧距离
+            int leftLeft2 = (leftTotalWidth - baseLiveClass.vdPanelGridWidth) / 2; //距离左侧距离
 
             int left2Top = topVdHeight + topHeight; //距离顶部、距离左侧
             Double left2AllWidth =

@@ -113,14 +113,14 @@ namespace FenneNex.live
 
             this.baseWebControl.WebView.RegisterJSExtensionFunction("removePpt", delegate(object sender, JSExtInvokeArgs e)
             {
-                int remove=int.Parse(((object[])e.Arguments)[0].ToString());
+                int remove=int.Parse(e.Arguments[0].ToString());
          
                 if (remove == 1)
                 {
                     RestoreMain();
                 }
 
-                String currPath = (((object[])e.Arguments)[1] as string);
+                String currPath = (e.Arguments[1] as string);
 
                 if (currPath.Contains("blankBoard.png"))
                 {
@@ -142,9 +142,9 @@ namespace FenneNex.live
 
             this.baseWebControl.WebView.RegisterJSExtensionFunction("updateCanvasControl", delegate(object sender, JSExtInvokeArgs e)
             {
-                int pptId = int.Parse(((object[])e.Arguments)[0].ToString());
-                int page = int.Parse(((object[])e.Arguments)[1].ToString());
-                String imgFile = (((object[])e.Arguments)[2] as string);
+                int pptId = int.Parse(e.Arguments[0].ToString());
+                int page = int.Parse(e.Arguments[1].ToString());
+                String imgFile = (e.Arguments[2] as string);
                 String img = "window.updateCanvasControlInner(" + pptId + "," + page + ",\"" + imgFile + "\");";
               
               if (serviceType == 0)
@@ -159,8 +159,8 @@ namespace FenneNex.live
 
             this.webMainControl.WebView.RegisterJSExtensionFunction("saveCanvas", delegate(object sender, JSExtInvokeArgs e)
             {
-                String imgPath = (((object[])e.Arguments)[0].ToString());            
-                String imgName = (((object[])e.Arguments)[1].ToString());
+                String imgPath = (e.Arguments[0].ToString());            
+                String imgName = (e.Arguments[1].ToString());
 
                 String imgPath1= (imgName.Replace("blankBoard_", ""));
                 //保存画板
@@ -170,8 +170,8 @@ namespace FenneNex.live
 
             this.baseWebControl.WebView.RegisterJSExtensionFunction("saveCanvas", delegate(object sender, JSExtInvokeArgs e)
             {
-                String imgPath = (((object[])e.Arguments)[0].ToString());
-                String imgName = (((object[])e.Arguments)[1].ToString());
+                String imgPath = (e.Arguments[0].ToString());
+                String imgName = (e.Arguments[1].ToString());
 
                 String imgPath1 = (imgName.Replace("blankBoard_", ""));
                 //保存画板

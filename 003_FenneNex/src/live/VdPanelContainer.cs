@@ -519,12 +519,12 @@ namespace FenneNex.live
                 }
             }
             // Type 1 with the local small panel drives the shared local small player.
-            if (mainVDSmallPanel != null && (int)type==1) //1为本地学生小窗口
+            if (mainVDSmallPanel != null && type==1) //1为本地学生小窗口
             {
                 sdkPlayer = this.liveClass.localSmallVideoPlayer;
             }
             // Type 2 treats the small panel as its main panel.
-            if ((int)type == 2 && mainVDSmallPanel != null)
+            if (type == 2 && mainVDSmallPanel != null)
             {
                 mainVDPanel = mainVDSmallPanel;
             }
@@ -876,7 +876,7 @@ namespace FenneNex.live
             string closemicstatus = (string)closemicbtn.Tag;
             string vdUserId = closemicstatus.Split('#')[0];
             string status = closemicstatus.Split('#')[1];
-            if ((int)type == 0)
+            if (type == 0)
             {
                 if (status == "diable")
                 {

@@ -136,7 +136,7 @@ namespace FenneNex.live
             {
                 // The web main area has no camera dependency, so its share is requested through
                 // script on every tick without waiting for frames.
-                if ((IntPtr)nextOpenHwnd == webMainControlHandle)
+                if (nextOpenHwnd == webMainControlHandle)
                 {
                     EOBrowser.wrapEvalScript(this.liveClass.baseWebControl.WebView, "window.relayOpenScreenShareWin()");
                 }
@@ -503,7 +503,7 @@ namespace FenneNex.live
                 this.currentVdPanelContainer = (VdPanelContainer)toPanel.Parent;
                 this.currentVdPanelContainer.modifyMainStatus();
                 this.currentMainVdPanel = toPanel;
-                addPanelToMainContent((Panel)toPanel);
+                addPanelToMainContent(toPanel);
                 this.nextOpenHwnd = IntPtr.Zero;
                 this.liveClass.liveService.closeScreenShare();
 
@@ -522,7 +522,7 @@ namespace FenneNex.live
                 this.currentVdPanelContainer = (VdPanelContainer)toPanel.Parent;
                 this.currentVdPanelContainer.modifyMainStatus();
                 this.currentMainVdPanel = toPanel;
-                addPanelToMainContent((Panel)toPanel);
+                addPanelToMainContent(toPanel);
                 this.nextOpenHwnd = IntPtr.Zero;
                 this.liveClass.liveService.closeScreenShare();
 
@@ -834,7 +834,7 @@ namespace FenneNex.live
                     }
                     // A null MouseEventArgs makes vdPanel_MouseDoubleClick skip its own size check
                     // and throttle, which already ran here.
-                    vdPanel_MouseDoubleClick((Panel)toPanel, null);
+                    vdPanel_MouseDoubleClick(toPanel, null);
                 }
             }
             // 1v1老师设置

@@ -60,7 +60,7 @@ namespace FenneNex.live.liveClass
 
             this.liveClass.baseWebControl.WebView.RegisterJSExtensionFunction("showLessonSummary", delegate(object sender, JSExtInvokeArgs e)
             {
-                string showFlag = ((object[])e.Arguments)[0] as string;
+                string showFlag = e.Arguments[0] as string;
                if(showFlag =="1")
                {
                  unreadCount =0;
@@ -97,7 +97,7 @@ namespace FenneNex.live.liveClass
             });
             currentWebView.RegisterJSExtensionFunction("delSummary", delegate(object sender, JSExtInvokeArgs e)
             {
-                string delId = ((object[])e.Arguments)[0] as string;
+                string delId = e.Arguments[0] as string;
                 System.Threading.Tasks.Task task = new System.Threading.Tasks.Task(delegate {
                     EOResponse res = liveClass.eoBrowser.Post(url + "/" + delId, null, 0);
                     if (res.Status == 200 || res.Status == 201)
@@ -136,7 +136,7 @@ namespace FenneNex.live.liveClass
             });
             currentWebView.RegisterJSExtensionFunction("sendLessonSummary", delegate(object sender, JSExtInvokeArgs e)
             {
-                string msg = ((object[])e.Arguments)[0] as string;
+                string msg = e.Arguments[0] as string;
                 System.Threading.Tasks.Task task = new System.Threading.Tasks.Task(delegate {
                     Dictionary<string, object> data = new Dictionary<string, object>();
                     data.Add("content", msg);
