@@ -33,7 +33,7 @@ namespace FenneNex
         private void btnClose_Click(object sender, RoutedEventArgs e)
         {
             // Leaving the room goes back to the class list, and the window is not closed.
-            this.mainService.GotoClassListPage(0);
+            this.mainService.GotoClassListPage((int)live.OpLiveType.NORMAL);
         }
 
         private void btnMin_Click(object sender, RoutedEventArgs e)

@@ -135,7 +135,7 @@ namespace FenneNex
             {
                 long currentTime = System.DateTime.UtcNow.ToFileTimeUtc();
                 long cutTime = (currentTime - MainWindow.preGotoRoomTime) / 10000000;
-                if (type == 0)
+                if (type == (int)OpLiveType.NORMAL)
                 {
                     if (cutTime < 10)
                     {
@@ -197,7 +197,7 @@ namespace FenneNex
 
         public void ExitClass()
         {
-            this.GotoClassListPage(1);
+            this.GotoClassListPage((int)OpLiveType.CLASSLIST);
         }
 
 
