@@ -204,8 +204,7 @@ namespace import_questions_c.auto_identification
             }
             // The end marker closes the last interval; its match text is empty.
             matchList.Add(endMark, "");
-            var rangeList = convertPointToRange(matchList);
-            return rangeList;
+            return convertPointToRange(matchList);
         }
         /**
          * 将位置点转成区间

@@ -68,10 +68,9 @@ namespace import_questions_c.cutting
             /**
              * 因为aspose对于网络word的读写支持比较好
              */
-            object oMissing2 = System.Type.Missing;
             // The Office document is read through its XML so Aspose can load it from memory
             // without saving it to disk first.
-            string text = sourceDoc.Range(ref oMissing2, ref oMissing2).get_XML(false);
+            string text = sourceDoc.Range(ref oMissing, ref oMissing).get_XML(false);
             byte[] databys = Encoding.UTF8.GetBytes(text);
             MemoryStream stream = new MemoryStream(databys);
             Aspose.Words.Document src = new Aspose.Words.Document(stream);
@@ -404,8 +403,6 @@ namespace import_questions_c.cutting
             {
                 string uploadFileUrl = UdpClientHelper.udpInfoVO.uploadFileUrl; //服务器的支持跨域名的文件上传 
 
-                NameValueCollection postParam = new NameValueCollection();
-
                 string httpResult = UploadFile.uploadMultipart(uploadFileUrl, fileName);
 
                 var body = new { url = string.Empty };
@@ -453,7 +450,6 @@ namespace import_questions_c.cutting
             try
             {
                 string uploadFileUrl = UdpClientHelper.udpInfoVO.uploadFileUrl; //服务器的支持跨域名的文件上传 
-                NameValueCollection postParam = new NameValueCollection();
                 string httpResult = UploadFile.uploadMultipart(uploadFileUrl, resourceSavingInfo.ContentStream, resourceSavingInfo.SupposedFileName);
                 var body = new { url = string.Empty };
                 var obj = JsonHelper.DeserializeAnonymousType(httpResult, body);

@@ -28,7 +28,7 @@ namespace import_questions_c.other
 
             // Passing the current thread id with IntPtr.Zero as the module makes these
             // thread-local hooks, so only input for this UI thread is seen.
-            uint threadId = (uint)SafeNativeMethods.GetCurrentThreadId();
+            uint threadId = SafeNativeMethods.GetCurrentThreadId();
 
             _hookIdMouse = SafeNativeMethods.SetWindowsHookEx((uint)SafeNativeMethods.WindowsHooksCodes.WH_MOUSE, _mouseProc, IntPtr.Zero, threadId);
             _hookIdKeyboard = SafeNativeMethods.SetWindowsHookEx((uint)SafeNativeMethods.WindowsHooksCodes.WH_KEYBOARD, _keyboardProc, IntPtr.Zero, threadId);

@@ -18,8 +18,7 @@ namespace import_questions_c.util
             // A member that points back to an object already being serialized is skipped instead
             // of throwing.
             jsonSerializerSettings.ReferenceLoopHandling = ReferenceLoopHandling.Ignore;
-            var str = JsonConvert.SerializeObject(o, jsonSerializerSettings);
-            return str;
+            return JsonConvert.SerializeObject(o, jsonSerializerSettings);
         }
         /// <summary>
         /// 将json转换为一个类型
@@ -34,8 +33,7 @@ namespace import_questions_c.util
             {
                 object o = serializer.Deserialize(new JsonTextReader(sr), typeof(T));
                 // Returns null when the JSON is "null" or the result isn't a T.
-                T t = o as T;
-                return t;
+                return o as T;
             }
         }
         /// <summary>
@@ -47,8 +45,7 @@ namespace import_questions_c.util
             using (StringReader sr = new StringReader(json))
             {
                 object o = serializer.Deserialize(new JsonTextReader(sr), typeof(List<T>));
-                List<T> t = o as List<T>;
-                return t;
+                return o as List<T>;
             }
         }
 
@@ -57,8 +54,7 @@ namespace import_questions_c.util
         /// </summary>
         public static T DeserializeAnonymousType<T>(string json, T anonymousTypeObject)
         {
-            T t = JsonConvert.DeserializeAnonymousType(json, anonymousTypeObject);
-            return t;
+            return JsonConvert.DeserializeAnonymousType(json, anonymousTypeObject);
         }
     }
 }

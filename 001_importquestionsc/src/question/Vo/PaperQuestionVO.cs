@@ -66,8 +66,7 @@ namespace import_questions_c.question.Vo
         public static explicit operator PaperQuestionVO(EO.WebBrowser.JSExtInvokeArgs _event)
         {
             String _pqstr = (String)((object[])_event.Arguments)[0];
-            PaperQuestionVO _pqvo = util.JsonHelper.DeserializeJsonToObject<PaperQuestionVO>(_pqstr);
-            return _pqvo;
+            return util.JsonHelper.DeserializeJsonToObject<PaperQuestionVO>(_pqstr);
         }
 
         /// <summary>
