@@ -273,8 +273,8 @@ namespace FenneNex.live
                 #region 1 sdk还原初始化
                 else if (step == 1)
                 {
-                    MessageWindowQuery Message2;
-                    bool result2;
+                    MessageWindowQuery Message;
+                    bool retry;
 
                     // The SDK is released every time, even when the user then declines to retry.
                     baseLiveClass.liveService.release();
@@ -283,17 +283,17 @@ namespace FenneNex.live
                     // fourth one on, the user is asked.
                     if (step1_retrtCnt < 3)
                     {
-                        result2 = true;
+                        retry = true;
                     }
                     else
                     {
-                        Message2 = new MessageWindowQuery("可能因为网络或者服务器原因，无法正常上课。选择确认，系统为您再尝试一次，如果多次尝试，可以退出课堂，排除故障后再进入？");
-                        result2 = Message2.ShowDialog().Value;
+                        Message = new MessageWindowQuery("可能因为网络或者服务器原因，无法正常上课。选择确认，系统为您再尝试一次，如果多次尝试，可以退出课堂，排除故障后再进入？");
+                        retry = Message.ShowDialog().Value;
                     }
 
 
                     step1_retrtCnt++;
-                    if (result2)
+                    if (retry)
                     {
                         baseLiveClass.liveService.initSDK(Int32.Parse(baseLiveClass.appId), Int32.Parse(baseLiveClass.imAppId));
                         Dictionary<string, string> loginParm = new Dictionary<string, string>();
@@ -350,22 +350,22 @@ namespace FenneNex.live
                         baseLiveClass.liveService.closeRoom(1);
                     }
 
-                    MessageWindowQuery Message2;
-                    bool result2;
+                    MessageWindowQuery Message;
+                    bool retry;
 
                     if (step2_retrtCnt < 3)
                     {
-                        result2 = true;
+                        retry = true;
                     }
                     else
                     {
-                        Message2 = new MessageWindowQuery("可能因为网络或者服务器原因，无法正常上课。选择确认，系统为您再尝试一次，如果多次尝试，可以退出课堂，排除故障后再进入？");
-                        result2 = Message2.ShowDialog().Value;
+                        Message = new MessageWindowQuery("可能因为网络或者服务器原因，无法正常上课。选择确认，系统为您再尝试一次，如果多次尝试，可以退出课堂，排除故障后再进入？");
+                        retry = Message.ShowDialog().Value;
                     }
 
 
                     step2_retrtCnt++;
-                    if (result2)
+                    if (retry)
                     {
                         baseLiveClass.liveService.initSDK(Int32.Parse(baseLiveClass.appId), Int32.Parse(baseLiveClass.imAppId));
                         Dictionary<string, string> loginParm = new Dictionary<string, string>();

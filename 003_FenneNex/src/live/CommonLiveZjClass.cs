@@ -224,7 +224,7 @@ namespace FenneNex.live
                 else
                     return;
                 MessageWindowOK w = new MessageWindowOK("您的账号在其他客户端进入直播课堂，请退出直播。");
-                bool dig = (bool)w.ShowDialog();
+                bool dialogResult = (bool)w.ShowDialog();
                 MainWindow MainWindow = (MainWindow)System.Windows.Application.Current.MainWindow;
 
                 if (commonLiveClass.schoolLiveFlag == 1)
@@ -302,7 +302,7 @@ namespace FenneNex.live
                     EOBrowser.wrapEvalScript(commonLiveClass.auxVdWebControl.WebView, "window.exitRoom()");
                     Thread.Sleep(10);
                     MessageWindowOK w = new MessageWindowOK("辅助摄像头未发现，请检查一下设备，可以通过设置画面的重置设备操作取得最新的设备！");
-                    bool dig = (bool)w.ShowDialog();
+                    bool dialogResult = (bool)w.ShowDialog();
                 });
             }
             //错误信息回调给前端
@@ -434,11 +434,11 @@ namespace FenneNex.live
                     return;
                 }
                 imSeqNoSet.Add(imSeqNo);
-                string decodeBase641 = "";
+                string decodeBase64 = "";
                 try
                 {
                     byte[] textMsgCxtArr = Convert.FromBase64String((string)e.Arguments[4]);
-                    decodeBase641 = Encoding.UTF8.GetString(textMsgCxtArr);
+                    decodeBase64 = Encoding.UTF8.GetString(textMsgCxtArr);
                 }
                 catch (Exception)
                 {
@@ -447,7 +447,7 @@ namespace FenneNex.live
                     new StringBuilder((string)e.Arguments[8]),
                     new StringBuilder((string)e.Arguments[1]),
                     new StringBuilder((string)e.Arguments[2]),
-                    new StringBuilder(decodeBase641),
+                    new StringBuilder(decodeBase64),
                     new StringBuilder((string)e.Arguments[3]),
                     Convert.ToInt32(e.Arguments[5]));
 
@@ -546,8 +546,8 @@ namespace FenneNex.live
             errorRecord.Add("message", errorReason);
             errorRecord.Add("roomId", commonLiveClass.zijingRoomId);
             errorRecord.Add("userId", Int64.Parse(commonLiveClass.selfUserId));
-            var result2 = JObject.FromObject(errorRecord).ToString();
-            var postResult = commonLiveClass.eoBrowser.PostHeader(commonLiveClass.appConfig.ZjysHyglUrl + "/log", result2);
+            var recordJson = JObject.FromObject(errorRecord).ToString();
+            var postResult = commonLiveClass.eoBrowser.PostHeader(commonLiveClass.appConfig.ZjysHyglUrl + "/log", recordJson);
         }
     }
 }

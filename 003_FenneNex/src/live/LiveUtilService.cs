@@ -547,8 +547,8 @@ using System.Windows;
                         {
                             if (liveClass.roleType == RoleType.smallTeacher || liveClass.roleType == RoleType.largeTeacher)
                             {
-                                var result1 = liveClass.eoBrowser.Put(liveClass.appConfig.ZBKCIUrl + "/wxs/" + liveClass.schoolId + "/live/classtimes/" + liveClass.classTimeId + "/finished?userId=" + liveClass.selfUserId, null);
-                                if (result1.Status == 200)
+                                var finishResult = liveClass.eoBrowser.Put(liveClass.appConfig.ZBKCIUrl + "/wxs/" + liveClass.schoolId + "/live/classtimes/" + liveClass.classTimeId + "/finished?userId=" + liveClass.selfUserId, null);
+                                if (finishResult.Status == 200)
                                 {
                                     MainWindow mw = (MainWindow)Application.Current.MainWindow;
                                     // The client navigates back to the class list only after the
@@ -558,8 +558,8 @@ using System.Windows;
                             }
                             else
                             {
-                                var result1 = liveClass.eoBrowser.Put(liveClass.appConfig.YvyUrl + "/wxs/" + liveClass.schoolId + "/onevone/classtimes/" + liveClass.classTimeId + "/finished?userId=" + liveClass.selfUserId, null);
-                                if (result1.Status == 200)
+                                var finishResult = liveClass.eoBrowser.Put(liveClass.appConfig.YvyUrl + "/wxs/" + liveClass.schoolId + "/onevone/classtimes/" + liveClass.classTimeId + "/finished?userId=" + liveClass.selfUserId, null);
+                                if (finishResult.Status == 200)
                                 {
                                     MainWindow mw = (MainWindow)Application.Current.MainWindow;
                                     mw.mainService.GotoClassListPage((int)OpLiveType.CLASSLIST);

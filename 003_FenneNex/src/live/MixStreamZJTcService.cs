@@ -52,11 +52,11 @@ namespace FenneNex.live
             // txTime is the link's expiry, one day past the current Unix time, in uppercase hex.
             // At Unix time 0 it would be 0 + 86400 = 0x15180.
             hexstr = string.Format("{0:X}", Convert.ToInt64(ts.TotalSeconds) + 86400L);
-            string hex1 = hexstr.ToUpper();
-            // The signature covers key, stream name and txTime, so the same hex1 must go into both
+            string txTime = hexstr.ToUpper();
+            // The signature covers key, stream name and txTime, so the same txTime must go into both
             // the hash and the query.
-            string txSecret = (CreateMD5Hash(keyStr + livecode + hex1)).ToLower();
-            string param = "?bizid=" + liveClass.bizid + "&txSecret=" + txSecret + "&txTime=" + hex1;
+            string txSecret = (CreateMD5Hash(keyStr + livecode + txTime)).ToLower();
+            string param = "?bizid=" + liveClass.bizid + "&txSecret=" + txSecret + "&txTime=" + txTime;
             string url = "rtmp://" + liveClass.bizid + ".livepush.myqcloud.com/live/" + livecode + param;
             return url;
         }

@@ -148,7 +148,7 @@ namespace FenneNex.live
            // The work runs on a thread-pool task. onBusinessCreateRoomSuccess and the script call
            // below therefore run off the UI thread, and nothing awaits the task, so exceptions
            // inside it are not observed.
-           Task task2 = new Task(() =>
+           Task task = new Task(() =>
            {
                 //通知加入房间
                 Dictionary<string, object> parameters = new Dictionary<string, object>();
@@ -215,7 +215,7 @@ namespace FenneNex.live
                 }
             });
 
-            task2.Start();             
+            task.Start();             
         }
        /// <summary>
        /// This is shared by the create-room failure paths. exceptService may be null, in which case
@@ -235,14 +235,14 @@ namespace FenneNex.live
        public void businessCreatorQuitRoom(int roomId)
        {
            // This is fire-and-forget: the response is ignored and failures are not reported.
-           Task task2 = new Task(() =>
+           Task task = new Task(() =>
            {
                //通知退出房间
            
                EOResponse response = liveClass.eoBrowser.Put(serverUrl + "/mstliveclassroom/room/mng/" + roomId,null,0);
            });
 
-           task2.Start();
+           task.Start();
        }
 
        /*
@@ -250,7 +250,7 @@ namespace FenneNex.live
         * */
        public void businessWatcherOrJoinerQuitRoom()
        {
-           Task task2 = new Task(() =>
+           Task task = new Task(() =>
            {
                //通知退出房间
                
@@ -267,7 +267,7 @@ namespace FenneNex.live
 
            });
 
-           task2.Start();
+           task.Start();
        }
        /**
         * 进行心跳
@@ -277,7 +277,7 @@ namespace FenneNex.live
           
            // This runs once per heartbeatTimer tick. Each tick starts a new task, so slow
            // responses can overlap.
-           Task task2 = new Task(() =>
+           Task task = new Task(() =>
            {
                     //会议室id
                     EOResponse response = liveClass.eoBrowser.Put(serverUrl + "/mstliveclassroom//heartbeat/" + liveClass.currentRoomNum + "/" + liveClass.selfUserId + "?role=" + (liveClass.roomAssistantUserId == liveClass.selfUserId ? 4 : liveClass.userType), null, 0);
@@ -364,7 +364,7 @@ namespace FenneNex.live
 
            });
 
-           task2.Start();
+           task.Start();
        }
 
        /**
@@ -372,7 +372,7 @@ namespace FenneNex.live
         * */
        public void businessReportRoomMemid()
        {
-           Task task2 = new Task(() =>
+           Task task = new Task(() =>
            {
                //进入房间
               
@@ -399,7 +399,7 @@ namespace FenneNex.live
 
            });
 
-           task2.Start();
+           task.Start();
        }
        /**
         * 报告房间设备
@@ -408,7 +408,7 @@ namespace FenneNex.live
        {
            // The device report must succeed before the member join is reported. Joining is chained
            // on a device PUT that returns 200, and it runs on its own task.
-           Task task2 = new Task(() =>
+           Task task = new Task(() =>
            {
                //上报设备
                EOResponse response = liveClass.eoBrowser.Put(serverUrl + "/mstliveclassroom//room/device/" + liveClass.currentRoomNum  + "/2",null,0);
@@ -423,7 +423,7 @@ namespace FenneNex.live
 
            });
 
-           task2.Start();
+           task.Start();
        }
 
        /// <summary>
@@ -451,7 +451,7 @@ namespace FenneNex.live
         */
        public void businessLogin(Dictionary<string, string> parameters)
        {
-           Task task2 = new Task(() =>
+           Task task = new Task(() =>
            {
                //发送请求
 
@@ -473,7 +473,7 @@ namespace FenneNex.live
                }
            });
 
-           task2.Start();
+           task.Start();
        }
 
        /**
@@ -793,8 +793,8 @@ namespace FenneNex.live
                     System.Windows.Application.Current.MainWindow.Left = (int)System.Windows.SystemParameters.WorkArea.Width * 0.83;
                     liveClass.parentWindow.Margin = new Thickness(0, 0, 0, 0);
                     liveClass.parentWindow.webMainContent.Visibility = Visibility.Hidden;
-                    string script3 = "window.enableScreenShareMode()";
-                    EOBrowser.wrapEvalScript(liveClass.auxVdWebControl.WebView, script3);
+                    string script = "window.enableScreenShareMode()";
+                    EOBrowser.wrapEvalScript(liveClass.auxVdWebControl.WebView, script);
             
                 }
                 if (liveClass.roleType == RoleType.largeTeacher)
@@ -824,8 +824,8 @@ namespace FenneNex.live
             // script before the next step.
             if (liveClass.shareFlag == 2)
             {
-                string script3 = "window.switchScreenShareOff()";
-                EOBrowser.wrapEvalScript(liveClass.baseWebControl.WebView, script3);
+                string script = "window.switchScreenShareOff()";
+                EOBrowser.wrapEvalScript(liveClass.baseWebControl.WebView, script);
                 System.Threading.Thread.Sleep(10);
                 //执行关闭过程
                 System.Windows.Application.Current.MainWindow.Width = System.Windows.SystemParameters.WorkArea.Width;
@@ -837,8 +837,8 @@ namespace FenneNex.live
                 }
                 if (liveClass.roleType == RoleType.otoTeacher)
                 {
-                    script3 = "window.disableScreenShareMode()";
-                    EOBrowser.wrapEvalScript(liveClass.auxVdWebControl.WebView, script3);
+                    script = "window.disableScreenShareMode()";
+                    EOBrowser.wrapEvalScript(liveClass.auxVdWebControl.WebView, script);
                 }
                 liveClass.imWindow.Hide();
                 liveClass.lessonSummaryWindow.Hide();
@@ -850,14 +850,14 @@ namespace FenneNex.live
                 if (liveClass.roleType == RoleType.otoTeacher)
                 {
                     System.Threading.Thread.Sleep(30);
-                    script3 = "window.closeScreenShareJS()";
-                    EOBrowser.wrapEvalScript(liveClass.auxVdWebControl.WebView, script3);
+                    script = "window.closeScreenShareJS()";
+                    EOBrowser.wrapEvalScript(liveClass.auxVdWebControl.WebView, script);
                 }
                 else
                 {
                   
-                    script3 = "window.exitRoom()";
-                    EOBrowser.wrapEvalScript(liveClass.auxVdWebControl.WebView, script3);
+                    script = "window.exitRoom()";
+                    EOBrowser.wrapEvalScript(liveClass.auxVdWebControl.WebView, script);
                     System.Threading.Thread.Sleep(100);
                     liveClass.auxVdWebControl.WebView.Reload();
                 }

@@ -31,8 +31,8 @@ namespace FenneNex.live {
         private bool setFlag = false;
         private bool exitFlag = false;
 
-        private long preTime1 = 0;
-        private long preTime2 = 0;
+        private long mainTestTime = 0;
+        private long auxTestTime = 0;
         /// <summary>
         /// Service type 0 keeps the web page (content2) on top and wires none of the native
         /// controls. In that case localSmallVideoPlayer stays null.
@@ -93,7 +93,7 @@ namespace FenneNex.live {
             long optime;
             if (type == 0) {
 
-                optime = (preTime - preTime1) / 10000;
+                optime = (preTime - mainTestTime) / 10000;
                 System.Console.WriteLine("checkOpTime1 " + preTime + "  " + optime+ "  " + DateTime.UtcNow);
                 if (optime < 3000) {
                     MessageWindowOK thismsg = new MessageWindowOK("最好不要频繁测试设备，稍候！");
@@ -102,17 +102,17 @@ namespace FenneNex.live {
                 }
                 // The time is recorded only for an accepted test, so refused clicks do not extend
                 // the wait.
-                preTime1 = preTime;
+                mainTestTime = preTime;
             }
             else {
-                optime = (preTime - preTime2) / 10000;
+                optime = (preTime - auxTestTime) / 10000;
                 System.Console.WriteLine("checkOpTime2 " + preTime + "  " + optime + "  " + DateTime.UtcNow);
                 if (optime < 3000) {
                     MessageWindowOK thismsg = new MessageWindowOK("最好不要频繁测试设备，稍候！");
                     thismsg.ShowDialog();
                     return false;
                 }
-                preTime2 = preTime;
+                auxTestTime = preTime;
             }
             return true;
         }

@@ -162,9 +162,9 @@ namespace FenneNex.live
                 String imgPath = (e.Arguments[0].ToString());            
                 String imgName = (e.Arguments[1].ToString());
 
-                String imgPath1= (imgName.Replace("blankBoard_", ""));
+                String boardIndex= (imgName.Replace("blankBoard_", ""));
                 //保存画板
-                String img = "window.updateblankBoard(\"" + imgPath + "\"," + imgPath1 + ")";  
+                String img = "window.updateblankBoard(\"" + imgPath + "\"," + boardIndex + ")";  
                 EOBrowser.wrapEvalScript(this.baseWebControl.WebView, img);
             });//保存画图
 
@@ -173,9 +173,9 @@ namespace FenneNex.live
                 String imgPath = (e.Arguments[0].ToString());
                 String imgName = (e.Arguments[1].ToString());
 
-                String imgPath1 = (imgName.Replace("blankBoard_", ""));
+                String boardIndex = (imgName.Replace("blankBoard_", ""));
                 //保存画板
-                String img = "window.updateblankBoard(\"" + imgPath + "\"," + imgPath1 + ")";
+                String img = "window.updateblankBoard(\"" + imgPath + "\"," + boardIndex + ")";
                 EOBrowser.wrapEvalScript(this.baseWebControl.WebView, img);
             });//保存画图
 

@@ -505,7 +505,7 @@ namespace FenneNex.live.liveClassService
                     }
                 }
 
-                Task tsk2 = new Task(() =>
+                Task task = new Task(() =>
                 {
                     // Fetches room members in pages of 50, up to 200 pages. A "[]" body or an
                     // empty array ends the loop, and a non-200 page is skipped.
@@ -584,7 +584,7 @@ namespace FenneNex.live.liveClassService
                     ss_ = string.Join(",", offUserIdList.ToArray());
                     EOBrowser.wrapEvalScript(this.liveClass.memberWindow.webViewOuter, "window.addMemberAll(" + JsonConvert.ToString(sa_) + "," + JsonConvert.ToString(ss_) + ")");
                 });
-                tsk2.Start();
+                task.Start();
             }
         }
         /// <summary>
@@ -596,7 +596,7 @@ namespace FenneNex.live.liveClassService
         {
             if (this.liveClass.memberWindow.Visibility == System.Windows.Visibility.Visible || timerCount == 0)
             {
-                Task tsk2 = new Task(() =>
+                Task task = new Task(() =>
                 {
                     // Set first, so updateLargeMemberList skips its run while the three
                     // collections are being cleared and refilled.
@@ -647,7 +647,7 @@ namespace FenneNex.live.liveClassService
 
                     lockAllGet = 0;
                 });
-                tsk2.Start();
+                task.Start();
             }
         }
 
@@ -659,7 +659,7 @@ namespace FenneNex.live.liveClassService
         {
             if (this.liveClass.signWindow.Visibility == System.Windows.Visibility.Visible)
             {
-                Task tsk2 = new Task(() =>
+                Task task = new Task(() =>
                 {
                     string sa_, ss_, os_;
                     // The new lists are assigned and filled under signLock, so studentSigned,
@@ -784,7 +784,7 @@ namespace FenneNex.live.liveClassService
                     // example, names "A,B", online "1,0" and status "1,0".
                     EOBrowser.wrapEvalScript(this.liveClass.signWindow.webViewOuter, "window.initMemberOnline(" + JsonConvert.ToString(sa_) + "," + JsonConvert.ToString(ss_) + "," + JsonConvert.ToString(os_) + ")");
                 });
-                tsk2.Start();
+                task.Start();
             }
         }
 
@@ -797,19 +797,19 @@ namespace FenneNex.live.liveClassService
             lock (signLock)
             {
                 signnickNameUserDic.Add(userId + "", "Signed");
-                bool kk = false;
+                bool found = false;
                 for (int i = 0; i < signUserIdList.Count; i++)
                 {
                     if (signUserIdList[i] == userId)
                     {
                         signStatusList[i] = 1;
-                        kk = true;
+                        found = true;
                     }
                 }
                 // If the user is not on the current sign list, the whole list is reloaded, and the
                 // dictionary entry then marks the user as signed. Otherwise only the status string is
                 // pushed to the page.
-                if (!kk)
+                if (!found)
                 {
                     updateSignList();
                 }
