@@ -371,8 +371,7 @@ namespace FenneNex.live
             paraObj["input_stream_list"] = inputStreamList;
             completeObj["para"] = paraObj;
             content["interface"] = completeObj;
-            String param = (JObject.FromObject(content)).ToString();
-            return param;
+            return JObject.FromObject(content).ToString();
         }
 
         public void mixStream()

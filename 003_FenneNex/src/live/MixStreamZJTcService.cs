@@ -57,8 +57,7 @@ namespace FenneNex.live
             // the hash and the query.
             string txSecret = (CreateMD5Hash(keyStr + livecode + txTime)).ToLower();
             string param = "?bizid=" + liveClass.bizid + "&txSecret=" + txSecret + "&txTime=" + txTime;
-            string url = "rtmp://" + liveClass.bizid + ".livepush.myqcloud.com/live/" + livecode + param;
-            return url;
+            return "rtmp://" + liveClass.bizid + ".livepush.myqcloud.com/live/" + livecode + param;
         }
 
         public override void startPushStream()

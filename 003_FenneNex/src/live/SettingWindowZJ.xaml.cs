@@ -91,8 +91,7 @@ namespace FenneNex.live
                     String aux = e.Arguments[1] as string;
 
                     mainArg = mainArg.Substring(0, mainArg.Length - 1);
-                    String strWhole = mainArg;
-                    String[] mainStr = strWhole.Split('#');
+                    String[] mainStr = mainArg.Split('#');
                     if (mainStr.Length >= 2)
                     {
                         Boolean first = true;
@@ -137,8 +136,7 @@ namespace FenneNex.live
 
                     }
                     aux = aux.Substring(0, aux.Length - 1);
-                    String strWhole2 = aux;
-                    String[] micPlayer = strWhole2.Split('#');
+                    String[] micPlayer = aux.Split('#');
                     if (micPlayer.Length >= 2)
                     {
                         Boolean first = true;
