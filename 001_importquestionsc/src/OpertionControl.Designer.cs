@@ -138,19 +138,19 @@ namespace import_questions_c
             }
             else
             {
-                bool contaisChange = false;
+                bool containsMark = false;
                 Selection selection = _event.Selection;
 
                 foreach (InlineShape s in selection.InlineShapes)
                 {
                     if (s.AlternativeText != null && Regex.IsMatch(s.AlternativeText, "(stem|answer|explanations)_(start|end)_(\\d+\\.)+png"))
                     {
-                        contaisChange = true;
+                        containsMark = true;
                         break;
                     }
                 }
 
-                if (contaisChange)
+                if (containsMark)
                 {
                     MessageBox.Show("选中区域包含特殊标记");
                     selection.Collapse(Missing.Value);

@@ -176,8 +176,8 @@ namespace import_questions_c.auto_identification
                     /**
                      * 避免有多个匹配重复
                      */
-                    RangeVO tableRangeVO = new RangeVO(blockRange.Start, 0);
-                    matchList.Add(tableRangeVO, match.Value);
+                    RangeVO matchPoint = new RangeVO(blockRange.Start, 0);
+                    matchList.Add(matchPoint, match.Value);
                 }
             }
 

@@ -167,8 +167,8 @@ namespace import_questions_c.question
                 answerStartStampShape.AlternativeText = Path.GetFileName(path);
 
                 string endPath = currentStamp.getEndStampImaePath();
-                InlineShape stemEndStampShape = this.document.Range(range.End, range.End).InlineShapes.AddPicture(endPath);
-                stemEndStampShape.AlternativeText = Path.GetFileName(endPath);
+                InlineShape answerEndStampShape = this.document.Range(range.End, range.End).InlineShapes.AddPicture(endPath);
+                answerEndStampShape.AlternativeText = Path.GetFileName(endPath);
 
                 // The end stamp is inserted at the old end, one character outside the bookmark;
                 // extending by one character pulls it inside so deleteTags can find it.

@@ -151,9 +151,9 @@ namespace import_questions_c.util
             }
             // Text wider than the background puts the crop outside the bitmap, so Clone throws and
             // the caller reports GenerateImageException.
-            Rectangle date = new Rectangle(_currentX, _currentY, _currentW, _currentH);
+            Rectangle cropArea = new Rectangle(_currentX, _currentY, _currentW, _currentH);
             Bitmap _fullBitmap = bitmap;
-            bitmap = _fullBitmap.Clone(date, _fullBitmap.PixelFormat);
+            bitmap = _fullBitmap.Clone(cropArea, _fullBitmap.PixelFormat);
             _fullBitmap.Dispose();
             Graphics graphics = Graphics.FromImage(bitmap);
             Brush brush = new SolidBrush(Color.White);

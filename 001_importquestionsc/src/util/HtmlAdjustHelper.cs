@@ -28,9 +28,9 @@ namespace import_questions_c.util
                 
                 // Strips the last two characters as the unit and parses the rest, e.g. "12.5em"
                 // gives 12.5. This assumes a two-letter unit.
-                float lineNumber = float.Parse(height.Substring(0, height.Length - 2));
+                float heightValue = float.Parse(height.Substring(0, height.Length - 2));
                 //调整高度
-                string heightClass = lineNumber + "em";
+                string heightClass = heightValue + "em";
                 // Braces are doubled to escape them in string.Format. For class "c3" and 12.5 this
                 // gives "<style>.c3{ height:12.5em;}</style>". It is appended after the existing
                 // styles, so at equal specificity it overrides the earlier rule.

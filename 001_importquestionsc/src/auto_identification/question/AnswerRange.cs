@@ -35,12 +35,12 @@ namespace import_questions_c.auto_identification.question
              * 二级题目（二级）->答案（三级）
              */
             QuestionLevel questionLevel = questionRange.nextQuestionLevel();
-            RangeVO temp = getRange();
+            RangeVO answerRangeVO = getRange();
             /*
              * 获取标记点
              * 在题干（一级）范围内，答案（二级）的范围
              */
-            LinkedList<RangeVO> cutList = AutoIdentification.confirmCuttingPoint(temp, SearchQuestionSymbol.obtainQuestionMatchRegex(questionLevel, subjectType));
+            LinkedList<RangeVO> cutList = AutoIdentification.confirmCuttingPoint(answerRangeVO, SearchQuestionSymbol.obtainQuestionMatchRegex(questionLevel, subjectType));
             // The first interval runs from the start of the range to the first match and carries
             // an empty match text, so it is dropped; what remains starts at each next-level
             // marker.
@@ -76,23 +76,23 @@ namespace import_questions_c.auto_identification.question
              * 答案范围
              * 全局标注, 【答案】必须存在
              */
-            RangeVO temp = questionRange.getRange();
+            RangeVO questionRangeVO = questionRange.getRange();
             // 重新构造
-            LinkedList<RangeVO> list = AutoIdentification.confirmCuttingPoint(temp, SearchQuestionSymbol.obtainAnswerMatchRegex());
+            LinkedList<RangeVO> list = AutoIdentification.confirmCuttingPoint(questionRangeVO, SearchQuestionSymbol.obtainAnswerMatchRegex());
 
             // The list always holds at least the leading interval, so Last exists; when no 【答案】
             // marker is found, it is that leading interval and starts where the question starts.
             var end = list.Last.Value;
             // A different start means a marker was found: the answer runs from the last marker to
             // the end, and the question range is cut back to end where the answer begins.
-            if (temp.getStart() != end.getStart())
+            if (questionRangeVO.getStart() != end.getStart())
             {
                 range = end;
                 // This mutates the question's own RangeVO, so later searches for explanations and
                 // sub-questions see the shortened stem.
-                temp.setEnd(range.getStart());
+                questionRangeVO.setEnd(range.getStart());
                 // 去除末尾的回车键
-                temp = AutoIdentification.deleteCarriageReturn(temp);
+                questionRangeVO = AutoIdentification.deleteCarriageReturn(questionRangeVO);
 
             }
             else
