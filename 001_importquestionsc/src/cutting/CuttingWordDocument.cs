@@ -63,7 +63,7 @@ namespace import_questions_c.cutting
             cleanFiles(target);
 
             object oMissing = System.Type.Missing;
-            Microsoft.Office.Interop.Word.Document c = null;
+            Microsoft.Office.Interop.Word.Document qaWordDoc = null;
 
             /**
              * 因为aspose对于网络word的读写支持比较好
@@ -165,33 +165,33 @@ namespace import_questions_c.cutting
                     object qaDocPath = qaDocFile;
                     // Reopened read-only and hidden in a private Word instance, only so that
                     // recordRange can read the bookmark character offsets from Word's own layout.
-                    c = app.Documents.Open(ref qaDocPath, ref oMissing, ref readOnly, ref oMissing,
+                    qaWordDoc = app.Documents.Open(ref qaDocPath, ref oMissing, ref readOnly, ref oMissing,
                             ref oMissing, ref oMissing, ref oMissing, ref oMissing, ref oMissing, ref oMissing,
                             ref oMissing, ref isVisible, ref oMissing, ref oMissing, ref oMissing, ref oMissing);
 
                     // Offsets come from the combined _qa file, so they are positions inside that
                     // file and not inside the source paper.
-                    recordRange(c, question);
-                    ((_Document)c).Close(ref oMissing, ref oMissing, ref oMissing);
-                    if (System.Runtime.InteropServices.Marshal.IsComObject(c)) System.Runtime.InteropServices.Marshal.ReleaseComObject(c);
-                    c = null;
+                    recordRange(qaWordDoc, question);
+                    ((_Document)qaWordDoc).Close(ref oMissing, ref oMissing, ref oMissing);
+                    if (System.Runtime.InteropServices.Marshal.IsComObject(qaWordDoc)) System.Runtime.InteropServices.Marshal.ReleaseComObject(qaWordDoc);
+                    qaWordDoc = null;
                     #endregion
                 }
             }
             catch (Exception e)
             {
-                // Each opened document is closed once its offsets are read; c holds one only when
+                // Each opened document is closed once its offsets are read; qaWordDoc holds one only when
                 // the failure came while it was open.
                 logger.Info(e);
                 throw new ConvertDocxToHtmlException("cuttingWord exception");
             }
             finally
             {
-                if (c != null)
+                if (qaWordDoc != null)
                 {
-                    ((_Document)c).Close(ref oMissing, ref oMissing, ref oMissing);//必须关掉，不然下次打开此文档的时候保持与close之前的状态一致
-                    if (System.Runtime.InteropServices.Marshal.IsComObject(c)) System.Runtime.InteropServices.Marshal.ReleaseComObject(c);
-                    c = null;
+                    ((_Document)qaWordDoc).Close(ref oMissing, ref oMissing, ref oMissing);//必须关掉，不然下次打开此文档的时候保持与close之前的状态一致
+                    if (System.Runtime.InteropServices.Marshal.IsComObject(qaWordDoc)) System.Runtime.InteropServices.Marshal.ReleaseComObject(qaWordDoc);
+                    qaWordDoc = null;
                 }
                 ((_Application)app).Quit(ref oMissing, ref oMissing, ref oMissing);
                 if (System.Runtime.InteropServices.Marshal.IsComObject(app)) System.Runtime.InteropServices.Marshal.ReleaseComObject(app);
