@@ -122,10 +122,10 @@ namespace FenneNex.live
             this.liveClass.baseWebControl.WebView.RegisterJSExtensionFunction("openCamera", delegate (object sender, EO.WebBrowser.JSExtInvokeArgs e) {
                 //判断是否有摄像头，如果没有打开camera 会提示无摄像头
                 this.liveClass.cam = new VideoCaptureDevice("@device:pnp:" + this.liveClass.deviceService.mainCameraId);
-                AForge.Video.DirectShow.VideoCapabilities[] cam1 = this.liveClass.cam.VideoCapabilities;
+                AForge.Video.DirectShow.VideoCapabilities[] caps = this.liveClass.cam.VideoCapabilities;
 
                 // A device with no capabilities is treated as no camera and nothing is started.
-                if (cam1.Length == 0) {
+                if (caps.Length == 0) {
                     return;
                 }
                 this.liveClass.cam.Stop();
@@ -134,14 +134,14 @@ namespace FenneNex.live
                 //根据摄像头的参数计算出 显示视频内容的大小
                 int maxPixel = 480 * 640 * 12;
                 int maxIndex = 0;
-                for (int i = 0; i < cam1.Length; i++) {
-                    VideoCapabilities v = cam1[i];
+                for (int i = 0; i < caps.Length; i++) {
+                    VideoCapabilities v = caps[i];
                     if (v.FrameSize.Width * v.FrameSize.Height > maxPixel) {
                         maxPixel = v.FrameSize.Width * v.FrameSize.Height;
                         maxIndex = i;
                     }
                 };
-                VideoCapabilities maxVdCaps = cam1[maxIndex];
+                VideoCapabilities maxVdCaps = caps[maxIndex];
                 double videoActualWidth = maxVdCaps.FrameSize.Width;
                 double videoActualHeight = maxVdCaps.FrameSize.Height;
                 double videoRatio = videoActualWidth / videoActualHeight;

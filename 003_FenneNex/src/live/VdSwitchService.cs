@@ -709,7 +709,7 @@ namespace FenneNex.live
         /// the main display. It only resizes and re-parents panels, except for the 1v1 student in
         /// studentAuxVd, who also stops the local preview and goes through cameraSwitchType 2.
         /// </summary>
-        private void removePanelFromMainContent2()
+        private void removeViewerPanelFromMainContent()
         {
             //ppt执行尺寸还原
             if (this.liveClass.roleType == RoleType.largeAssistant
@@ -1585,7 +1585,7 @@ namespace FenneNex.live
                     }
                     if (this.currentMainVdPanel != null)
                     {
-                        removePanelFromMainContent2();
+                        removeViewerPanelFromMainContent();
                         this.currentMainVdPanel = null;
                     }
                     Panel toPanel = this.liveClass.panelUserIdDic[msg.ToString()];
@@ -1628,7 +1628,7 @@ namespace FenneNex.live
                         {
                             this.liveClass.vdPanelMain.Visible = false;
                         }
-                        removePanelFromMainContent2();
+                        removeViewerPanelFromMainContent();
                         this.currentMainVdPanel = null;
 
                     }
@@ -1659,7 +1659,7 @@ namespace FenneNex.live
                             this.liveClass.closeFullScreen();
                         }
                         this.liveClass.showFullScreenBtn();
-                        removePanelFromMainContent2();
+                        removeViewerPanelFromMainContent();
                         this.currentMainVdPanel = null;
 
                         // 垫底
@@ -1672,7 +1672,7 @@ namespace FenneNex.live
                 {
                     if (this.currentMainVdPanel != null)
                     {
-                        removePanelFromMainContent2();
+                        removeViewerPanelFromMainContent();
                         this.currentMainVdPanel = null;
                     }
 
@@ -1688,7 +1688,7 @@ namespace FenneNex.live
 
                     // The teacher's auxiliary panel takes the main panel's thumbnail slot while
                     // the main panel is on the main display. The pair is recorded so
-                    // removePanelFromMainContent2 can swap them back.
+                    // removeViewerPanelFromMainContent can swap them back.
                     teacherMainVdPanel.Parent.Controls.Add(teacherAuxVdPanel);
                     addPanelToMainContent(teacherMainVdPanel);
                 }
@@ -1699,7 +1699,7 @@ namespace FenneNex.live
 
                     if (this.currentMainVdPanel != null)
                     {
-                        removePanelFromMainContent2();
+                        removeViewerPanelFromMainContent();
                         this.currentMainVdPanel = null;
                     }
 
@@ -1773,7 +1773,7 @@ namespace FenneNex.live
             }
 
             this.liveClass.showFullScreenBtn();
-            removePanelFromMainContent2();
+            removeViewerPanelFromMainContent();
             this.currentMainVdPanel = null;
 
 
