@@ -337,14 +337,14 @@ namespace FenneNex.live
                     }
 
                     //业务服务器退出房间
-                    if (baseLiveClass.userType == 1)
+                    if (baseLiveClass.userType == LiveClass.UserType.Creator)
                     {
                         // userType 1 leaves as the room creator; 0 and 2 leave as watcher or
                         // joiner.
                         baseLiveClass.roomManagerService.businessCreatorQuitRoom(baseLiveClass.currentRoomNum);
                         baseLiveClass.liveService.closeRoom(0);
                     }
-                    if (baseLiveClass.userType == 0 || baseLiveClass.userType == 2)
+                    if (baseLiveClass.userType == LiveClass.UserType.Watcher || baseLiveClass.userType == LiveClass.UserType.Joiner)
                     {
                         baseLiveClass.roomManagerService.businessWatcherOrJoinerQuitRoom();
                         baseLiveClass.liveService.closeRoom(1);

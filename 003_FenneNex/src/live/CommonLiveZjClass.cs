@@ -339,7 +339,7 @@ namespace FenneNex.live
             commonLiveClass.baseWebControl.WebView.RegisterJSExtensionFunction("recvMsg", delegate (object senderJs, JSExtInvokeArgs e)
             {
 
-                    if (commonLiveClass.classStatus >= 99)
+                    if (commonLiveClass.classStatus >= LiveClass.ClassStatus.destroy)
                         return;
 
                     String textMsg = (String)e.Arguments[0];
@@ -426,7 +426,7 @@ namespace FenneNex.live
             commonLiveClass.baseWebControl.WebView.RegisterJSExtensionFunction("recvMsgTc", delegate (object senderJs, JSExtInvokeArgs e)
             {
 
-                if (commonLiveClass.classStatus >= 99)
+                if (commonLiveClass.classStatus >= LiveClass.ClassStatus.destroy)
                     return;
                 var imSeqNo = (string)e.Arguments[7];
                 if (imSeqNoSet.Contains(imSeqNo))

@@ -52,9 +52,9 @@ namespace FenneNex.live
                 }
                 this.iLiveSendMsg(roomTeacherUserId,"closeMike", selfNickName, "");
                 //取消 如果已上麦 需要下麦  userType 0 ： Guest; 1： User; 2: Admin
-                if (userType == 2)
+                if (userType == LiveClass.UserType.Joiner)
                 {
-                    userType = 0;
+                    userType = LiveClass.UserType.Watcher;
 
                     liveService.closeMic();
                     liveService.iLiveChangeRole("Guest");

@@ -753,7 +753,7 @@ namespace FenneNex.live
             liveClass.classTimer.Enabled = true;
             //是否是同一个用户
             liveClass.iLiveSendMsg("whoisSameUser", "", "");
-            if (liveClass.userType == 1)
+            if (liveClass.userType == LiveClass.UserType.Creator)
             {
 
                 liveClass.iLiveSendMsg("roomTeacherId", liveClass.roomTeacherNickName, "");
@@ -936,7 +936,7 @@ namespace FenneNex.live
                 System.Windows.Forms.Panel panelSml = liveClass.panelUserIdDic["student_mainVd"]; //一对一学员窗口
                 VdPanelContainer vdPanelContainer = (VdPanelContainer)panelSml.Parent;
                 vdPanelContainer.openVdPanelContainerCamera();
-                liveClass.userType = 2;
+                liveClass.userType = LiveClass.UserType.Joiner;
                 liveClass.liveService.iLiveChangeRole("LiveGuest");
             }
 
@@ -945,7 +945,7 @@ namespace FenneNex.live
 
             if (liveClass.roleType == RoleType.otoStudent)
             {
-                liveClass.userType = 2;
+                liveClass.userType = LiveClass.UserType.Joiner;
             }
             if (liveClass.roleType == RoleType.smallStudent && liveClass.serviceType == LiveType.NativeService)
             {
@@ -960,14 +960,14 @@ namespace FenneNex.live
             {
                 // After the same-user check, the small student's userType is set to 0, so the
                 // teacher queries below are sent.
-                liveClass.userType = 0;
+                liveClass.userType = LiveClass.UserType.Watcher;
             }
             if (liveClass.roleType == RoleType.smallStudent)
             {
 
                 liveClass.iLiveSendMsg("studentGotoRoom", liveClass.selfNickName, "");
             }
-            if (liveClass.userType == 0 || liveClass.userType == 2)
+            if (liveClass.userType == LiveClass.UserType.Watcher || liveClass.userType == LiveClass.UserType.Joiner)
             {
                 liveClass.iLiveSendMsg("whoisroomTeacherId", "", "");
                 liveClass.iLiveSendMsg("whoisroomAssistantTeacherId", "", "");
@@ -994,7 +994,7 @@ namespace FenneNex.live
 
                 liveClass.iLiveSendMsg("RefreshSmallStudentCamera", "", "");
             }
-            if (liveClass.userType == 0 || liveClass.userType == 2)
+            if (liveClass.userType == LiveClass.UserType.Watcher || liveClass.userType == LiveClass.UserType.Joiner)
             {
                 if (liveClass.roleType == RoleType.otoStudent)
                 {

@@ -316,7 +316,7 @@ namespace FenneNex.live
 
 
                     //==老师进入通知===
-                    if (liveClass.userType == 1)
+                    if (liveClass.userType == LiveClass.UserType.Creator)
                     {
                         liveClass.iLiveSendMsg("roomTeacherId", liveClass.roomTeacherNickName, "");
                         liveClass.iLiveSendMsg("ImDisableStatus", "", "0");
@@ -445,7 +445,7 @@ namespace FenneNex.live
 
                         // userType 2 for one-to-one students and 0 for small-class students; the
                         // whoisroom requests below are sent only for these two values.
-                        liveClass.userType = 2;
+                        liveClass.userType = LiveClass.UserType.Joiner;
                         liveClass.liveService.iLiveChangeRole("LiveGuest");
                     }
 
@@ -455,7 +455,7 @@ namespace FenneNex.live
                         VdPanelContainer vdPanelContainer = (VdPanelContainer)panel.Parent;
 
                         vdPanelContainer.openVdPanelContainerCamera();
-                        liveClass.userType = 0;
+                        liveClass.userType = LiveClass.UserType.Watcher;
                         liveClass.liveService.iLiveChangeRole("Guest");
                     }
 
@@ -467,7 +467,7 @@ namespace FenneNex.live
                     }
 
                     //学生进入发送id,老师已经进入
-                    if (liveClass.userType == 0 || liveClass.userType == 2)
+                    if (liveClass.userType == LiveClass.UserType.Watcher || liveClass.userType == LiveClass.UserType.Joiner)
                     {
                         liveClass.iLiveSendMsg("whoisroomTeacherId", "", "");
                         liveClass.iLiveSendMsg("whoisroomAssistantTeacherId", "", "");
@@ -546,7 +546,7 @@ namespace FenneNex.live
             if (type == 42)
             {
 
-                if (liveClass.mikeStatus == 0 && liveClass.userType == 2)
+                if (liveClass.mikeStatus == 0 && liveClass.userType == LiveClass.UserType.Joiner)
                 {
                     liveClass.liveService.openMic(liveClass.deviceService.micId);
                 }

@@ -72,7 +72,7 @@ namespace FenneNex.live
         {
             base.InitPanel();
 
-            userType = 1;      
+            userType = LiveClass.UserType.Creator;      
             roomTeacherUserId = selfUserId;
             webMainControl = new WebControl();
             webMainControl.Location = new System.Drawing.Point(-1, -3);

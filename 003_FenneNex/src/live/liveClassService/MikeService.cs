@@ -33,15 +33,15 @@ namespace FenneNex.live.liveClassService
             {
                 if (cmdType.ToString() == "clearAllMike")
                 {
-                    if (this.liveClass.userType != 1)
+                    if (this.liveClass.userType != LiveClass.UserType.Creator)
                     {
                         js = "window.controlEnableDisable(0);";
                         EOBrowser.wrapEvalScript(this.liveClass.baseWebControl.WebView, js);
                         // Only a client holding the mic (userType 2) has one to close. The mic is
                         // closed before the role drops to "Guest".
-                        if (this.liveClass.userType == 2)
+                        if (this.liveClass.userType == LiveClass.UserType.Joiner)
                         {
-                            this.liveClass.userType = 0;
+                            this.liveClass.userType = LiveClass.UserType.Watcher;
                             this.liveClass.liveService.closeMic();
                             this.liveClass.liveService.iLiveChangeRole("Guest");
                         }
@@ -50,7 +50,7 @@ namespace FenneNex.live.liveClassService
                 }
                 if (cmdType.ToString() == "openMike")
                 {
-                    if (this.liveClass.userType != 1)
+                    if (this.liveClass.userType != LiveClass.UserType.Creator)
                     {
                         js = "window.controlEnableDisable(0);";
                         EOBrowser.wrapEvalScript(this.liveClass.baseWebControl.WebView, js);
@@ -58,13 +58,13 @@ namespace FenneNex.live.liveClassService
                 }
                 if (cmdType.ToString() == "disableMike")
                 {
-                    if (this.liveClass.userType != 1)
+                    if (this.liveClass.userType != LiveClass.UserType.Creator)
                     {
                         js = "window.controlEnableDisable(3);";
                         EOBrowser.wrapEvalScript(this.liveClass.baseWebControl.WebView, js);
-                        if (this.liveClass.userType == 2)
+                        if (this.liveClass.userType == LiveClass.UserType.Joiner)
                         {
-                            this.liveClass.userType = 0;
+                            this.liveClass.userType = LiveClass.UserType.Watcher;
                             this.liveClass.liveService.closeMic();
                             this.liveClass.liveService.iLiveChangeRole("Guest");
                         }
@@ -142,7 +142,7 @@ namespace FenneNex.live.liveClassService
                 }
                 if (cmdType.ToString() == "grabMike")
                 {
-                    if (this.liveClass.userType == 1)
+                    if (this.liveClass.userType == LiveClass.UserType.Creator)
                     {
                         LogUtil.LogOut(sender.ToString() + " grabMike  " + nickName.ToString());
                         EOBrowser.wrapEvalScript(this.liveClass.mikeWindow.webViewOuter, "window.addMiker(" + JsonConvert.ToString(nickName.ToString()) + "," + JsonConvert.ToString(sender.ToString()) + ")");
@@ -150,7 +150,7 @@ namespace FenneNex.live.liveClassService
                 }
                 if (cmdType.ToString() == "selectMike")
                 {
-                    if (this.liveClass.userType != 1)
+                    if (this.liveClass.userType != LiveClass.UserType.Creator)
                     {
                         if (this.liveClass.deviceService != null)
                         {
@@ -164,7 +164,7 @@ namespace FenneNex.live.liveClassService
                         }
                         // Order: the mic is opened first, then userType becomes 2, then the role
                         // changes to "LiveGuest".
-                        this.liveClass.userType = 2;
+                        this.liveClass.userType = LiveClass.UserType.Joiner;
                         this.liveClass.liveService.iLiveChangeRole("LiveGuest");
 
 
@@ -179,12 +179,12 @@ namespace FenneNex.live.liveClassService
                 }
                 if (cmdType.ToString() == "clearMike")
                 {
-                    if (this.liveClass.userType != 1)
+                    if (this.liveClass.userType != LiveClass.UserType.Creator)
                     {
                         // Same teardown as disableMike, but the page ends in state 0.
-                        if (this.liveClass.userType == 2)
+                        if (this.liveClass.userType == LiveClass.UserType.Joiner)
                         {
-                            this.liveClass.userType = 0;
+                            this.liveClass.userType = LiveClass.UserType.Watcher;
                             this.liveClass.liveService.closeMic();
                             this.liveClass.liveService.iLiveChangeRole("Guest");
                         }
