@@ -236,7 +236,7 @@ namespace FenneNex.live
                 preRetryAsyncNewSdk(step);
 
                 #region 0 业务验证
-                if (step == 0)
+                if (step == (int)RetryStatus.retryLogin)
                 {
 
                     // The first failure logs in again silently. From the second one on, the user
@@ -271,7 +271,7 @@ namespace FenneNex.live
                 #endregion
 
                 #region 1 sdk还原初始化
-                else if (step == 1)
+                else if (step == (int)RetryStatus.retryLiveLogin)
                 {
                     MessageWindowQuery Message;
                     bool retry;
@@ -322,7 +322,7 @@ namespace FenneNex.live
                 #endregion
 
                 #region 2 进房间被挤或者TRTC进入房间退出各自状态异常 
-                else if (step == 2 || step == 3)
+                else if (step == (int)RetryStatus.retryCreate || step == (int)RetryStatus.retryLiveError)
                 {
                     if (baseLiveClass.cam != null)
                     {
@@ -401,7 +401,7 @@ namespace FenneNex.live
         private void preRetryAsyncNewSdk(int step)
         {
             //当出现最严重的错误状况
-            if (step == 100)
+            if (step == (int)RetryStatus.retryNetError)
             {
                 //最严重的步骤
                 MessageWindowOK Message = new MessageWindowOK("您的网络可能出现故障，请您检查一下网络后，再继续上课！");
@@ -452,13 +452,13 @@ namespace FenneNex.live
                 bool result = Message.ShowDialog().Value;
             }
 
-            if (step == 104)
+            if (step == (int)RetryStatus.push30)
             {
                 MessageWindowOK Message = new MessageWindowOK("老师，您的麦克设备出现故障，比如断线或者拔掉，请确保设备好用后，操作画面的声音开关，先关闭再打开，可以恢复使用。如果无效，可以退出课堂重新进入！");
                 Message.ShowDialog();
             }
 
-            if (step == 105)
+            if (step == (int)RetryStatus.pushCDN)
             {
                 MessageWindowOK Message = new MessageWindowOK("老师，您的摄像头设备出现故障，比如断线或者拔掉，请确保设备好用后，操作画面的摄像头开关，先关闭再打开，可以恢复使用。如果无效，可以退出课堂重新进入！");
                 Message.ShowDialog();
