@@ -916,7 +916,7 @@ namespace FenneNex.live
         /// Increments with each panel this tile creates, so panels created by the same tile get
         /// distinct names such as "0" and "1".
         /// </summary>
-        private int num = 0;
+        private int panelCount = 0;
         //创建大家的equvdpanel
         public Panel initVdPanel(int type = 0)
         {
@@ -926,7 +926,7 @@ namespace FenneNex.live
             panel.BackColor = Color.FromArgb(204, 204, 204);
             panel.Location = new Point(0, 0);
             panel.Size = new Size(liveClass.vdPanelWidth, liveClass.vdPanelHeight);
-            panel.Name = string.Format("{0}", num++);
+            panel.Name = string.Format("{0}", panelCount++);
             
             
             //school teacher and small teacher and large teacher can click

@@ -443,16 +443,16 @@ namespace FenneNex.live
 
                         // 读取ppt原图
                         string[] filePaths = Directory.GetFiles(fileDir);
-                        int num = 0;
+                        int slideCount = 0;
                         for (int i = 0; i < filePaths.Length; i++)
                         {
                             if (filePaths[i].Contains("幻灯片"))
                             {
-                                num++;
+                                slideCount++;
                             }
                         }
 
-                        EOBrowser.wrapEvalScript(this.liveClass.webMainControl.WebView, "window.switchPPT(\"" + fileDir + "\"," + num + "," + eoWeb + ")");
+                        EOBrowser.wrapEvalScript(this.liveClass.webMainControl.WebView, "window.switchPPT(\"" + fileDir + "\"," + slideCount + "," + eoWeb + ")");
                     }
                 }));
         }

@@ -459,9 +459,9 @@ namespace FenneNex.live.liveClassService
             List<string> sList = new List<string>();
             lock (rosterLock)
             {
-                foreach (string str in this.liveClass.userIdList)
+                foreach (string id in this.liveClass.userIdList)
                 {
-                    sList.Add(str);
+                    sList.Add(id);
                 }
             }
 
@@ -499,9 +499,9 @@ namespace FenneNex.live.liveClassService
                 // are found online, so what remains is the offline set.
                 lock (rosterLock)
                 {
-                    foreach (string str in this.liveClass.userIdList)
+                    foreach (string id in this.liveClass.userIdList)
                     {
-                        offUserIdList.Add(str);
+                        offUserIdList.Add(id);
                     }
                 }
 
@@ -867,7 +867,7 @@ namespace FenneNex.live.liveClassService
         {
             FileStream fs = null;
             StreamWriter sw = null;
-            string str = JObject.FromObject(signnickNameUserDic).ToString();
+            string signJson = JObject.FromObject(signnickNameUserDic).ToString();
             string today = DateTime.Now.Year + "_" + DateTime.Now.Month + "_" + DateTime.Now.Day;
             string path = today + "-" + this.liveClass.classTimeId + "signRec.txt";
             // An existing file is truncated so that a shorter JSON text leaves no old bytes behind
@@ -882,7 +882,7 @@ namespace FenneNex.live.liveClassService
             }
             sw = new StreamWriter(fs);
             sw.BaseStream.Seek(0, SeekOrigin.Begin);
-            sw.Write(str);
+            sw.Write(signJson);
 
             sw.Flush();
             sw.Close();
