@@ -250,12 +250,12 @@ namespace import_questions_c.cutting
         {
             // Copies the content between the named bookmark's start and end into a new document
             // built on the template, removes the marker images, embeds linked images and saves it.
-            // The bookmark must exist in doc, or aiBook is null and the call throws.
+            // The bookmark must exist in doc, or asposeBookmark is null and the call throws.
             Aspose.Words.DocumentBuilder builder = new Aspose.Words.DocumentBuilder(doc);
-            Aspose.Words.Bookmark aiBook = doc.Range.Bookmarks[bookmark.Name];
+            Aspose.Words.Bookmark asposeBookmark = doc.Range.Bookmarks[bookmark.Name];
             Aspose.Words.Document tempDoc = emptyDoc.Clone();
 
-            ArrayList nodes = AsposeWordsUtil.ExtractContent(aiBook.BookmarkStart, aiBook.BookmarkEnd, true);
+            ArrayList nodes = AsposeWordsUtil.ExtractContent(asposeBookmark.BookmarkStart, asposeBookmark.BookmarkEnd, true);
             tempDoc = AsposeWordsUtil.GenerateDocument(doc, emptyDoc, nodes);
 
             // Removes the start and end marker pictures so they do not show up in the output.
