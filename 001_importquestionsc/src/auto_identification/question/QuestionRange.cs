@@ -95,14 +95,14 @@ namespace import_questions_c.auto_identification.question
                 QuestionRange questionRange = new QuestionRange(this, nextLevel,rangeVO.getStart(),rangeVO.getEnd());
                 questionRange.getRange().setMatchText(rangeVO.getMatchText());
                 
-                AnswerRange answerRangeVO = questionRange.getAnswerRange();
-                ExplanationsRange explanationsRangeVO = questionRange.getExplanationsRange();
+                AnswerRange childAnswerRange = questionRange.getAnswerRange();
+                ExplanationsRange childExplanationsRange = questionRange.getExplanationsRange();
                 
                 // 识别题干下的答案和解释的范围
                 if (QuestionLevel.Root.Equals(level))
                 {
-                    answerRangeVO.firstIdentification();
-                    explanationsRangeVO.firstIdentification();
+                    childAnswerRange.firstIdentification();
+                    childExplanationsRange.firstIdentification();
                 }
                 
                 children.AddLast(questionRange);
