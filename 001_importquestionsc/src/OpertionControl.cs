@@ -132,7 +132,7 @@ namespace import_questions_c
                         break;
                     case ActionEventType.Obtain_Multi_Setting_Data:
                         //多题设置窗口的页面取到的是本次调用的参数
-                        this.multiSettingWindowForm.MultiSettingData = (string)((object[])_event.Arguments)[0];
+                        this.multiSettingWindowForm.MultiSettingData = (string)_event.Arguments[0];
                         this.multiSettingWindowForm.ShowMe();
                         break;
                     case ActionEventType.Cutting_Word_Finish:

@@ -56,7 +56,7 @@ namespace import_questions_c.multi_setting_window
         /// </summary>
         private void SaveMultiSettingEvent(object sender, EO.WebBrowser.JSExtInvokeArgs _event)
         {
-            string saveMultiSettingData = (string)((object[])_event.Arguments)[0];
+            string saveMultiSettingData = (string)_event.Arguments[0];
             string newActionEvent = JsonHelper.SerializeObject(new ActionEventResult(ActionEventType.Save_Multi_Setting_Data, saveMultiSettingData));
             vstoWebView.EvalScript("MultiSettingActionEventResult(" + newActionEvent + ");");
              

@@ -44,7 +44,7 @@ namespace import_questions_c.window_action
             ActionEventVO actionEventVO = null;
             try
             {
-                object[] objArr = (object[])_event.Arguments;
+                object[] objArr = _event.Arguments;
                 String jsonStr = (String)objArr[0];
                 actionEventVO = JsonHelper.DeserializeJsonToObject<ActionEventVO>(jsonStr);
                 // dfsUrl arrives Base64-encoded and is decoded only when it is non-empty.

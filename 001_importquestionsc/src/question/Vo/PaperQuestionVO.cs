@@ -65,7 +65,7 @@ namespace import_questions_c.question.Vo
         /// </summary>
         public static explicit operator PaperQuestionVO(EO.WebBrowser.JSExtInvokeArgs _event)
         {
-            String _pqstr = (String)((object[])_event.Arguments)[0];
+            String _pqstr = (String)_event.Arguments[0];
             return util.JsonHelper.DeserializeJsonToObject<PaperQuestionVO>(_pqstr);
         }
 
